@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class CellDetonationAnimationArguments {
+    public bool isCustomAnimation;
+    public object argument;
+}

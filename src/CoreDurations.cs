@@ -1,0 +1,3 @@
+public class CoreDurations { // Продолжительность
+	public const int Swipe = 200;
+}

@@ -1,0 +1,7 @@
+namespace DragonBones.Unity
+{
+    public interface ISlotCreator
+    {
+        Slot createSlot();
+    }
+}

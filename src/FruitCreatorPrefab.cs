@@ -1,0 +1,7 @@
+using UnityEngine;
+using DragonBones.Unity;
+
+public class FruitCreatorPrefab : Layers_Prefab
+{
+	public AudioClip soundFruitCreate;
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ProductFlySound : MonoBehaviour
+{
+    public AudioClip soundOnFly;
+
+    void Start()
+    {
+        SoundManager.playEffect(soundOnFly);
+    }
+}

@@ -1,0 +1,6 @@
+public class RollOutPrefab : Layers_Prefab
+{
+    public RollOutPrefab()
+    {
+    }
+}

@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class ScoreColor
+{
+	public Color text;
+	public Color shadow;
+}

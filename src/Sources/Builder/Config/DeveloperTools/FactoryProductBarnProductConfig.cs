@@ -1,0 +1,11 @@
+using DragonBones.Unity;
+using UnityEngine;
+
+namespace Sources.Builder.Config.DeveloperTools
+{
+	public class FactoryProductBarnProductConfig : BaseBarnProductConfig
+	{
+
+	}
+
+}

@@ -1,0 +1,8 @@
+namespace Sources.Builder.Factory
+{
+    public enum FactoryExtensionType
+    {
+        ExtendBoxes,
+        ExtendShelves
+    }
+}

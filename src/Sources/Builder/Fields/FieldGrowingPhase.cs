@@ -1,0 +1,10 @@
+namespace Sources.Builder.Fields
+{
+    public enum FieldGrowingPhase
+    {
+        None,
+        Tiny,
+        Medium,
+        Finished
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sources.Builder.Orders
+{
+    public enum OrderState
+    {
+        CanceledOrder, ReadyForShipping, NotReady
+    }
+}

@@ -1,0 +1,170 @@
+using Common.Lang;
+using Sources;
+using Sources.Builder.AnimalHouse.Rendering;
+using Sources.PopUps.AnimalHousePopUp;
+using UnityEngine;
+
+namespace Sources.Builder.Tutorials
+{
+	public class BuilderTutorial_AnimalHouseGather
+	{
+		const float ZOOM_LEVEL = 0.30f;
+
+		readonly Vector2 GIRL_POSITION = new Vector2( 10.0f, 300 );
+
+		readonly static Vector3 MOVE_ARROW = new Vector3( 0, -280.0f );
+
+		BlockGUI blockGUI;
+		Tutorial tutorial;
+
+		ChooseLevelScene scene;
+		CallbackSuccess finalCallback;
+
+		AnimalHousePopUp animalHousePopUp;
+		AnimalItem animalItem;
+
+		void finishTutorial( bool success )
+		{
+			if ( finalCallback != null )
+			{
+				var callback = finalCallback;
+				finalCallback = null;
+
+				onTutorialFinish();
+
+				callback( success );
+			}
+		}
+
+		void onSuccess()
+		{
+			finishTutorial( true );
+		}
+
+		void onCancel()
+		{
+			finishTutorial( false );
+		}
+
+		void clearOverlays()
+		{
+			if ( tutorial != null )
+			{
+				tutorial.hide();
+				tutorial = null;
+			}
+
+			if ( blockGUI != null )
+			{
+				blockGUI.unblockGUI();
+				blockGUI = null;
+			}
+		}
+
+		void updateArrowPosition()
+		{
+			setTutorialArrowWorldPosition(animalItem.transform.position);
+		}
+
+		void onTutorialStart()
+		{
+			animalHousePopUp.signalOnClose.AddListener(onCancel);
+			AnimalHousePopUp.hookOnPopUpOpened = updateArrowPosition;
+			AnimalHousePopUp.hookOnCollectProduct = onSuccess;
+
+			blockGUI = new BlockGUI( scene.gameObject );
+			BuilderTutorialUtilities.prepareSceneForTutorialStart( scene, ZOOM_LEVEL );
+		}
+
+		void onTutorialFinish()
+		{
+			AnimalHousePopUp.hookOnPopUpOpened = null;
+			AnimalHousePopUp.hookOnCollectProduct = null;
+
+			clearOverlays();
+			BuilderTutorialUtilities.releaseSceneAfterTutorialEnd( scene );
+		}
+
+		#region Stuff
+
+		void setGirlPosition( Vector2 newPosition )
+		{
+			Transform girlPrefab = tutorial.content.girlPrefab.parent.transform;
+
+			var newPos = girlPrefab.localPosition;
+			newPos.x = newPosition.x;
+			newPos.y = newPosition.y;
+
+			girlPrefab.localPosition = newPos;
+		}
+
+		void showTutorialMessage()
+		{
+			var config = new TutorialConfig()
+			{
+				hintPosition = TutorialHintPosition.Center,
+				textBlockDesign = TutorialTextBlockDesign.NoContinueButtonRight,
+				additionalDepth = 50,
+				tutorialArrow = new TutorialArrowConfig()
+				{
+					arrowAngle = 90,
+					arrowPosition = Vector2.zero,
+					arrowSize = 200,
+				},
+			};
+
+			tutorial = Tutorial.createWithConfig( scene, scene.worldRenderer.prefabBuilderTutorial, config );
+
+			setGirlPosition( GIRL_POSITION );
+
+			tutorial.content.girl.gameObject.SetActive(true);
+
+			tutorial.signalSkipTutorialClick.AddListener( onCancel );
+			tutorial.signalContinueTutorialClick.AddListener( onCancel );
+
+			tutorial.content.girl.label.text = "Click the cow to collect the milk.".__();
+
+			updateArrowPosition();
+			tutorial.content.setTutorialArrowAngle( 270 );
+
+			tutorial.content.tutorialArrow.gameObject.SetActive( true );
+		}
+
+		void setTutorialArrowWorldPosition( Vector2 worldPos )
+		{
+			Transform arrowPrefab = tutorial.content.tutorialArrow.transform;
+			arrowPrefab.localPosition = tutorial.transform.InverseTransformPoint(worldPos) + MOVE_ARROW;
+
+			arrowPrefab.gameObject.SetActive( true );
+		}
+
+		System.Collections.IEnumerator step1ShowMessage()
+		{
+			onTutorialStart();
+
+			yield return null;
+
+			showTutorialMessage();
+		}
+
+		void start()
+		{
+			scene.StartCoroutine( step1ShowMessage() );
+		}
+
+		#endregion
+
+		public static void startTutorial( AnimalHousePopUp animalHousePopUp, AnimalItem animalItem, CallbackSuccess callback )
+		{
+			var tutor = new BuilderTutorial_AnimalHouseGather()
+			{
+				scene = GameScene.activeScene as ChooseLevelScene,
+				finalCallback = callback,
+				animalHousePopUp = animalHousePopUp,
+				animalItem = animalItem,
+			};
+
+			tutor.start();
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace Sources.Economics.Transactions
+{
+    public enum PaymentCurrency
+    {
+        Coins, Crystals
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sources.GameEvents.BackendEvents
+{
+    public class BackendEventsTypes
+    {
+        public const string BonusCollection = "bonus-collection-2";
+    }
+}

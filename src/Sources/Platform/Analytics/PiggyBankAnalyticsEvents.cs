@@ -1,0 +1,11 @@
+namespace Sources.Platform.Analytics
+{
+    public enum PiggyBankAnalyticsEvents
+    {
+        EventStart,
+        EnoughCoinsReached,
+        BecameFullBank,
+        BuyOutPressed,
+        BuyOutSuccess
+    }
+}

@@ -1,0 +1,9 @@
+namespace Sources.Platform.Analytics
+{
+    public enum SocialAnalyticsEvents
+    {
+        VisitFriendFarm,
+        SendFriendRequest,
+        AcceptFriendRequest
+    }
+}

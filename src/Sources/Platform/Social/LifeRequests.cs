@@ -1,0 +1,6 @@
+using Sources.Platform.Social.Requests;
+
+namespace Sources.Platform.Social
+{
+    public delegate void CallbackMergeProfileResult(bool success, MergeProfileResult result);
+}

@@ -1,0 +1,8 @@
+namespace Sources.World.Map.Animation
+{
+    public enum MapAnimationType
+    {
+        None,
+        AppearAnimation
+    }
+}

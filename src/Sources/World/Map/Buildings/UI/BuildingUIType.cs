@@ -1,0 +1,11 @@
+namespace Sources.World.Map.Buildings.UI
+{
+    public enum BuildingUIType
+    {
+        None,
+
+        FieldStartGrowing,
+        FieldGather,
+        FieldSpeedUp,
+    }
+}

@@ -1,0 +1,7 @@
+namespace Sources.World.Map.DeveloperTools.MapCreator
+{
+    public enum MapVisibilityFolderStyle
+    {
+        Animated, Static
+    }
+}

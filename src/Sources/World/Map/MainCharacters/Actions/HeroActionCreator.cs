@@ -1,0 +1,4 @@
+namespace Sources.World.Map.MainCharacters.Actions
+{
+    public delegate IHeroAction HeroActionCreator(HeroActionParameter parameter);
+}

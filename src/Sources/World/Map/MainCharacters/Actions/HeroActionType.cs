@@ -1,0 +1,8 @@
+namespace Sources.World.Map.MainCharacters.Actions
+{
+    public enum HeroActionType
+    {
+        WorldObjectRequired,
+        NoRequirements
+    }
+}

@@ -1,0 +1,6 @@
+namespace Sources.World.Map.MainCharacters
+{
+    public class BirdHero3D : Hero3D
+    {
+	}
+}

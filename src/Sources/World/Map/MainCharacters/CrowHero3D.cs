@@ -1,0 +1,6 @@
+namespace Sources.World.Map.MainCharacters
+{
+    public class CrowHero3D : Hero3D
+    {
+	}
+}

@@ -1,0 +1,5 @@
+namespace Sources.World.Map.MainCharacters
+{
+	public class GenericHero3D : Hero3D {
+	}
+}

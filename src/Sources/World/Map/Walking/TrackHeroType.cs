@@ -1,0 +1,7 @@
+namespace Sources.World.Map.Walking
+{
+    public enum TrackHeroType
+    {
+        Other, MainHero, Granny, Grandpa, OrdersCar
+    }
+}

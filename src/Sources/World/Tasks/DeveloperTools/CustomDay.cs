@@ -1,0 +1,10 @@
+using UnityEngine;
+
+namespace Sources.World.Tasks.DeveloperTools
+{
+    [DisallowMultipleComponent]
+    public class CustomDay : MonoBehaviour
+    {
+
+    }
+}

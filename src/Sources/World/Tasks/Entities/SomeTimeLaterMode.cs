@@ -1,0 +1,8 @@
+namespace Sources.World.Tasks.Entities
+{
+	public enum SomeTimeLaterMode
+	{
+		Default,
+		NightMode
+	}
+}

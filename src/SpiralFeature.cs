@@ -1,0 +1,67 @@
+using System.Collections.Generic;
+
+public class SpiralFeature : AutoCreateFruitsFeature
+{
+    public static int FruitAlgrorithmExtensionId = 0;
+    public static int FruitTypeId = 0;
+
+    public const string FeatureName = "Spiral";
+    public const string LevelInfoField = "spiral";
+    
+    private CustomFruit_Config fruitConfig;
+
+    public SpiralFeature() { }
+
+    ///////////////////
+    // Feature Class //
+    ///////////////////
+    public override Dictionary<string, int> getFruitTypeMap()
+    {
+        Dictionary<string, int> map = new Dictionary<string, int>();
+        map.Add(FeatureName, fruitConfig.fruitType);
+        return map;
+    }
+
+    public override void init()
+    {
+        int fruitType = FruitType.getId();
+
+        Fruit prototype = new Fruit(0, 0, fruitType, 0);
+
+        AutoCreateFruitsFeature.Config config = new AutoCreateFruitsFeature.Config();
+        config.featureName = FeatureName;
+        config.levelInfoField = LevelInfoField;
+        config.fruitTemplate = prototype;
+
+        fruitConfig = new CustomFruit_Config();
+        fruitConfig.aim = null;
+        fruitConfig.allowDetonation = true;
+        fruitConfig.detonateAsNeigboor = true;
+        fruitConfig.featureName = FeatureName;
+        fruitConfig.fruitType = fruitType;
+        fruitConfig.extensionId = AlgorithmExtension.assignExtensionID();
+
+        setConfig(config);
+
+        base.init();
+
+        FruitAlgrorithmExtensionId = fruitConfig.extensionId;
+        FruitTypeId = fruitConfig.fruitType;
+    }
+    
+    public override List<AlgorithmExtension> getAlgorithmExtensions(LevelInfo level)
+    {
+        List<AlgorithmExtension> exts = base.getAlgorithmExtensions(level);
+
+        if (level.hasExtensionInfo(config.levelInfoId))
+        {
+            if (exts == null)
+            {
+                exts = new List<AlgorithmExtension>();
+            }
+            exts.Add(new CustomFruit_AlgorithmExtension(this.fruitConfig));
+        }
+
+        return exts;
+    }
+}

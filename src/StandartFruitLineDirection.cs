@@ -1,0 +1,5 @@
+public class StandartFruitLineDirection {
+	public static int Vertical = 0;
+	public static int Horizontal = 0;
+	public static int Both = 0;
+}

@@ -1,0 +1,7 @@
+public class StandartFruitType {
+	public const int Normal = 1;
+	public static int Line = 0;
+	public static int Super = 0;
+	public static int Bomb = 0;
+	public static int XFour = 0;
+}

@@ -1,0 +1,29 @@
+public class StateId {
+	private static int NextId = 1;
+
+	public int zone = 0;
+	private int nextTag = 1;
+	private int nextState = 1;
+
+	private StateId(int zone) {
+		this.zone = zone;
+	}
+
+	public int createTag() {
+		int result = nextTag;
+		nextTag++;
+		return result;
+	}
+
+	public int createState(int tag) {
+		int result = nextState;
+		nextState++;
+		return zone * 10000 + tag * 100 + result;
+	}
+
+	public static StateId create() {
+		int zone = NextId;
+		NextId++;
+		return new StateId(zone);
+	}
+}

@@ -1,0 +1,8 @@
+using Sources.common.gameLevel;
+
+public class SwipeTaskArgument
+{
+	public bool isSwipeFrom;
+
+	public PointPtr swipeToPointPtr;
+}

@@ -1,0 +1,3 @@
+public class SystemStates {
+	public const int AnimationEnd = 1;
+}

@@ -1,0 +1,6 @@
+internal class XFourDetonationInfo : Default_DetonateInfo
+{
+    public PointPtr flyTo;
+    public int flyTime;
+    public int detonateTime;
+}
