@@ -52,6 +52,7 @@ public class AnimationPulseBigSmall : MonoBehaviour {
     public void resumePulsing() {
         scaleBackToNormal._nextAction = null;
         scaleToLarger._nextAction = null;
+        tween.stopAllActions(node);
         this.runAnimation();
     }
 

@@ -93,9 +93,9 @@ public static class ApiUserId {
     }
 
     private static string generateRandomDeviceId() {
-        float rand_id = UnityEngine.Random.Range(10000000, 90000000);
+        int rand_id = UnityEngine.Random.Range(10000000, 90000000);
         long timestamp = TimeUtilsMS.Now;
-        string generatedDeviceId = "mb-" + Mathf.RoundToInt(rand_id) + "-" + timestamp;
+        string generatedDeviceId = "mb-" + rand_id + "-" + timestamp;
         Debug.Log("[DeviceID] Generate random Device ID=" + generatedDeviceId);
         return generatedDeviceId;
     }

@@ -1,10 +1,5 @@
 using DragonBones.Unity;
-using Shared.RectLayout;
-using Shared.Timeline;
-using Sources.common.dragonBones.unity;
 using Sources.common.gameLevel.Animation;
-using Sources.common.hints;
-using Sources.common.loading;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -616,7 +611,7 @@ public class BasicAnimation : AnimationInterface
 	/// </summary>
 	public override void showTableDirectionAnimation()
 	{
-		if (table_info.direction == Table.Direction.Default)
+		if (table_info.direction == TableDirection.TopToBottom)
 		{
 			return;
 		}
@@ -900,7 +895,7 @@ public class BasicAnimation : AnimationInterface
 	public void showDirectionAnimation()
 	{
 		TableDirectionAnimation animation = new TableDirectionAnimation(this);
-		if (table_info.direction != Table.Direction.Default)
+		if (table_info.direction != TableDirection.TopToBottom)
 		{
 			StartCoroutine(animation.launchAnimation());
 		}

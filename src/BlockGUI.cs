@@ -1,9 +1,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using Ark;
 using Sources.common;
-using Sources.World.Scene;
 
 public class BlockGUI
 {

@@ -37,7 +37,7 @@ public class BoosterPanel : MonoBehaviour
         BoosterManager.Instance.makeNextBoosterUnlimited(is_unlimited, unlimited_id);
         if (is_unlimited && unlimited_id == id)
         {
-            BoosterManager.Instance.signalBoosterSelected(id);
+            BoosterManager.Instance.signalBoosterSelected.Invoke(id);
         }
         else
         {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CMatch3;
 
 public class ChameleonFeature: AutoCreateFruitsFeature
 {

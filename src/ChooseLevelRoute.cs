@@ -1,9 +1,5 @@
 using System.Collections.Generic;
 using Sources.Economics.Boosters;
-using Sources.Tutorials.TutorialLevelList.DailyBonus;
-using Sources.Tutorials.TutorialLevelList.LevelClick;
-using Sources.Tutorials.TutorialLevelList.StartingBoosters;
-using Sources.Tutorials.TutorialLevelList.StarterPack;
 
 public class ChooseTutorialRunner
 {

@@ -7,7 +7,6 @@
 using UnityEngine;
 using Sources.Economics.Transactions;
 using Sources.Economics.Coins;
-using Store;
 
 public class CoinsPopUpOneRow : MonoBehaviour
 {

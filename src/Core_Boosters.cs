@@ -98,7 +98,7 @@ public class Core_Boosters
 
 				hasNextBooster = false;
 				applyBooster(point, action);
-				signalOnBoosterApplied(action);
+				signalOnBoosterApplied.Invoke(action);
 			}
 		}
 	}

@@ -6,10 +6,10 @@ public class FallDownMovement
 {
     public Fruit moveFruit = null;
     public Fruit newFruit = null;
-    public Point newFruitPoint = null;
-    public Point finalPoint = null;
-    public Point startPoint = null;
-    public Timeframe fullTime = null;
+    public Point newFruitPoint;
+    public Point finalPoint;
+    public Point startPoint;
+    public Timeframe fullTime;
     public bool lastDiagonal = false;
     public bool _smoothly_appearing = false;
 
@@ -590,7 +590,7 @@ public class Core_FallDown
                 if (!firstSegment && j == 0)
                 {
                     duration = accumulatedHeight;
-                    if (info.portalSegment.Contains(j))
+                    if (info.portalSegment.Contains(k - 1))
                     {
                         duration = accumulatedHeight * 2;
                     }

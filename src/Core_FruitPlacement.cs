@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Sources.Main.Code.DataManagement;
 
 public class Core_FruitPlacement
 {

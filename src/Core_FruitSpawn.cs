@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Sources.Main.Code.DataManagement;
 using Object = System.Object;
 
 public class Core_FruitSpawn

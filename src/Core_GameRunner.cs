@@ -22,7 +22,7 @@ public class Core_GameRunner
 	{
 		if (this.calculationActive == false) {
 			if (this.core.solver.isSolverStatisticsMode == false) {
-				this.algorithm.animation.signalAnimationStarted();
+				this.algorithm.animation.signalAnimationStarted.Invoke();
 			}
 
 			this.calculationActive = true;
@@ -40,14 +40,14 @@ public class Core_GameRunner
 	{
 		if (this.bonus_score_added) {
 			if (this.core.solver.isSolverStatisticsMode == false) {
-				this.core.signalBonusScoreAdded();
+				this.core.signalBonusScoreAdded.Invoke();
 			}
 
 			return;
 		}
 
 		if (this.core.solver.isSolverStatisticsMode == false) {
-			this.algorithm.animation.signalAnimationFinished();
+			this.algorithm.animation.signalAnimationFinished.Invoke();
 		}
 
 		if (this.isGameEnd()) {
@@ -65,9 +65,9 @@ public class Core_GameRunner
 
 		if (this.core.solver.isSolverStatisticsMode == false) {
 			if (win) {
-				this.core.signalWin();
+				this.core.signalWin.Invoke();
 			} else {
-				this.core.signalLose();
+				this.core.signalLose.Invoke();
 			}
 		}
 	}
@@ -114,14 +114,14 @@ public class Core_GameRunner
 	public void onUserAction()
 	{
 		if (this.core.solver.isSolverStatisticsMode == false) {
-			this.core.signalSwipe();
+			this.core.signalSwipe.Invoke();
 		}
 	}
 
 	public void onNoMoreMoves()
 	{
 		if (this.core.solver.isSolverStatisticsMode == false) {
-			this.core.signalLoseNoMoves();
+			this.core.signalLoseNoMoves.Invoke();
 		}
 	}
 

@@ -1,5 +1,4 @@
 using System;
-using Sources.Main.Code.DataManagement;
 
 public class Core_Input
 {

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Sources.Main.Code.DataManagement;
 
 public class Core_Shuffle
 {

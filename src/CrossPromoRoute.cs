@@ -1,4 +1,3 @@
-using Sources.Models;
 
 public class CrossPromoRoute
 {

@@ -367,7 +367,7 @@ public class Default_SuperFruit
         info.addAnimationAction(center, detonateCenter);
 
         int iterationCoeficientScore = comboUtils.getIterationCoeficient();
-        info.addPointScore(center, iterationCoeficientScore * DetonateSuperScore);
+        info.addPointScore(center, iterationCoeficientScore * DetonateSuperScore, f);
 
         Dictionary<Point, int> superDeflateDelay = addSuperRayAnimationTasks(delayBeforeSuper,
             superDetonationDelay, superRayScales, points, info, replacements, center, isDetonateAllFruits);

@@ -208,7 +208,7 @@ public class Default_XFour {
 	}
 
 	void simpleDetonation(int delay, Point center, Point other) {
-		Figure figure = new Figure(new Line(center, center));
+		Figure figure = new Figure(new Line(center, center), 0);
 		figure.addLine(new Line(other, other));
 		FigureDetonation info = new FigureDetonation(figure);
 

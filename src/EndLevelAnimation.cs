@@ -1,6 +1,5 @@
 using System;
 using DragonBones.Unity;
-using Extension;
 using Sources.common.gameLevel.Animation;
 using UnityEngine;
 
@@ -38,7 +37,7 @@ public class EndLevelAnimation : BasicAnimationExtension
 		playAnimation(tableObject.sprite, assets.beamOfLight, posBegin, rotation, true);
 		launchBeam(tableObject.node, durationTime, posEnd);
 		SoundManager.playEffectOnce(assets.beamCreated, 150);
-		parent.game_status.subtractMoves();
+		parent.game_status.subtractMoves(1);
 	}
 
 	private void playAnimation(TableSprite sprite, DragonBonesClip clip, Vector2 posBegin, float rotation, bool infiniteMode, CallbackVoid callback = null)

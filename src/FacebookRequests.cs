@@ -269,15 +269,10 @@ public class FacebookRequests : SocialRequests
 
         deleteRequest(last_request, delegate (bool one_success)
         {
-            bool is_last = requests.Count == 0;
 
             deleteRequests(requests, delegate (bool other_success)
             {
-                if (one_success && other_success)
-                    callback(true);
-                else if (other_success && !is_last)
-                    callback(true);
-                else callback(false);
+                callback(one_success && other_success);
             });
         });
     }

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Extension;
 using Sources.common.gameLevel.Animation;
 using UnityEngine;
 
@@ -19,7 +18,7 @@ public class FallDownAnimation : BasicAnimationExtension
 	private void onStart(FallDownMovement info)
 	{
 		TableSprite tableSprite = null;
-		tableSprite = ((info.newFruit == null) ? parent.getTableSprite(info.moveFruit.ID) : parent.createFruit(info.newFruit, info.startPoint));
+		tableSprite = ((info.newFruit == null) ? parent.getTableSprite(info.moveFruit.ID) : parent.createFruit(info.newFruit, info.startPoint, DrawZone.Default));
 		if (!(tableSprite == null))
 		{
 			tween.stopAllActionsByField(tableSprite.node, UTweenAction.Field.Position);

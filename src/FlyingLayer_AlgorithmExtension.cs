@@ -1,4 +1,5 @@
 using System;
+using DragonBones.Unity;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -83,8 +84,8 @@ public class FlyingLayer_AlgorithmExtension : Layers_AlgorithmExtension
 						new FlyingLayer_Task() { from = from, to = to}
 				));
 
-				removeLayerSinglePoint(0, info, from, old_cell);
-				addLayerSinglePoint(distance, info, to, new_cell);
+				removeLayerSinglePoint(0, info, from, old_cell, 1, true);
+				addLayerSinglePoint(distance, info, to, new_cell, 1, false, true);
 				
 				onLayerStartingFlying(0, info, from, old_cell);
 				
@@ -147,7 +148,7 @@ public class FlyingLayer_BasicAnimation : BasicAnimationExtension
 			var texture = createTableSpriteAnimation(parent, animSprite, task.from);
 			startFlyAnimation(parent, state.durationTime, texture, task.from, task.to, true);
 		} else {
-			var f_texture = extension.createLayerTextureForPlacing((Vector2)task.from, 1, DrawZone.ScoreZone);
+			var f_texture = extension.createLayerTextureForPlacing((Vector2)task.from, 1, DrawZone.ScoreZone, 600);
 			parent.placeTextureOnTable(f_texture.texture, (Vector2)task.from);
 			startFlyAnimation(parent, state.durationTime, f_texture.texture, task.from, task.to, true);
 		}
@@ -197,7 +198,7 @@ public class FlyingLayer_BasicAnimation : BasicAnimationExtension
 	}
 	
 	private static TableSprite createTableSpriteAnimation(BasicAnimation parent, FeatureSprite featureSprite, Point p) {
-		var texture_anim = parent.createSpriteOptimised(featureSprite, DrawZone.ScoreZone);
+		var texture_anim = parent.createSpriteOptimised(featureSprite, DrawZone.ScoreZone, 600);
 		texture_anim.width = parent.real_width;
 		texture_anim.height = parent.real_width;
 		var pos = (Vector2) parent.pointToPoint((Vector2)p);

@@ -1,7 +1,6 @@
 using System;
 using Sources.Economics.Avatars.UI;
 using Sources.Platform.Analytics;
-using Sources.Platform.Lives;
 using Sources.Platform.Social;
 using Sources.World.Map.Viewer;
 using Sources.DeveloperTools.StateLayout;

@@ -91,10 +91,10 @@ public class FruitCreator_AlgorithmExtension : Layers_AlgorithmExtension
 			int layers = cell.getLayer(layerId);
 			int fill = stepsBeforeCreation;
 			if (layers < fill) {
-				addLayerSinglePoint(delay, info, point, cell, 1);
+				addLayerSinglePoint(delay, info, point, cell, 1, false, true);
 			} else if (layers == fill) {
 				createFruits(delay, info, point, cell);
-				removeLayerSinglePoint(delay + StartDelay, info, point, cell, fill - 1);
+				removeLayerSinglePoint(delay + StartDelay, info, point, cell, fill - 1, true);
 			}
 		}
 	}

@@ -20,7 +20,7 @@ public class FruitLayer_AlgorithmExtension : CustomFruit_AlgorithmExtension
 
     protected override bool onFruitDetonated(int delay, FigureDetonation info, Point point, Cell cell, bool is_neighboor) {
         if (cell.getLayer(layer_id) < max_layer) {
-            layer_extension.addLayerSinglePoint(delay, info, point, cell, 1, false);
+            layer_extension.addLayerSinglePoint(delay, info, point, cell, 1, false, true);
         }
 		return true;	// we do not handle it actually
     }

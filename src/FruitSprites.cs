@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DragonBones.Unity;
-using GameBoardNameSpace;
 using Sources.common.gameLevel.Animation;
 using UnityEngine;
 

@@ -241,3 +241,142 @@ public class JSONObject
         return new_obj;
     }
 }
+
+public class JSONArray
+{
+    private readonly List<object> _root;
+
+    public JSONArray()
+    {
+        _root = new List<object>();
+    }
+
+    public JSONArray(List<object> arr)
+    {
+        _root = arr ?? new List<object>();
+    }
+
+    public JSONArray(string json)
+    {
+        try
+        {
+            _root = Json.Deserialize(json) as List<object>;
+        }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
+        if (_root == null)
+        {
+            _root = new List<object>();
+        }
+    }
+
+    public List<object> root
+    {
+        get { return _root; }
+    }
+
+    public int Count
+    {
+        get { return _root.Count; }
+    }
+
+    public void Add(JSONObject obj)
+    {
+        _root.Add(obj.root);
+    }
+
+    public JSONObject getObject(int i)
+    {
+        return JSONType.toObject(_root[i]);
+    }
+
+    public JSONArray getArray(int i)
+    {
+        return JSONType.toArray(_root[i]);
+    }
+
+    public int getInt(int i)
+    {
+        return Convert.ToInt32(_root[i]);
+    }
+
+    public long getLong(int i)
+    {
+        return Convert.ToInt64(_root[i]);
+    }
+
+    public float getFloat(int i)
+    {
+        return Convert.ToSingle(_root[i]);
+    }
+
+    public string getString(int i)
+    {
+        return _root[i] as string;
+    }
+
+    public override string ToString()
+    {
+        return Json.Serialize(_root);
+    }
+
+    public static JSONArray toArray<T>(List<T> list) where T: JSONSupport
+    {
+        var arr = new JSONArray();
+        if (list != null)
+        {
+            foreach (var item in list) arr.Add(item.toJSON());
+        }
+        return arr;
+    }
+
+    public static JSONArray toArray(List<int> list)
+    {
+        return list == null ? new JSONArray() : new JSONArray(list.ConvertAll(x => (object)x));
+    }
+
+    public static JSONArray toArray(List<long> list)
+    {
+        return list == null ? new JSONArray() : new JSONArray(list.ConvertAll(x => (object)x));
+    }
+
+    public static JSONArray toArray(List<string> list)
+    {
+        return list == null ? new JSONArray() : new JSONArray(list.ConvertAll(x => (object)x));
+    }
+
+    public static List<T> read<T>(JSONArray arr) where T: JSONSupport, new()
+    {
+        var result = new List<T>();
+        if (arr == null) return result;
+        for (int i = 0; i < arr.Count; i++)
+        {
+            var obj = arr.getObject(i);
+            if (obj != null) result.Add(JSONObject.read<T>(obj));
+        }
+        return result;
+    }
+
+    public static List<int> readInt(JSONArray arr)
+    {
+        var result = new List<int>();
+        if (arr != null) for (int i = 0; i < arr.Count; i++) result.Add(arr.getInt(i));
+        return result;
+    }
+
+    public static List<long> readLong(JSONArray arr)
+    {
+        var result = new List<long>();
+        if (arr != null) for (int i = 0; i < arr.Count; i++) result.Add(arr.getLong(i));
+        return result;
+    }
+
+    public static List<string> readString(JSONArray arr)
+    {
+        var result = new List<string>();
+        if (arr != null) for (int i = 0; i < arr.Count; i++) result.Add(arr.getString(i));
+        return result;
+    }
+}

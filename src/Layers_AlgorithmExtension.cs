@@ -115,7 +115,7 @@ public class Layers_AlgorithmExtension : AlgorithmExtension {
 
 			for (int i = 1; i < multi_layer.points.Count; i++) {
 				var p = multi_layer.points[i];
-				StateChange layerModificator2 = StateChange.create(config.StateRemoveMultiLayer, point, config.removeDuration, delay, 0);
+				StateChange layerModificator2 = StateChange.create(config.StateRemoveMultiLayer, p, config.removeDuration, delay, 0);
 				info.addAnimationAction(p, layerModificator2);
 			}
 

@@ -2,9 +2,6 @@ using DragonBones.Unity;
 using System.Collections.Generic;
 using UnityEngine;
 
-using LayerTextureCreator = BasicAnimation.LayerTextureCreator;
-using MultiLayerTextureCreator = BasicAnimation.MultiLayerTextureCreator;
-using DetonationStartCallback = Algorithm.DetonationStartCallback;
 
 //common state manager for all layers
 public class Layers_BasicAnimationExtension : BasicAnimationExtension

@@ -6,7 +6,6 @@ using Sources.Economics.Lives;
 using Sources.Economics.PiggyEvent;
 using Sources.Economics.Transactions;
 using Sources.Economics.Transactions.Routes;
-using Sources.Economics.Transactions.Routes.Tutorial;
 using Sources.Platform.Analytics;
 using Sources.PopUps.LoseLevelPopUp;
 using System.Collections.Generic;
@@ -110,9 +109,9 @@ public class LevelScene : GameScene
 
     bool initialAnimationFinished = false;
 
-    private Booster pulsingBooster = null;
+    private Booster? pulsingBooster = null;
     private AnimationPulseBigSmall pulsingBoosterScript = null;
-    private Booster lastUsedBooster = null;
+    private Booster? lastUsedBooster = null;
     private int? previousStepsAfterLastBoosterUsage = null;
     private int? stepsAfterLastBoosterUsage = null;
     private int? stepsWithBoosterOn = null;
@@ -174,7 +173,7 @@ public class LevelScene : GameScene
         else if (previousStepsAfterLastBoosterUsage == 1 || stepsAfterLastBoosterUsage == 1)
         {
             pulsingBooster = lastUsedBooster;
-            boosterButton = panel.boosterPanel.getBoosterButton(pulsingBooster);
+            boosterButton = panel.boosterPanel.getBoosterButton(pulsingBooster.Value);
         }
 
         if (boosterButton != null)
@@ -308,6 +307,8 @@ public class LevelScene : GameScene
     {
         BoosterManager.Instance.signalBoosterSelected.RemoveListener(onBoosterUsed);
         BoosterManager.Instance.signalInitiateBoosterBuyPopUp.RemoveListener(onOpenBuyBoosterPopUp);
+        BoosterManager.Instance.signalBoosterUsed.RemoveListener(boosterWasUsed);
+        BoosterManager.Instance.signalBoosterSelected.RemoveListener(stopOrPausePulseBooster);
         manager.destroy();
         user_input.destroy();
     }

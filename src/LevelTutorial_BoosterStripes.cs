@@ -60,7 +60,7 @@ public class LevelTutorial_BoosterStripes : LevelTutorial
 	private void step2() {
 		tutorial_status.moveToStep(2);
 		Point p1 = new Point(1, 4);
-		GameMove move = new GameMove(p1, p1, null, explode_move: false, check_created_fruit: false);
+		GameMove move = new GameMove(p1, p1, null, false, false);
 
 		Vector2 point_pos = getPointPosition( p1 );
 		TutorialConfig config = new TutorialConfig();

@@ -1,5 +1,4 @@
 using UnityEngine;
-using logicp;
 using Sources.Platform.Analytics;
 
 //*******************************************

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using logicp;
 
 //*******************************************
 // Tutorial for exploding gameboard for fruit plants
@@ -30,7 +29,7 @@ public class LevelTutorial_FruitCreator : LevelTutorial
 
     private void step1() {
         tutorial_status.startTutorial();
-        GameMove move = new GameMove(new Point(4, 1), new Point(4, 2), new List<Point>() { new Point(5, 1), new Point(6, 1) }, explode_move: false, check_created_fruit: true, explode_list: new List<Point>() { new Point(4, 0) });
+        GameMove move = new GameMove(new Point(4, 1), new Point(4, 2), new List<Point>() { new Point(5, 1), new Point(6, 1) }, false, true, new List<Point>() { new Point(4, 0) });
 
         TutorialConfig config = new TutorialConfig();
         config.hintPosition = TutorialHintPosition.Top;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using logicp;
 using Sources.Platform.Analytics;
 
 //*******************************************
@@ -56,7 +55,7 @@ public class LevelTutorial_FruitSuper : LevelTutorial
     
     private void step2() {
         tutorial_status.moveToStep(2);
-        GameMove move = new GameMove(new Point(2, 2), new Point(2, 3), new List<Point>(), explode_move: true, check_created_fruit: true);
+        GameMove move = new GameMove(new Point(2, 2), new Point(2, 3), new List<Point>(), true, true);
         TutorialConfig config = new TutorialConfig();
         config.hintPosition = TutorialHintPosition.UpperEdge;
         config.textBlockDesign = TutorialTextBlockDesign.NoContinueButton;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using logicp;
 
 //*******************************************
 // Tutorial for Grate (new obstacle)

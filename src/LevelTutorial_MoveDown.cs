@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using logicp;
 
 //*******************************************
 // Tutorial on moving the ball down into the box (level 83)
@@ -27,7 +26,7 @@ public class LevelTutorial_MoveDown : LevelTutorial
 
     private void step1() {
         tutorial_status.startTutorial();
-        GameMove move = new GameMove(new Point(2, 7), new Point(2, 6), new List<Point>() { new Point(3, 7), new Point(4, 7) }, explode_move: false, check_created_fruit: true, explode_list: new List<Point>() { new Point(2, 0),new Point(2, 1), new Point(2, 2), new Point(2, 3), new Point(2, 4), new Point(2, 5), new Point(2, 6), new Point(2, 7), new Point(2, 8), new Point(3, 7), new Point(4, 7) });
+        GameMove move = new GameMove(new Point(2, 7), new Point(2, 6), new List<Point>() { new Point(3, 7), new Point(4, 7) }, false, true, new List<Point>() { new Point(2, 0),new Point(2, 1), new Point(2, 2), new Point(2, 3), new Point(2, 4), new Point(2, 5), new Point(2, 6), new Point(2, 7), new Point(2, 8), new Point(3, 7), new Point(4, 7) });
         TutorialConfig config = new TutorialConfig();
         config.hintPosition = TutorialHintPosition.UpperEdge;
         config.textBlockDesign = TutorialTextBlockDesign.NoContinueButtonRight;

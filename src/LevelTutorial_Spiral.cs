@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using logicp;
 
 //*******************************************
 // Tutorial for screw/spiral (Level 36)
@@ -27,7 +26,7 @@ public class LevelTutorial_Spiral : LevelTutorial
 
     private void step1() {
         tutorial_status.startTutorial();
-        GameMove move = new GameMove(new Point(0, 5), new Point(1, 5), new List<Point>() { new Point(0, 4), new Point(0, 3) }, explode_move: false, check_created_fruit: true, explode_list: new List<Point>() { new Point(1, 4) });
+        GameMove move = new GameMove(new Point(0, 5), new Point(1, 5), new List<Point>() { new Point(0, 4), new Point(0, 3) }, false, true, new List<Point>() { new Point(1, 4) });
         TutorialConfig config = new TutorialConfig();
         config.hintPosition = TutorialHintPosition.Top;
         config.textBlockDesign = TutorialTextBlockDesign.NoContinueButtonRight;

@@ -39,7 +39,7 @@ public class LevelTutorial_TaskAnimals : LevelTutorial
 		{
 			new Point(1, 3),
 			new Point(3, 3)
-		}, isBonusMove: false, isExtra: true, new System.Collections.Generic.List<Point>
+		}, false, true, new System.Collections.Generic.List<Point>
 		{
 			new Point(3, 8),
 			new Point(3, 7),

@@ -39,7 +39,7 @@ public class LevelTutorial_TaskBeeHoney : LevelTutorial
 		{
 			new Point(0, 4),
 			new Point(2, 4)
-		}, isBonusMove: false, isExtra: true, null);
+		}, false, true, null);
 		TutorialConfig overlay_settings = new TutorialConfig
 		{
 			hintPosition = TutorialHintPosition.Top,
@@ -58,7 +58,7 @@ public class LevelTutorial_TaskBeeHoney : LevelTutorial
 		{
 			new Point(0, 4),
 			new Point(2, 4)
-		}, isBonusMove: false, isExtra: true, null);
+		}, false, true, null);
 		TutorialConfig overlay_settings = new TutorialConfig
 		{
 			hintPosition = TutorialHintPosition.Bottom,

@@ -32,7 +32,7 @@ public class LevelTutorial_TaskCake : LevelTutorial
 		{
 			new Point(1, 5),
 			new Point(3, 5)
-		}, isBonusMove: false, isExtra: true, new System.Collections.Generic.List<Point>
+		}, false, true, new System.Collections.Generic.List<Point>
 		{
 			new Point(1, 4),
 			new Point(2, 4),

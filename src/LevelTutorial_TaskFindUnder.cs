@@ -32,7 +32,7 @@ public class LevelTutorial_TaskFindUnder : LevelTutorial
 		{
 			new Point(1, 3),
 			new Point(1, 4)
-		}, isBonusMove: false, isExtra: true, new System.Collections.Generic.List<Point>
+		}, false, true, new System.Collections.Generic.List<Point>
 		{
 			new Point(1, 1)
 		});

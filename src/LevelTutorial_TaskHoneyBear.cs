@@ -32,7 +32,7 @@ public class LevelTutorial_TaskHoneyBear : LevelTutorial
 		{
 			new Point(0, 4),
 			new Point(1, 4)
-		}, isBonusMove: false, isExtra: true, new System.Collections.Generic.List<Point>
+		}, false, true, new System.Collections.Generic.List<Point>
 		{
 			new Point(0, 3)
 		});

@@ -51,7 +51,7 @@ public class LevelTutorial_TaskJelly : LevelTutorial
 		{
 			new Point(3, 6),
 			new Point(4, 6)
-		}, isBonusMove: false, isExtra: true, null);
+		}, false, true, null);
 		TutorialConfig overlay_settings = new TutorialConfig
 		{
 			hintPosition = TutorialHintPosition.Bottom,

@@ -39,7 +39,7 @@ public class LevelTutorial_TaskRollOut : LevelTutorial
 		{
 			new Point(1, 5),
 			new Point(2, 5)
-		}, isBonusMove: false, isExtra: true, null);
+		}, false, true, null);
 		TutorialConfig overlay_settings = new TutorialConfig
 		{
 			hintPosition = TutorialHintPosition.Bottom,

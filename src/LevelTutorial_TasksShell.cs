@@ -32,7 +32,7 @@ public class LevelTutorial_TasksShell : LevelTutorial
 		{
 			new Point(0, 2),
 			new Point(1, 2)
-		}, isBonusMove: false, isExtra: true, new System.Collections.Generic.List<Point>
+		}, false, true, new System.Collections.Generic.List<Point>
 		{
 			new Point(2, 1),
 			new Point(3, 2)

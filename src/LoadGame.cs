@@ -20,7 +20,6 @@ using Sources.Platform.Social.Requests;
 using Sources.World;
 using Sources.World.Tasks;
 using Sources.Builder;
-using MireRa.Utils.JSON;
 using UnityEngine;
 
 public class LoadGame
@@ -91,7 +90,6 @@ public class LoadGame
         DailyBonusManager.Instance.init();
         SaleManager.Instance.init();
         GrowUpEventManager.Instance.init();
-        PiggyEventManager.Instance.init ();
         BonusCollectionManager.Instance.init();
 
         ApiLevel.Instance.init();

@@ -23,7 +23,7 @@ public class LoadingBar : MonoBehaviour
 	    };
 	    percentsLabel.text = string.Empty;
         loadingLine.value = 0f;
-	    float rand = Mathf.Floor(Random.Range(0, texts.Count - 1));
+	    float rand = Mathf.Floor(Random.Range(0, texts.Count));
 	    textsLabel.text = texts[(int)rand];
     }
 

@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using UnityEngine.Events;
-using Sources.LiveSystem.UI;
 using Sources.Utilities.Loading;
 
 

@@ -1,5 +1,4 @@
 using System.Collections;
-using JetBrains.Annotations;
 
 using UnityEngine;
 

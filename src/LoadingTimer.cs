@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 
-using JetBrains.Annotations;
 
 using UnityEngine;
 

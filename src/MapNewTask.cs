@@ -1,4 +1,3 @@
-using JetBrains.Annotations;
 
 using Sources.World.Map.Config;
 using Sources.World.Tasks.Entities;

@@ -41,12 +41,12 @@ public class MireRaNative : MonoBehaviour
 	{
 		pushToken = token;
 
-		signalOnTokenReceived.Invoke();
-
 		if (SecuredKeyValue.isInitialized)
 		{
 			SecuredKeyValue.writeString("pushToken", pushToken);
 		}
+
+		signalOnTokenReceived.Invoke();
 	}
 
 	public static string launchParams

@@ -231,7 +231,7 @@ public class MoveDown_AlgorithmExtension : AlgorithmExtension
                     {
                         info.blocked++;
                     }
-                    else if (!Cell.canFallDown(cell))
+                    else if (!Cell.canFallDown(onTop))
                     {
                         info.notMovable++;
                     }

@@ -29,7 +29,7 @@ public class MultiCake_AlgorithmExtension : Layers_AlgorithmExtension {
 
         if (layer.layers == 0) {
             foreach (var plus in CakeDetonate) {
-                var zero = new Point(point.x + plus.x, point.y + plus.y);
+                var zero = new Point(layer.points[0].x + plus.x, layer.points[0].y + plus.y);
 
                 core.calculateDetonation.processFigurePoint(info, zero, delay);
             }

@@ -71,6 +71,11 @@ public class MysteryCellFeature : AutoCreateFruitsFeature
         }
     }
     
+    public override void enableFeature(LevelInfo self) {
+        base.enableFeature(self);
+        readMysteryCell(self, null);
+    }
+
     public override List<LevelReader> getLevelReaders() {
         List<LevelReader> list = base.getLevelReaders();
         list.Add(new LevelReader(readMysteryCell));

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using LevelSolveComponent;
 
 
 public class NegativeFlying_AlgorithmExtension : FlyingLayer_AlgorithmExtension {

@@ -9,4 +9,11 @@ public class PendingPayment : JSONSupport {
         productId = obj.getString("pid");
         paymentId = obj.getString("paymentId");
     }
+
+    public override JSONObject toJSON() {
+        JSONObject obj = new JSONObject();
+        obj.set("pid", productId);
+        obj.set("paymentId", paymentId);
+        return obj;
+    }
 }

@@ -145,6 +145,8 @@ public class Player : PlayerShort {
 
         obj.set("lastPayment", lastPaymentDate);
         obj.set("friends", JSONArray.toArray(friends));
+        obj.set("requests", JSONArray.toArray(requests));
+        obj.set("bonusCollection", bonusCollection.toJSON());
 
         obj.set("piggyStart", piggyStart);
         obj.set("piggyCoins", piggyCoins);

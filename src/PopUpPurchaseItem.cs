@@ -1,7 +1,6 @@
 using Sources.DeveloperTools.StateLayout;
 using UnityEngine;
 using Sources.Economics.Boosters;
-using Sources.Time;
 
 public class PopUpPurchaseItem : MonoBehaviour 
 {

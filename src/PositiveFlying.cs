@@ -1,5 +1,4 @@
 using UnityEngine;
-using LevelSolveComponent;
 
 public class PositiveFlying_AlgorithmExtension : FlyingLayer_AlgorithmExtension {
 

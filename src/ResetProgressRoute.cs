@@ -1,4 +1,3 @@
-using Sources.PopUps.NoInternetPopUp;
 
 public class ResetProgressRoute
 {

@@ -134,12 +134,12 @@ public class RightPanel : MonoBehaviour {
             break;
             case PanelStatus.OpenSettings:
                 if(button_type == PanelButton.Settings) {
-                    settingsButton.setBackgroundSprite(messageSprites[0]);
+                    settingsButton.setBackgroundSprite(settingsSprites[0]);
                     hideRightPanel();
                     status = PanelStatus.Closed;
                 } else if(button_type == PanelButton.Promo) {
                     promoButton.setBackgroundSprite(promoSprites[1]);
-                    settingsButton.setBackgroundSprite(messageSprites[0]);
+                    settingsButton.setBackgroundSprite(settingsSprites[0]);
                     status = PanelStatus.OpenPromo;
                     openPromoPanel();
                 }

@@ -1,4 +1,3 @@
-using PopUps;
 
 using Sources.Platform.Social.Routes;
 
@@ -35,7 +34,6 @@ public class RightSettingsPanel : MonoBehaviour {
             socialLogIn.signalOnClick.AddListener(onSocialLogIn);
         
         likeButton.signalOnClick.AddListener(onHelpClick);
-        languageSettingsButton.signalOnClick.AddListener(onLanguageClick);
 
         resetButton.signalOnClick.AddListener(onResetProgress);
         
@@ -97,6 +95,11 @@ public class RightSettingsPanel : MonoBehaviour {
             refreshSocialButton();
         }
         
+        // The panel is created on every opening: listeners from an earlier one go first.
+        helpButton.signalOnClick.RemoveListener(onHelpClick);
+        rateButton.signalOnClick.RemoveListener(onRateClick);
+        changeNameButton.signalOnClick.RemoveListener(onChangeNameClick);
+        languageSettingsButton.signalOnClick.RemoveListener(onLanguageClick);
         helpButton.signalOnClick.AddListener(onHelpClick);
         rateButton.signalOnClick.AddListener(onRateClick);
         changeNameButton.signalOnClick.AddListener(onChangeNameClick);

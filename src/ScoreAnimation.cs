@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using DragonBones.Unity;
-using Extension;
 using Sources.common.gameLevel.Animation;
 using UnityEngine;
 

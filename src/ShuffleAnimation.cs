@@ -1,4 +1,3 @@
-using Extension;
 using Sources.common.gameLevel.Animation;
 using UnityEngine;
 

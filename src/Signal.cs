@@ -14,3 +14,18 @@ public class Signal<T> : UnityEvent<T> {
         this.AddListener(other.Invoke);
     }
 }
+
+public class SignalVoid : UnityEvent {
+    public void AddListener(SignalVoid other) {
+        this.AddListener(other.Invoke);
+    }
+}
+
+public class SignalInt : UnityEvent<int> {
+}
+
+public static class ExtendUnityEvent {
+    public static void AddListener(UnityEvent from, UnityEvent to) {
+        from.AddListener(to.Invoke);
+    }
+}

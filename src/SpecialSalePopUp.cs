@@ -21,7 +21,7 @@ public class SpecialSalePopUp : PopUp {
     private readonly SignalVoid signalOnPurchaseEnd = new SignalVoid();
     
     private void init(Sale sale) {
-        saleInfo = sale.info;
+        saleInfo = sale.info as SaleInfo;
         // Without sale info nothing is drawn and the buy and close listeners are never attached.
         if (saleInfo == null) {
             Debug.LogError("saleInfo is null");

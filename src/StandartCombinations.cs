@@ -125,10 +125,10 @@ public class StandartCombinations : Feature {
 				var fff = item.getArray(1);
 				var p = new Point(ppps.getInt(0), ppps.getInt(1));
 				var f = new Fruit(self.getNextTextureId(), Fruit.colorFromString(fff.getString(0)), StandartFruitType.Normal, 0);
-				if (fff.Count >= 1) {
+				if (fff.Count > 1) {
 					f.type = Fruit.typeFromString(fff.getString(1));
 				}
-				if (fff.Count >= 2) {
+				if (fff.Count > 2) {
 					f.lineDirection = Fruit.lineDirectionFromString(fff.getString(2));
 				}
 

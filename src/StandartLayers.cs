@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 
-using LevelReader = LevelInfo.LevelReader;
 
 using UnityEngine;
 

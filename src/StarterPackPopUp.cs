@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Sources.Economics.Boosters;
 using Sources.Economics.Boosters.UI;
 using Sources.Economics.Sales;
+using Sources.Economics.Sales.UI;
 using Sources.Economics.Transactions;
 using Sources.Economics.Transactions.Routes;
 using UnityEngine;
@@ -32,7 +33,7 @@ public class StarterPackPopUp : PopUp {
 
     private void initContent(Sale saleInfo) {
         sale = saleInfo;
-        var info = saleInfo.info;
+        var info = saleInfo.info as SaleInfo;
         title = info.title;
 
         signalOnClose.AddListener(onCloseClick);
@@ -100,7 +101,7 @@ public class StarterPackPopUp : PopUp {
         if (hideStarted) {
             return;
         }
-        var param = new PaymentRoute.Params(RefererCategory.StarterPackPopUp, sale.info.id);
+        var param = new PaymentRoute.Params(RefererCategory.StarterPackPopUp, sale.info.getSaleId());
         param.product = sale.info.getProduct();
 
         parentScene.paymentRoute.startPaymentRoute(param

@@ -36,7 +36,7 @@ public class StateRouter {
 		int zone = state / 10000;
 		int tag = (state % 10000) / 100;
 
-		if (zone < list.Count && tag < list[zone].Count) {
+		if (zone < list.Count && list[zone] != null && tag < list[zone].Count) {
 			var listeners = list[zone][tag];
 			if (listeners != null)
 				foreach (var listener in listeners)

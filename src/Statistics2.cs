@@ -8,7 +8,6 @@
  * current versions.
  */
 using System;
-using Core;
 using UnityEngine;
 using UnityEngine.Purchasing;
  

@@ -138,7 +138,7 @@ public class Statistics2_DevToDev : Statistics2_Provider
 
                     if (value.type == StatisticsParameters.Type.String)
                         args.AddParam(key, value.stringValue);
-                    else if (value.type == StatisticsParameters.Type.Int)
+                    else if (value.type == StatisticsParameters.Type.Integer)
                         args.AddParam(key, value.intValue);
                     else
                         Debug.LogWarning("Not supported parameter type: " + value.type + " (" + key + ")");
@@ -333,7 +333,7 @@ public class Statistics2_DevToDev : Statistics2_Provider
     {
         // Only Finish and Skipped are reported, and any other reason records nothing; lastEventId
         // and lastEventTitle are not used.
-        if (reason == FirstSessionFinishReason.Finish)
+        if (reason == FirstSessionFinishReason.Completed)
         {
             Analytics.Tutorial(DevToDev.TutorialState.Finish);
         }

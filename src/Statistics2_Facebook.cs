@@ -105,7 +105,7 @@ public class Statistics2_Facebook : Statistics2_Provider
                 if (additionalParameters.accumulatedValue != null && valueToSum == null)
                 {
                     var value = additionalParameters.accumulatedValue;
-                    if (value.type == StatisticsParameters.Type.Int)
+                    if (value.type == StatisticsParameters.Type.Integer)
                         valueToSum = value.intValue;
                     else
                         Debug.LogWarning ("Can't sum value of type " + value.type);
@@ -117,7 +117,7 @@ public class Statistics2_Facebook : Statistics2_Provider
 
                     if (value.type == StatisticsParameters.Type.String)
                         parameters [key] = value.stringValue;
-                    else if (value.type == StatisticsParameters.Type.Int)
+                    else if (value.type == StatisticsParameters.Type.Integer)
                         parameters [key] = value.intValue;
                     else
                         Debug.LogWarning ("Not supported parameter type: " + value.type + " (" + key + ")");
@@ -181,10 +181,10 @@ public class Statistics2_Facebook : Statistics2_Provider
 
     public override void logTutorialFinish (string tutorial_id, TutorialState state)
     {
-        // fb_success is 1 only for TutorialState.Finish and 0 for every other state.
+        // fb_success is 1 only for TutorialState.Passed and 0 for every other state.
         var args = new Dictionary<string, object> {
                 {"fb_content_id", tutorial_id},
-                {"fb_success", state == TutorialState.Finish ? 1 : 0},
+                {"fb_success", state == TutorialState.Passed ? 1 : 0},
                 {"state", state.ToString()},
             };
         logFacebookEvent ("Mini Tutorial Finish", null, args);
@@ -317,7 +317,7 @@ public class Statistics2_Facebook : Statistics2_Provider
         waitSdk(() => {
             // Only Finish and Skipped send an event; the check runs inside the deferred callback,
             // using the captured values.
-            if (reason == FirstSessionFinishReason.Finish)
+            if (reason == FirstSessionFinishReason.Completed)
             {
                 var args = new Dictionary<string, object> {
                     {"stepId", lastEventId},

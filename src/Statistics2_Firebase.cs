@@ -13,8 +13,8 @@ public class Statistics2_Firebase : Statistics2_Provider
     
     
 
-    private static bool sdkReady = false;
-    private static bool canUseSdk = false;
+    private static volatile bool sdkReady = false;
+    private static volatile bool canUseSdk = false;
     private static List<CallbackVoid> waitingSdk = new List<CallbackVoid>();
 
  
@@ -402,16 +402,20 @@ public class Statistics2_Firebase : Statistics2_Provider
     private int launch = -1;
 
 
+    // onSdkReady comes on a worker thread: the queue is swapped and filled under sdkLock only.
+    private static readonly object sdkLock = new object();
+
     private static void notifyWaitingEvent()
     {
-        if (waitingSdk.Count > 0)
+        List<CallbackVoid> bufferList;
+        lock (sdkLock)
         {
-            var bufferList = waitingSdk;
+            bufferList = waitingSdk;
             waitingSdk = new List<CallbackVoid>();
-            foreach (CallbackVoid callback in bufferList)
-            {
-                callback();
-            }
+        }
+        foreach (CallbackVoid callback in bufferList)
+        {
+            callback();
         }
     }
 
@@ -430,16 +434,27 @@ public class Statistics2_Firebase : Statistics2_Provider
         }
         else
         {
-            waitingSdk.Add(callback);
+            lock (sdkLock)
+            {
+                if (!sdkReady)
+                {
+                    waitingSdk.Add(callback);
+                    return;
+                }
+            }
+            waitSdk(callback);
         }
     }
 
     public static void onSdkReady(bool isSafeToUse)
     {
-        sdkReady = true;
-        if (isSafeToUse)
+        lock (sdkLock)
         {
-            canUseSdk = true;
+            if (isSafeToUse)
+            {
+                canUseSdk = true;
+            }
+            sdkReady = true;
         }
         notifyWaitingEvent();
     }

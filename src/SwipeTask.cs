@@ -1,4 +1,5 @@
 using UnityEngine;
+using Sources.common.gameLevel.Animation;
 
 public class SwipeTask : BasicAnimationExtension
 {

@@ -8,7 +8,7 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UnityEngine.UI;
+using Sources.common.gameLevel.Animation;
 
 public class TableDirectionAnimation {
     BasicAnimation animation;
@@ -86,8 +86,7 @@ public class TableDirectionAnimation {
     }
 
     /// <summary>
-    /// Scans the column from row 8 downward. The first missing cell makes the result false and the
-    /// first showable cell makes it true, so a showable cell below a gap is never reached.
+    /// Scans the column from row 8 downward, skipping missing cells; the first showable cell makes it true.
     /// </summary>
     bool findIfOneCell(int c)
     {
@@ -101,7 +100,7 @@ public class TableDirectionAnimation {
             var point = new Point(c, r);
             Cell cell = animation.table_info.getCell(point);
 			if (cell == null) {
-				return false;
+				continue;
 			}
 			if (cell.showable) {
 				return true;

@@ -97,7 +97,7 @@ public class TimerFruit_AlgorithmExtension : CustomFruit_AlgorithmExtension {
 						tasks.Add(upd);
 
 						// Detonate fruit - add "detonate/flashout" state
-						Fruit clone_fruit = new Fruit(algorithm.NextID, cell.fruit.color, Fruit.Animation.Detonate, Fruit.Flying);
+						Fruit clone_fruit = new Fruit(algorithm.NextID, cell.fruit.color, StandartFruitType.Normal, FruitLineDirection.None);
 						if (fruit_cnt == 0) {
 							core.solver.solverForceLose();
 
@@ -137,19 +137,19 @@ public class TimerFruit_AlgorithmExtension : CustomFruit_AlgorithmExtension {
 		return anims;
 	}
 
-	public override List<Algorithm.DetonationStartCallback> getDetonationStartCallbacks() {
+	public override List<DetonationStartCallback> getDetonationStartCallbacks() {
 		var cb = base.getDetonationStartCallbacks ();
 		if (cb == null) {
-			cb = new List<Algorithm.DetonationStartCallback> ();
+			cb = new List<DetonationStartCallback> ();
 		}
 		cb.Add (hook_detonateEverything_start);
 		return cb;
 	}
 
-	public override List<Algorithm.DetonationFinishedCallback> getDetonationFinishedCallbacks() {
+	public override List<DetonationFinishedCallback> getDetonationFinishedCallbacks() {
 		var cb = base.getDetonationFinishedCallbacks ();
 		if (cb == null) {
-			cb = new List<Algorithm.DetonationFinishedCallback> ();
+			cb = new List<DetonationFinishedCallback> ();
 		}
 		cb.Add (hook_detonateEverything_finish);
 		return cb;

@@ -81,7 +81,7 @@ public class TutorialContent : MonoBehaviour
 	public void hide(CallbackVoid callback)
 	{
 		girl.hide(null);
-		getTween().runAction(skipNode, UTweenAction.ScaleTo(0.2f, 1f).then(UTweenAction.CallFunc(callback)), 0);
+		getTween().runAction(skipNode, UTweenAction.ScaleTo(0.2f, 0f).then(UTweenAction.CallFunc(callback)), 0);
 	}
 
 	public void positionTutorialArrow(Vector2 postion, float angle, float size)

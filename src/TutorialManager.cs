@@ -1,15 +1,11 @@
 using Sources.api;
 using Sources.api.entities;
-using Sources.api.Notifications;
-using Sources.api.Sheduler;
 using Sources.Builder.Tutorials;
 using Sources.Managers;
 using Sources.Managers.PushNotifications;
 using Sources.Platform.Analytics;
-using Sources.UI;
 using Sources.World.Dialogs.Entities;
 using Sources.World.Map.MainCharacters;
-using Sources.World.Map.MainCharacters.Creators;
 using Sources.World.Map.Viewer;
 using Sources.World.Tasks;
 using Sources.World.Tasks.Entities;

@@ -2,64 +2,15 @@ using UnityEngine;
 using Sources.Platform;
 using System.Collections;
 using System.Collections.Generic;
-using Platform.FacebookAppEvents;
 using Sources;
-using Sources.PopUps.DailyBonus;
-using Sources.UI.LevelGUI;
-using Sources.PopUps.GameStartPopUps;
-using Sources.World.DialogPopUp;
-using Sources.Economics.UserProfile;
-using Sources.Economics.Commodities;
 using Sources.Economics.DailyBonus;
-using Sources.Economics.MoneyConverter;
-using Sources.UI.MainScreenGUI;
-using Sources.PopUps.ShopPopUp;
-using Sources.UIUtils;
-using Sources.Platform.Share;
-using Sources.PopUps.StateEconomyPopUp;
-using Sources.World.Parser;
-using Sources.World.Parser.MapStructures;
-using Sources.World.Scene;
-using Sources.PopUps.MasterClassPopUp.HintCategory;
-using Sources.PopUps.MasterClassPopUp.GameBonusCategory;
-using Ark;
-using Sources.UI.Elements;
 using System.Linq;
 using Sources.common;
-using Sources.common.fail.popups;
-using Sources.common.fail;
-using Sources.common.rating;
-using Sources.PopUps.RatingGetStarted;
-using Sources.common.gglocalizationstub;
-using Sources.PopUps.ChooseLevel;
 using Sources.Economics.Boosters.UI;
-using Sources.PopUps.ShopPopUp.Def;
-using Sources.PopUps.DailyTaskPopUp;
-using Modules.general.pausemanager;
-using Sources.PopUps.ActionListPopUp;
-using static Sources.common.rating.RateChecker;
 using Sources.PopUps.TaskPopUp;
-using Sources.Economics.Stars;
-using BalancerUtils;
-using BalancerUtils.General;
 using Sources.PopUps.LevelPopUp;
-using Sources.PopUps.LevelPopUp.VisualUtils;
-using Sources.PopUps.LevelPopUp.HugGrowUp;
-using Sources.PopUps.WinPopUp;
-using Sources.PopUps.LosePopUp;
-using Sources.PopUps.WinPopUp.PrizeBoard;
-using Sources.PopUps.WinPopUp.Stars;
-using Sources.PopUps.WinPopUp.PrizeBoard.Cell;
-using Sources.PopUps.WinPopUp.PoofTeriosGrowTeaching;
-using Sources.PopUps.LevelPopUp.PigletCollect;
-using Sources.PopUps.WinPopUp.BackLight;
-using Sources.PopUps.WinPopUp.ProgressBarLight;
 using Sources.PopUps.FarmFriendsPopUp;
-using Sources.PopUps.GiftPopUp;
-using Sources.common.camera.snapmnager;
-using Sources.UI;
 using System.Collections.Generic;
-using Modules.CallaVel.Unity;
 using Sources.common.tutorial;
 using Sources.common.tutorial.chooselevel;
 using Sources.Builder.Tutorials;
@@ -70,12 +21,19 @@ public class Tutorial_LevelClick
 	private ChooseLevelScene scene;
 	private Tutorial tutorial;
 	private BlockGUI blockGUI;
+	private CallbackVoid callback;
 
 	private void onEnd()
 	{
 		disableActiveTutorial();
 
 		scene = null;
+		if (callback != null)
+		{
+			CallbackVoid done = callback;
+			callback = null;
+			done();
+		}
 	}
 
 	private void disableActiveTutorial()
@@ -252,11 +210,12 @@ public class Tutorial_LevelClick
 		TutorialManager.showDialog(scene, "loc1-ticketoffice-sweepleaves", showTasksButton);
 	}
 
-	private static void startTutorial(ChooseLevelScene scene)
+	private static void startTutorial(ChooseLevelScene scene, CallbackVoid callback)
 	{
 		Tutorial_LevelClick new_tutorial = new Tutorial_LevelClick();
 
 		new_tutorial.scene = scene;
+		new_tutorial.callback = callback;
 
 		EachSecond.onNextFrame(new_tutorial.start);
 	}
@@ -267,7 +226,7 @@ public class Tutorial_LevelClick
 		return new ChooseTutorialRunner(
 			delegate(ChooseLevelScene scene, CallbackVoid callback)
 			{
-				startTutorial(scene);
+				startTutorial(scene, callback);
 			},
 			delegate(int next_level_id)
 			{

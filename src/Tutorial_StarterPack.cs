@@ -1,61 +1,12 @@
 using UnityEngine;
 using Sources.Platform;
-using Platform.FacebookAppEvents;
 using Sources;
-using Sources.PopUps.DailyBonus;
-using Sources.UI.LevelGUI;
-using Sources.PopUps.GameStartPopUps;
-using Sources.World.DialogPopUp;
-using Sources.Economics.UserProfile;
-using Sources.Economics.Commodities;
 using Sources.Economics.DailyBonus;
-using Sources.Economics.MoneyConverter;
-using Sources.UI.MainScreenGUI;
-using Sources.PopUps.ShopPopUp;
-using Sources.UIUtils;
-using Sources.Platform.Share;
-using Sources.PopUps.StateEconomyPopUp;
-using Sources.World.Parser;
-using Sources.World.Parser.MapStructures;
-using Sources.World.Scene;
-using Sources.PopUps.MasterClassPopUp.HintCategory;
-using Sources.PopUps.MasterClassPopUp.GameBonusCategory;
-using Ark;
-using Sources.UI.Elements;
 using Sources.common;
-using Sources.common.fail.popups;
-using Sources.common.fail;
-using Sources.common.rating;
-using Sources.PopUps.RatingGetStarted;
-using Sources.common.gglocalizationstub;
-using Sources.PopUps.ChooseLevel;
 using Sources.Economics.Boosters.UI;
-using Sources.PopUps.ShopPopUp.Def;
-using Sources.PopUps.DailyTaskPopUp;
-using Modules.general.pausemanager;
-using Sources.PopUps.ActionListPopUp;
-using static Sources.common.rating.RateChecker;
 using Sources.PopUps.TaskPopUp;
-using Sources.Economics.Stars;
-using BalancerUtils;
-using BalancerUtils.General;
 using Sources.PopUps.LevelPopUp;
-using Sources.PopUps.LevelPopUp.VisualUtils;
-using Sources.PopUps.LevelPopUp.HugGrowUp;
-using Sources.PopUps.WinPopUp;
-using Sources.PopUps.LosePopUp;
-using Sources.PopUps.WinPopUp.PrizeBoard;
-using Sources.PopUps.WinPopUp.Stars;
-using Sources.PopUps.WinPopUp.PrizeBoard.Cell;
-using Sources.PopUps.WinPopUp.PoofTeriosGrowTeaching;
-using Sources.PopUps.LevelPopUp.PigletCollect;
-using Sources.PopUps.WinPopUp.BackLight;
-using Sources.PopUps.WinPopUp.ProgressBarLight;
 using Sources.PopUps.FarmFriendsPopUp;
-using Sources.PopUps.GiftPopUp;
-using Sources.common.camera.snapmnager;
-using Sources.UI;
-using Modules.CallaVel.Unity;
 using Sources.common.tutorial;
 using Sources.common.tutorial.chooselevel;
 using Sources.Builder.Tutorials;
@@ -80,19 +31,17 @@ public class Tutorial_StarterPack
 			blockGUI.unblockGUI();
 		}
 
+		CallbackVoid done = callback;
 		callback = null;
 		scene = null;
 
 		AlreadyShown = true;
+		if (done != null)
+			done();
 	}
 
 	private void onSkip()
 	{
-		if (callback != null)
-		{
-			callback();
-		}
-
 		onEnd();
 	}
 

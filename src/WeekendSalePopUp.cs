@@ -103,7 +103,7 @@ public class WeekendSalePopUp : PopUp {
     /// </summary>
     private void init(Sale sale) {
         if (sale != null) {
-            saleInfo = sale.info;
+            saleInfo = sale.info as SaleInfo;
             initDesign(sale);
         } else {
             Debug.LogError("saleInfo is null");

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SimpleJSON;
 
 
 public delegate bool BooleanResultDelegate();

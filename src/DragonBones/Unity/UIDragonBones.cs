@@ -142,14 +142,17 @@ namespace DragonBones.Unity
                     {
                         destroyActiveArmature();
                         renderedArmature = UIDragonBonesManager.buildArmature(parentFile, this, new UISlotCreator());
+                        if (renderedArmature == null)
+                        {
+                            Debug.LogWarning("Failed to create Armature");
+                        }
+                        else
+                        {
                         CanvasData canvasData = renderedArmature._armatureData.canvas;
                         canvasSize = new Vector2(canvasData.width, canvasData.height);
                         canvasXY = new Vector2(canvasData.x, canvasData.y);
                         // OnFill reads this flag and recomputes the scale for the new canvas.
                         canvasDirty = true;
-                        if (renderedArmature == null)
-                        {
-                            Debug.LogWarning("Failed to create Armature");
                         }
                         this.MarkAsChanged();
                     }

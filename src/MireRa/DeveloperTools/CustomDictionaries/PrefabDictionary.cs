@@ -71,7 +71,7 @@ namespace MireRa.DeveloperTools.CustomDictionaries
 		}
 	}
 	
-	[System.AttributeUsage(AttributeTargets.Method)]
+	[System.AttributeUsage(AttributeTargets.Field)]
 	public class PrefabName : System.Attribute
 	{
 		public readonly string prefabName;

@@ -12,7 +12,7 @@ namespace Sources.Backend.OnlineTroubleshoot {
         }
 
         private static void tryToGoOnline(CallbackSuccess callback) {
-            ApiAuth.Credentials credentials = ApiAuth.getFbData();
+            SocialAuthData credentials = ApiAuth.getFbData();
             Api.Instance.authenticate(credentials, callback);
         }
 

@@ -30,7 +30,7 @@ namespace Sources.Backend.OnlineTroubleshoot {
         }
 
         public bool isResolved(OnlineIssue issue) {
-            return issuesResolution[issue];
+            return issuesResolution.TryGetValue(issue, out bool isResolved) && isResolved;
         }
         
         public void reject(OnlineIssue issue) {

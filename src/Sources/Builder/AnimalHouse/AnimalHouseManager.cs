@@ -116,7 +116,7 @@ namespace Sources.Builder.AnimalHouse
             long nowTime = TimeUtilsMS.Now;
 
             var nextAnimalInfo = getAnimalState(animalHouseInfo, playerAnimalHouse, animalId, nowTime);
-            if (nextAnimalInfo.state != AnimalHousePieceInfo.State.Free)
+            if (nextAnimalInfo == null || nextAnimalInfo.state != AnimalHousePieceInfo.State.Free)
             {
                 return false; // Already producing
             }
@@ -265,6 +265,10 @@ namespace Sources.Builder.AnimalHouse
         {
             long nowTime = TimeUtilsMS.Now;
             var animalState = getAnimalState(animalHouseInfo, playerAnimalHouse, animalId, nowTime);
+            if (animalState == null)
+            {
+                return false;
+            }
             if (animalState.state == AnimalHousePieceInfo.State.FinishedProducing)
             {
                 speedUpCrystals = 0;

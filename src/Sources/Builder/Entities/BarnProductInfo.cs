@@ -1,6 +1,5 @@
 using Sources.Builder.Factory;
 using Sources.Economics.Coins;
-using Sources.Animals;
 
 namespace Sources.Builder.Entities
 {

@@ -87,16 +87,4 @@ namespace Sources.Builder.Entities
 			return false;
 		}
 	}
-
-	public class ProductQuantity : JSONSupport
-	{
-		public int product;
-		public int quantity;
-
-		public override void fromJSON(JSONObject obj)
-		{
-			product = obj.getInt("product");
-			quantity = obj.getInt("quantity");
-		}
-	}
 }

@@ -18,7 +18,7 @@ namespace Sources.Builder.Entities
 
 			public int getRandomInRange()
 			{
-				return UnityEngine.Random.Range(min, max);
+				return UnityEngine.Random.Range(min, max + 1);
 			}
 		}
 

@@ -634,7 +634,7 @@ namespace Sources.Builder.Factory
 				foreach (int productId in factoryInfo.productsIds)
 				{
 					BarnProduct product = rules.getProductInfo(productId);
-					if (product != null && product.type == BarnProductType.Product)
+					if (product != null && product.type == BarnProductType.FactoryProduct)
 					{
 						// show all available products and
 						// the first locked one found
@@ -668,10 +668,10 @@ namespace Sources.Builder.Factory
 		public List<FarmLevelUnlockedItem> getUnlockedOnLevel(int level)
 		{
 			List<FarmLevelUnlockedItem> newProducts = new List<FarmLevelUnlockedItem>();
-			List<BarnProduct> barnProducts = rules.getAllProducts();
+			IEnumerable<BarnProduct> barnProducts = rules.getAllProducts();
 			foreach (BarnProduct barnProduct in barnProducts)
 			{
-				if (barnProduct.minLevel == level && barnProduct.type == BarnProductType.Product)
+				if (barnProduct.minLevel == level && barnProduct.type == BarnProductType.FactoryProduct)
 				{
 					FarmLevelUnlockedItem item = new FarmLevelUnlockedItem();
 					item.icon = BarnProduct.getIcon(barnProduct.id);

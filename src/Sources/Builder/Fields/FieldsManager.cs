@@ -14,6 +14,7 @@ using System.Collections.Generic;
 using Sources.Backend.PendingActions;
 using Sources.Builder.Barn;
 using Sources.Builder.Entities;
+using Sources.Builder.FarmLevel;
 using Sources.Builder.FarmLevel.PendingActions;
 using Sources.Builder.Fields.PendingActions;
 using Sources.Economics.Crystals;
@@ -158,17 +159,18 @@ namespace Sources.Builder.Fields
                 var state = cache.state;
                 var fieldData = builderState.getField(state.fieldId);
 
+                var fieldTime = fieldData.time;
                 if (speedUpAllFields)
                 {
-                    fieldData.time -= 300000;
+                    fieldTime -= 300000;
                 }
 
                 // Recomputing and notifying happens only when the start time or the product
                 // differs from the cache, so repeated identical updates do not make listeners
                 // redraw.
-                if (state.growingStartTime != fieldData.time || state.product != fieldData.product)
+                if (state.growingStartTime != fieldTime || state.product != fieldData.product)
                 {
-                    state.growingStartTime = fieldData.time;
+                    state.growingStartTime = fieldTime;
                     state.product = fieldData.product;
                     refreshAndNotify(now, cache);
                 }

@@ -1,10 +1,7 @@
 using UnityEngine;
-using Sources.World.Map.Rendering;
 using Sources.World.Map.Isometry;
-using UniRx;
 using Sources.World.Map.Viewer;
 using Sources.World.Map.Buildings;
-using Sources.World.Map.Buildings.Rendering;
 
 namespace Sources.Builder.Tutorials {
     public class BuilderTutorialShowDrag : MonoBehaviour {

@@ -1,16 +1,11 @@
 using UnityEngine;
-using UniRx;
 using Sources.World.Map.Viewer;
-using Data;
 using Sources.World.Map.Buildings;
 using Sources.World.Map.Isometry;
 using System.Collections.Generic;
 using Sources.Builder.Fields;
 using Sources.Builder.Fields.Rendering;
-using Sources.World.Map.Buildings.Barn;
 using Sources.World.Map.Buildings.UI;
-using Sources.World.Map.Buildings.Barn.UI;
-using Sources.World.Map.Buildings.Rendering;
 using Sources.World.Tasks.Entities;
 
 namespace Sources.Builder.Tutorials {

@@ -1,4 +1,3 @@
-using Common.Lang;
 using Sources;
 using Sources.Builder.AnimalHouse.Rendering;
 using Sources.PopUps.AnimalHousePopUp;
@@ -122,7 +121,7 @@ namespace Sources.Builder.Tutorials
 			tutorial.signalSkipTutorialClick.AddListener( onCancel );
 			tutorial.signalContinueTutorialClick.AddListener( onCancel );
 
-			tutorial.content.girl.label.text = "Click the cow to collect the milk.".__();
+			tutorial.content.girl.label.text = Translation._("Click the cow to collect the milk.");
 
 			updateArrowPosition();
 			tutorial.content.setTutorialArrowAngle( 270 );

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Common.Lang;
 using Sources;
 using Sources.Builder.AnimalHouse.Rendering;
 using Sources.World.Map.Isometry;
@@ -139,7 +138,7 @@ namespace Sources.Builder.Tutorials
 			tutorial.signalSkipTutorialClick.AddListener( onCancel );
 			tutorial.signalContinueTutorialClick.AddListener( onCancel );
 
-			tutorial.content.girl.label.text = "Tap on the cowshed to feed the cows and get some milk.".__();
+			tutorial.content.girl.label.text = Translation._("Tap on the cowshed to feed the cows and get some milk.");
 
 			tutorial.content.showTutorialArrow = false;
 			tutorial.content.tutorialArrow.gameObject.SetActive( false );

@@ -1,4 +1,3 @@
-using Common.Lang;
 using Sources;
 using Sources.Builder.AnimalHouse.Rendering;
 using Sources.PopUps.AnimalHousePopUp;
@@ -136,7 +135,7 @@ namespace Sources.Builder.Tutorials
 			tutorial.signalSkipTutorialClick.AddListener( onCancel );
 			tutorial.signalContinueTutorialClick.AddListener( onCancel );
 
-			tutorial.content.girl.label.text = "Tap the cow, then tap the green finish button.".__();
+			tutorial.content.girl.label.text = Translation._("Tap the cow, then tap the green finish button.");
 
 			updateArrowPosition();
 			tutorial.content.setTutorialArrowAngle( 270 );

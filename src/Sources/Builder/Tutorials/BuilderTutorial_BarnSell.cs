@@ -1,10 +1,8 @@
 using System.Collections.Generic;
-using Common.Lang;
 using Sources;
 using Sources.Builder.Barn;
 using Sources.Builder.Barn.Rendering;
 using Sources.World.Map.Isometry;
-using Sources.World.Map.Isometry.Rendering.Renderers;
 using UnityEngine;
 
 namespace Sources.Builder.Tutorials
@@ -186,7 +184,7 @@ namespace Sources.Builder.Tutorials
 			tutorial.signalSkipTutorialClick.AddListener( onCancel );
 			tutorial.signalContinueTutorialClick.AddListener( onCancel );
 
-			tutorial.content.girl.label.text = "Let's sell some wheat now!".__();
+			tutorial.content.girl.label.text = Translation._("Let's sell some wheat now!");
 
 			tutorial.content.showTutorialArrow = false;
 			tutorial.content.tutorialArrow.gameObject.SetActive( false );

@@ -104,7 +104,7 @@ namespace Sources.Builder.Tutorials
 		{
 			FieldGatherWidget.hookOnWidgetHide = null;
 			FieldGatherWidget.hookOnWidgetVisible = null;
-			FieldDraggableIcon.hookDragStart = onIconDrag;
+			FieldDraggableIcon.hookDragStart = null;
 
 			clearOverlays();
 

@@ -108,7 +108,7 @@ namespace Sources.Builder.Tutorials
 			FieldStartGrowingWidget.hideLockedItems = false;
 			FieldStartGrowingWidget.hookOnWidgetHide = null;
 			FieldStartGrowingWidget.hookOnWidgetVisible = null;
-			FieldDraggableIcon.hookDragStart = onIconDrag;
+			FieldDraggableIcon.hookDragStart = null;
 
 			clearOverlays();
 

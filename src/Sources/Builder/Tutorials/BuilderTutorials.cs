@@ -5,7 +5,6 @@ using Sources.Platform.Analytics;
 using Sources.World.Map.Viewer;
 using Sources.World.Map.Buildings;
 using Sources.World.Tasks.Entities;
-using Data;
 
 namespace Sources.Builder.Tutorials {
     public static class BuilderTutorials {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Sources.Economics.Sales;
 using Sources.Economics.Transactions;
-using Sources.PopUps.FruitsOfferPopUp;
 using Sources.Platform.Analytics;
 
 namespace Sources.Economics.Coins
@@ -43,6 +42,7 @@ namespace Sources.Economics.Coins
                 var discount = new Discount();
                 discount.type = AdditionalMovesDiscount.LastLifeDiscount;
                 discount.product = ProductId_Inner.AdditionalMovesNoLivesDiscount;
+                return discount;
             }
 
             // No coins discount offer.
@@ -63,12 +63,14 @@ namespace Sources.Economics.Coins
                 var discount = new Discount();
                 discount.type = AdditionalMovesDiscount.NoCoinsDiscount;
                 discount.product = ProductId_Inner.AdditionalMovesDiscount;
+                return discount;
             }
             else if (isInCoinsSaleDuration) // coins-sale duration
             {
                 var discount = new Discount();
                 discount.type = AdditionalMovesDiscount.NoCoinsDiscount;
                 discount.product = ProductId_Inner.AdditionalMovesDiscount;
+                return discount;
             }
 
             return null;

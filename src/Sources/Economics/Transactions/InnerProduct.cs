@@ -9,7 +9,6 @@
 using UnityEngine;
 using UnityEngine.Events;
 using System.Collections.Generic;
-using Sources.Money;
 using Sources.Economics.Boosters;
 using Sources.Backend.PendingActions;
 using Sources.Economics.Transactions.PendingActions;
@@ -103,7 +102,7 @@ namespace Sources.Economics.Transactions
 			}
 			if (obj.hasKey("livesDuration"))
 			{
-				unlimitedLivesTime = obj.getInt("livesDuration");
+				unlimitedLivesTime = obj.getLong("livesDuration");
 			}
 		}
 

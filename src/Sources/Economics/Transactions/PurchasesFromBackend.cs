@@ -8,7 +8,6 @@
  */
 using System.Collections.Generic;
 using UnityEngine;
-using Sources.Money;
 using Sources.Economics.Coins;
 using Sources.Economics.Boosters;
 

@@ -81,15 +81,15 @@ namespace Sources.Platform.Analytics
 
         private static void readDoneMask()
         {
-            string jsonString = Sources.Platform.KeyValue.readString(STORAGE_ID, null);
+            string jsonString = KeyValue.readString(STORAGE_ID, null);
             if (jsonString == null)
             {
                 doneMask = createEmptyDoneMask();
             }
             else
             {
-                var jsonArray = new Sources.Platform.JSONArray(jsonString);
-                doneMask = Sources.Platform.JSONArray.readInt(jsonArray);
+                var jsonArray = new JSONArray(jsonString);
+                doneMask = JSONArray.readInt(jsonArray);
                 if (doneMask == null)
                 {
                     doneMask = createEmptyDoneMask();
@@ -118,9 +118,9 @@ namespace Sources.Platform.Analytics
         {
             if (doneMask != null)
             {
-                var jsonArray = Sources.Platform.JSONArray.toArray(doneMask);
+                var jsonArray = JSONArray.toArray(doneMask);
                 var jsonString = jsonArray.ToString();
-                Sources.Platform.KeyValue.writeString(STORAGE_ID, jsonString);
+                KeyValue.writeString(STORAGE_ID, jsonString);
             }
         }
 

@@ -93,7 +93,7 @@ namespace Sources.PopUps.AnimalHousePopUp {
 			} else if (animalState.state == AnimalHousePieceInfo.State.Producing) {
 				stateLayout.setState(AnimalStatus.Eating);
 				signalAnyAnimalStartEating.Invoke(this);
-			} else if (animalState.state == AnimalHousePieceInfo.State.Hungry) {
+			} else if (animalState.state == AnimalHousePieceInfo.State.Free) {
 				stateLayout.setState(AnimalStatus.Hungry);
 			}
 		}
@@ -127,7 +127,7 @@ namespace Sources.PopUps.AnimalHousePopUp {
 				} else if (animalState.state == AnimalHousePieceInfo.State.ForSale) {
 					animalSpritePlace.sprite2D = assets.animalBuy;
 					modeStateLayout.setState(AnimalModeState.Sprite);
-				} else if (animalState.state == AnimalHousePieceInfo.State.Hungry) {
+				} else if (animalState.state == AnimalHousePieceInfo.State.Free) {
 					if (DragonBonesClip.isValid(assets.animalHungryClip)) {
 						animalClipPlace.clip = assets.animalHungryClip;
 						modeStateLayout.setState(AnimalModeState.Animation);

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Sources.Platform.Audio;
 using Sources.World.Map.Config;
 using Sources.World.Map.Entities;
 using Sources.World.Map.Isometry;

@@ -6,7 +6,6 @@
  */
 using UnityEngine;
 using System.Collections.Generic;
-using Store;
 using Sources.Economics.Transactions;
 using System;
 

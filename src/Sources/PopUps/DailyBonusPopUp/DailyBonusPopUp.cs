@@ -228,10 +228,7 @@ namespace Sources.PopUps.DailyBonusPopUp
                 flyTo = scene.livesButton.transform;
             }
 
-            //перевести  lives_duration в часы
-            long hours = lives_duration/1000L/3600L;
-
-            string formattedTime = TimeFormatMS.formatTimeSingleComponent(hours);
+            string formattedTime = TimeFormatMS.formatTimeSingleComponent(lives_duration);
 
             showReward( target, (int) PrizeIcons.Lives, formattedTime, flyTo, false );
         }

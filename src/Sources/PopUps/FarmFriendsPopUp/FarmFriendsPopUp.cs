@@ -140,7 +140,7 @@ namespace Sources.PopUps.FarmFriendsPopUp {
 			var requests = Platform.Social.RequestsManager.Instance.getIncomingRequests();
 			if (requests.Count > 0) {
 				foreach (var r in requests) {
-					if (r.type != Platform.Social.Requests.RequestType.Null) {
+					if (r.type != Platform.Social.Requests.RequestType.Unknown) {
 						showRequest(r);
 						visibleMessages++;
 					}
@@ -279,7 +279,7 @@ namespace Sources.PopUps.FarmFriendsPopUp {
 
 		private void hideMessage(OneFarmMessage row) {
 			row.gameObject.SetActive(false);
-			Destroy(row);
+			Destroy(row.gameObject);
 			messagesGrid.Reposition();
 			visibleMessages--;
 			refreshCurrentTab();

@@ -10,7 +10,6 @@ using Sources.Economics.Transactions;
 using Sources.GameEvents.BonusCollection;
 using Sources.Platform;
 using Sources.Platform.Analytics;
-using Sources.Utils;
 using UnityEngine;
 
 namespace Sources.PopUps.LevelPopUp
@@ -243,6 +242,7 @@ namespace Sources.PopUps.LevelPopUp
             {
                 BoosterManager.Instance.setActiveBoosters(new List<Booster>());
                 callback(boosters);
+                return;
             }
 
             if (!LifeManager.Instance.canStartLevel())

@@ -257,7 +257,7 @@ namespace Sources.PopUps.OrdersPopUp {
             OrdersOnePointer activePointer = getActivePointer();
             if (activePointer != null) {
                 OneOrder order = activePointer.getOrderInfo();
-                if (order != null && order.state == OrderState.CanceledAndWaitingForSpeedUp) {
+                if (order != null && order.state == OrderState.CanceledOrder) {
                     int speedUpPrice = order.speedUpPrice;
                     var referer = new PurchaseReferer(RefererCategory.BuilderOrders, "BuilderOrders_SpeedUp");
 
@@ -307,7 +307,7 @@ namespace Sources.PopUps.OrdersPopUp {
                 //заказ не отменен
                 redrawProductPanel();
                 activeOrderstateLayout.setState(OrderActiveStates.NormalOrder);
-            } else if (state == OrderState.CanceledAndWaitingForSpeedUp) {
+            } else if (state == OrderState.CanceledOrder) {
                 //заказ отменен
                 activeOrderstateLayout.setState(OrderActiveStates.CanceledOrder);
                 canceledOrderTimer.startTimer(order.canceledOrderEndTime);
@@ -315,7 +315,7 @@ namespace Sources.PopUps.OrdersPopUp {
                 speedUpButton.setCoinsQuantity(price);
             }
 
-            if (state != OrderState.CanceledAndWaitingForSpeedUp) {
+            if (state != OrderState.CanceledOrder) {
                 //заказ не отменен, устанавливаем информацию о кол-ве кристаллов и опыта за заказ.
                 crystalsLabel.text = order.crystals.ToString();
                 experienceLabel.text = order.experience.ToString();
@@ -370,7 +370,7 @@ namespace Sources.PopUps.OrdersPopUp {
 
             OrderState state = oneOrder.state;
             var newPointerState = OrdersOnePointer.OrderPointerState.UnReady;
-            if (state == OrderState.CanceledAndWaitingForSpeedUp) {
+            if (state == OrderState.CanceledOrder) {
                 newPointerState = OrdersOnePointer.OrderPointerState.WithTimer;
             } else if (state == OrderState.ReadyForShipping) {
                 newPointerState = OrdersOnePointer.OrderPointerState.Ready;

@@ -164,7 +164,7 @@ namespace Sources.PopUps.SaleWithBoostersPopUp
                 Debug.LogError("SalePrice is missing");
             }
             
-            referal = RefererCategory.WeekendSalePopUp;
+            referal = saleType == SaleTypeState.StarterPack ? RefererCategory.StarterPackPopUp : RefererCategory.WeekendSalePopUp;
 
             if (weekendTimer != null)
             {

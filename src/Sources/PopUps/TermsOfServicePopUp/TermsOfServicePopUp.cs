@@ -1,5 +1,4 @@
 using Sources.DeveloperTools.StateLayout;
-using Sources.SpecSkins.IosSpecSkin;
 using UnityEngine;
 
 namespace Sources.PopUps.TermsOfServicePopUp

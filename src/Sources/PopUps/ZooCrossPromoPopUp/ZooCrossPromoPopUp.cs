@@ -1,6 +1,4 @@
 using Sources.DeveloperTools.StateLayout;
-using Sources.Models;
-using TimeUtils;
 
 namespace Sources.PopUps.ZooCrossPromoPopUp
 {

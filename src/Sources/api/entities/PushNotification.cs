@@ -1,5 +1,4 @@
 using System;
-using API;
 using System.Collections.Generic;
 
 namespace Sources.api.entities {

@@ -198,8 +198,8 @@ namespace Sources.common.eventBar
 
         const float coefficientFirstMovement = 0.7f;
         const float coefficientSecondMovement = 0.3f;
-        const Easing firstEasingMode = Easing.EaseOut;
-        const Easing secondEasingMode = Easing.EaseIn;
+        AnimationCurve firstEasingMode = Easing.EaseOut;
+        AnimationCurve secondEasingMode = Easing.EaseIn;
 
         tween.runAction(progressRunnerNode, UTweenAction.Ease(firstEasingMode,
             UTweenAction.ProgressTo(duration * coefficientFirstMovement, startPosition)

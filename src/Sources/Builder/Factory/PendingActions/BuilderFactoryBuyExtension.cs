@@ -2,7 +2,6 @@ using Sources.Backend.PendingActions;
 using Sources.Builder.Entities;
 using Sources.Builder.Factory;
 using Sources.Economics.Crystals.PendingActions;
-using Sources.Economics.Money.PendingActions;
 
 namespace Sources.Builder.Factory.PendingActions
 {

@@ -67,7 +67,7 @@ namespace Sources.Builder.Factory.PendingActions
 		public static void addFactoryExtension(PlayerFactory playerFactory, FactoryExtensionType type)
 		{
 			// Box extension
-			if (type == FactoryExtensionType.ExtendBox)
+			if (type == FactoryExtensionType.ExtendBoxes)
 			{
 				playerFactory.boxUpgrades++;
 			}

@@ -2,7 +2,6 @@ using System;
 using Sources.Builder.Entities;
 using Sources.Builder.FarmLevel.Routes;
 using Sources.PopUps.FactoryPopUp;
-using Sources.UI;
 using UnityEngine;
 
 namespace Sources.Builder.Factory.Routes

@@ -97,7 +97,7 @@ namespace Sources.Economics.Lives.Routes
 		{
 			AnalyticsManager.Instance.logInviteFriendsAction(AnalyticsManager.InviteReferrer.Lives_Popup, AnalyticsManager.InviteType.Invite_Clicked);
 			InviteFriends.showNativeInviteFriends();
-			success();
+			cancel();
 		}
 
 		private void showPromoOnLifeClose()

@@ -97,7 +97,7 @@ namespace Sources.Economics.Sales.Info
 
         public long getPopUpInterval()
         {
-            return 10800;
+            return TimeUtilsMS.hoursToMs(3);
         }
 
         public string getSaleButtonPrefabId()

@@ -180,7 +180,7 @@ namespace Sources.Economics.Transactions.Routes
             {
                 _scene.loading.hide();
 
-                if (check_success && status != ApiPayments.TransactionStatus.Invalid)
+                if (check_success && status != ApiPayments.TransactionStatus.Unknown)
                 {
                     if (status == ApiPayments.TransactionStatus.Failed)
                     {

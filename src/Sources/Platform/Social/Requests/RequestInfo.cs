@@ -4,8 +4,6 @@
  * the same keys, so a saved object loads back with every field. The sender name is kept under the
  * key "name", not "senderName".
  */
-using Sources.Platform.Social.Messages;
-using Sources.Platform.Social.MessageSenders;
 
 namespace Sources.Platform.Social.Requests
 {

@@ -6,8 +6,6 @@
  * which gives milliseconds.
  */
 using System.Collections.Generic;
-using Sources.Platform.Social.Messages;
-using Sources.Platform.Social.MessageSenders;
 
 namespace Sources.Platform.Social.Requests
 {

@@ -1,6 +1,5 @@
 using Sources.World.Dialogs.Entities;
 using Sources.World.Map.Isometry;
-using Sources.World.Ngui;
 using UnityEngine;
 using System.Collections.Generic;
 

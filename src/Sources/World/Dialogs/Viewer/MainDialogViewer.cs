@@ -723,8 +723,9 @@ namespace Sources.World.Dialogs.Viewer
             if (dialogCallback != null)
             {
                 activeDialog = null;
-                dialogCallback(true);
+                var callback = dialogCallback;
                 dialogCallback = null;
+                callback(true);
             }
         }
 

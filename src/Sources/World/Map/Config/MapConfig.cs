@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Analytic;
 using DragonBones.Unity;
 using Sources.Builder.Config;
 using Sources.DeveloperTools;

@@ -1,4 +1,3 @@
-using Analytic;
 using Sources.World.Tasks;
 using MireRa.DeveloperTools.CustomDictionaries;
 using UnityEngine;

@@ -492,7 +492,9 @@ namespace Sources.World.Map.Entities
         
         private NativeDragonBonesRenderer createDragonBonesRenderer()
         {
-            var repeatEffect = Object.Instantiate(new GameObject("NativeDragonBonesRenderer"), objectTransform.transform);
+            var repeatEffect = new GameObject("NativeDragonBonesRenderer");
+            repeatEffect.transform.parent = objectTransform.transform;
+            repeatEffect.transform.localPosition = Vector3.zero;
             
             return repeatEffect.AddComponent<NativeDragonBonesRenderer>();
         }

@@ -1,11 +1,8 @@
-using SimpleJSON;
 using UnityEngine;
 using Sources.World.Map.Config;
 using Sources.World.Map.Viewer;
-using Sources.World.Map.Viewer.Renderers;
-using Sources.World.Map.Events.Actions;
 
-using Sources.World.Map.Viewer.MapSpriteStates;
+using State = Sources.World.Map.Viewer.MapSpriteStates.State;
 namespace Sources.World.Map.Entities
 {
     /** Описывает состояние отображения обьекта на карте.

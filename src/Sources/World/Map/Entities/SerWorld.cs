@@ -1,11 +1,9 @@
 using System.Collections.Generic;
-using SimpleJSON;
 using UnityEngine;
 
 using Sources.World.Map.Viewer;
 
 using Sources.World.Map.Walking;
-using Sources.World.Map.Events.Actions;
 
 namespace Sources.World.Map.Entities
 {

@@ -23,10 +23,10 @@ namespace Sources.World.Map.MainCharacters
 		private const string Action_Bark = "Bark";
 		private const string Action_BoxJumpOut = "BoxJumpOut";
 		private const string Action_BoxHide = "BoxHide";
-		private const string Action_CircusTrick = "CircusTrick ";
-		private const string Action_Sit = "Sit ";
-		private const string Action_Scratch = "Scratch ";
-		private const string Action_Sleep = "Sleep ";
+		private const string Action_CircusTrick = "CircusTrick";
+		private const string Action_Sit = "Sit";
+		private const string Action_Scratch = "Scratch";
+		private const string Action_Sleep = "Sleep";
 		private const string Action_MakeSleep = "MakeSleep";
 		private const string Action_MakeNormal = "MakeNormal";
 

@@ -5,7 +5,7 @@ namespace Sources.World.Map.MainCharacters {
 	public class PostboyHero3D : Hero3D {
 		const string Action_BringBox = "BringBox";
 		const string Action_PutBox = "PutBox";
-		const string Action_StayWithEnvelope = "StayWithEnvelope ";
+		const string Action_StayWithEnvelope = "StayWithEnvelope";
 
 		public GameObject postBox;	
 		public GameObject postEnvelope;

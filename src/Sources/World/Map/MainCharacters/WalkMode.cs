@@ -1,8 +1,6 @@
 using DragonBones;
-using Sources.DragonBones.Core.Factories;
 using UnityEngine;
 using UnityEngine.Events;
-using Sources.World.Map.Characters;
 
 namespace Sources.World.Map.MainCharacters
 {

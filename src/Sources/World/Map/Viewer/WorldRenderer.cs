@@ -22,7 +22,6 @@ using Sources.World.Tasks;
 using Sources.World.Tasks.Viewer;
 using Sources.Economics.Experience.UI;
 using Sources.World.Map.Config;
-using Sources.World.Map.Loading;
 using Sources.World.Map.Viewer.Backing;
 using Sources.World.Map.Viewer.FarmName;
 using Sources.World.Map.Viewer.UI;
@@ -278,7 +277,7 @@ namespace Sources.World.Map.Viewer
                     yield return LoadingTimer.getPauseBreak();
                 }
 
-                yield return drawWorldAsync(newWorld, tasks, percents);
+                yield return drawWorldAsync(newWorld, tasks, percentsDrawWorld);
 
                 percentsDrawWorld(100);
 

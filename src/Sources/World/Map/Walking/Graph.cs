@@ -1,4 +1,3 @@
-using Sources.World.Map.DebugMap;
 using Sources.World.Map.Entities;
 using Sources.World.Map.Isometry;
 using System;
@@ -290,6 +289,8 @@ namespace Sources.World.Map.Walking
             foreach (var v in vertices)
             {
                 vertex[v.ID] = v;
+                if (v.ID >= nextId)
+                    nextId = v.ID + 1;
             }
 
             JSONArray tracedIds = obj.getArray("ti");

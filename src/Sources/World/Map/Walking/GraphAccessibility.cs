@@ -1,4 +1,3 @@
-using Entities;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -187,11 +186,11 @@ namespace Sources.World.Map.Walking
             return track;
         }
 
-        private void checkIfPathFound(GraphVertex v, float fscore)
+        private void checkIfPathFound(GraphVertex v, float gscore)
         {
             if (v.ID == end.a.ID || v.ID==end.b.ID)
             {
-                fscore += Vector3.Distance(v.position, end.point);
+                float fscore = gscore + Vector3.Distance(v.position, end.point);
                 if (shortest_route < 0.0f || shortest_route > fscore)
                 {
                     shortest_route = fscore;
@@ -233,11 +232,11 @@ namespace Sources.World.Map.Walking
             fScore = new Dictionary<int, float>();
             var h1 = heuristic_cost_estimate(start_a);
             var h2 = heuristic_cost_estimate(start_b);
-            setFScrore(start_a.ID, h1);
-            setFScrore(start_b.ID, h2);
+            setFScrore(start_a.ID, gScore[start_a.ID] + h1);
+            setFScrore(start_b.ID, gScore[start_b.ID] + h2);
 
-            checkIfPathFound(start_a, h1);
-            checkIfPathFound(start_b, h2);
+            checkIfPathFound(start_a, gScore[start_a.ID]);
+            checkIfPathFound(start_b, gScore[start_b.ID]);
 
             while (openSet.Count > 0)
             {
@@ -284,7 +283,7 @@ namespace Sources.World.Map.Walking
                         var tentative_fScore = tentative_gScore + heuristic_cost_estimate(neighbour);
                         cameFrom[neighbourID] = current;
                         setFScrore(neighbourID, tentative_fScore);
-                        checkIfPathFound(neighbour, tentative_fScore);
+                        checkIfPathFound(neighbour, tentative_gScore);
                     }
 
                 }

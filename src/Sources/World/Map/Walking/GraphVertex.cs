@@ -1,4 +1,3 @@
-using Entities;
 using System.Collections.Generic;
 using UnityEngine;
 using Sources.World.Map.Isometry;

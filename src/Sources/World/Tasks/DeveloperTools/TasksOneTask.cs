@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Sources.World.Dialogs.Entities;
 using Sources.World.Tasks.Entities;
 using MireRa.DeveloperTools.CustomDictionaries;
-using MireRa.Encryption;
 using UnityEngine;
 
 namespace Sources.World.Tasks.DeveloperTools

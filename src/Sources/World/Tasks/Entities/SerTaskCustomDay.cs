@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SimpleJSON;
 
 namespace Sources.World.Tasks.Entities
 {

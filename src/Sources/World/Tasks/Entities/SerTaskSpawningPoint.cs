@@ -1,4 +1,3 @@
-using SimpleJSON;
 
 namespace Sources.World.Tasks.Entities
 {

@@ -1,5 +1,4 @@
 using Sources.Backend.PendingActions;
-using SimpleJSON;
 
 namespace Sources.World.Tasks.PendingActions
 {

@@ -1,7 +1,6 @@
 using Sources.Backend.PendingActions;
 using Sources.Economics.Coins.PendingActions;
 using Sources.World.Tasks.Entities;
-using SimpleJSON;
 
 namespace Sources.World.Tasks.PendingActions
 {

@@ -1,9 +1,7 @@
 using Sources.Backend;
 using Sources.Backend.PendingActions;
-using Sources.Backend.Users;
 using Sources.Economics.Transactions;
 using Sources.Economics.Transactions.PendingActions;
-using SimpleJSON;
 using UnityEngine;
 
 namespace Sources.World.Tasks.PendingActions

@@ -1,6 +1,5 @@
 using Sources.Backend.PendingActions;
 using Sources.Economics.Coins.PendingActions;
-using SimpleJSON;
 
 namespace Sources.World.Tasks.PendingActions
 {

@@ -1,8 +1,5 @@
-using Sources.Backend.LocalDatabase;
 using Sources.Backend;
-using Sources.Backend.MasterServer;
 using Sources.Backend.PendingActions;
-using Sources.Backend.RouteManager;
 using UnityEngine;
 
 namespace Sources.World.Tasks.Routes

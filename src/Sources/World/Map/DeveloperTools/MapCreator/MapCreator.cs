@@ -1,16 +1,11 @@
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Tilemaps;
-using MireRa.Cameras;
 using Sources.World.Map.Isometry;
 using Sources.World.Map.Viewer;
-using Tweening = Sources.World.Map.Utilities.Tweening;
-using Sprites = Sources.World.Map.Utilities.Sprites;
 using System;
 using Sources.World.Map.MainCharacters;
 using Sources.World.Map.Walking;
-using Sources.World.Map.Optimization;
-using Git;
 using MireRa.DeveloperTools.CustomDictionaries;
 
 namespace Sources.World.Map.DeveloperTools.MapCreator
@@ -128,7 +123,7 @@ namespace Sources.World.Map.DeveloperTools.MapCreator
 				
 				Tasks.TaskManager.Instance.overrideDayId = dayId;
 				
-				hero.walkContorller.walkStrictToPoint(isoCoords, callback: (bool success) =>
+				hero.walkContorller.walkStrictToPoint(isoCoords, 0f, WalkTargetAction.Auto, callback: (bool success) =>
 				{
 				
 				});

@@ -9,7 +9,7 @@ namespace Sources.World.Map.MainCharacters.Actions
 {
     public static class HeroAction
     {
-        public static IHeroAction appendWaitTime(IHeroAction action, float time, IHeroAction actionAfterWaitTime = null)
+        public static IHeroAction appendWaitTime(this IHeroAction action, float time, IHeroAction actionAfterWaitTime = null)
         {
             var actions = new List<IHeroAction> {
                 action,

@@ -105,9 +105,9 @@ namespace Sources.World.Map.Buildings.UI.DraggableScrollView
 		{
 			configrmedDragActive = false;
 
-			parentScroll.parentPanel.setClickInterseptionEnabled(true);
 			if (parentScroll != null && parentScroll.parentPanel != null)
 			{
+				parentScroll.parentPanel.setClickInterseptionEnabled(true);
 				transform.parent = parentScroll.parentPanel.getTransform();
 				NGUITools.MarkParentAsChanged(gameObject);
 			}

@@ -17,7 +17,7 @@ namespace Sources.World.Map.Buildings.UI.FieldSpeedUp
 
         public static bool tutorialMode = false;
 
-		public AnimalHousePopUp.AnimalSpeedUpPopUp popupRendering;
+		public Sources.PopUps.AnimalHousePopUp.AnimalSpeedUpPopUp popupRendering;
 
 		public FieldSpeedUpWidget()
 		{
@@ -70,7 +70,7 @@ namespace Sources.World.Map.Buildings.UI.FieldSpeedUp
             if (fieldBuilding != null && fieldBuilding.canSpeedUp)
 			{
 				BarnProduct growingProduct = fieldBuilding.growingProduct;
-				AnimalHousePopUp.AnimalSpeedUpPopUp.Params speedUpParams = new AnimalHousePopUp.AnimalSpeedUpPopUp.Params();
+				Sources.PopUps.AnimalHousePopUp.AnimalSpeedUpPopUp.Params speedUpParams = new Sources.PopUps.AnimalHousePopUp.AnimalSpeedUpPopUp.Params();
 				speedUpParams.duration = growingProduct.productionTime;
 				speedUpParams.endTime = FieldsManager.Instance.getFinishGrowingTime(growingProduct, fieldBuilding.state);
 				speedUpParams.productTitle = growingProduct.title;

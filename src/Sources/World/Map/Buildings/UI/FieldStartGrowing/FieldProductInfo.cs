@@ -5,8 +5,6 @@ using Sources.Builder.Fields;
 using Sources.DeveloperTools.StateLayout;
 using Sources.Economics.Crystals.UI;
 using UnityEngine;
-using Utilities;
-using Utilities.DeviceTime;
 
 namespace Sources.World.Map.Buildings.UI.FieldStartGrowing
 {
@@ -61,7 +59,7 @@ namespace Sources.World.Map.Buildings.UI.FieldStartGrowing
             string yourtHavePrefix = Translation._("You have:");
             inBarnLabel.text = string.Format("{0} {1}", yourtHavePrefix, productQuantity);
 
-            if(unlockState.state == BarnProductUnlockState.State.None)
+            if(unlockState.state == BarnProductUnlockState.State.Available)
             {
                 stateLayout.setState(Mode.UnlockedProduct);
             }

@@ -5,8 +5,6 @@ using Sources.Builder.Fields;
 using Sources.Builder.Fields.Rendering;
 using Sources.Builder.Config;
 using Sources.Builder.Barn;
-using Sources.World.Map.Buildings.Fields;
-using Analytic;
 using Sources.Builder.Entities;
 
 namespace Sources.World.Map.Buildings.UI.FieldStartGrowing

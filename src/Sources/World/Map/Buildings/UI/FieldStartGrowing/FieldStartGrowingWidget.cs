@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Sources.Builder.Barn;
+using Sources.Builder.Entities;
 using Sources.Builder.Fields;
 using Sources.Builder.Fields.Routes;
 using Sources.DeveloperTools.StateLayout;
@@ -178,7 +179,7 @@ namespace Sources.World.Map.Buildings.UI.FieldStartGrowing
 				return;
 			}
 			disableActions = true;
-			worldRenderer.setActiveBuilding(null);
+			worldRenderer.setActiveBuilding(null, BuildingUIType.None);
 			parentPanel.lockClickInterseptor();
 			NotEnoughCrystalsToGrowRoute.showRoute((bool success) =>
 			{

@@ -1,0 +1,19 @@
+// The engine's part of a start, and no more: the first scene holds one object with the Launcher;
+// frames run until the game waits for the player (or the frame limit). Everything else is the
+// game's own code. Usage: dotnet run --project start [frames]
+using System;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        int frames = args.Length > 0 ? int.Parse(args[0]) : 3600;
+        new GameObject("Launcher").AddComponent<Launcher>();
+        Engine.RunUntil(() => GameScene.activeScene != null && GameScene.activeScene.isActive && !(GameScene.activeScene is LoadingScene), frames);
+        Engine.Run(120);
+        Console.WriteLine("[start] active scene: " + (GameScene.activeScene != null ? GameScene.activeScene.GetType().Name : "none"));
+        Application.Quit();
+        return 0;
+    }
+}

@@ -1,0 +1,200 @@
+// Stand-in for Unity IAP (UnityEngine.Purchasing), written for this project's callers (PaymentProvider.cs,
+// MireRaNative.cs, IsPackageInstalled.cs, Statistics2.cs): a billing stand-in with no store behind it.
+// It initializes at once and lists the configured products; every purchase ends unpaid in OnPurchaseFailed.
+// Only tests may set StandInBilling.PayForTests, which makes purchases pay with a receipt.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text.Encodings.Web;
+using System.Text.Json;
+
+namespace UnityEngine.Purchasing
+{
+    public enum AppStore { NotSpecified, AmazonAppStore }
+    public enum ProductType { Consumable }
+    public enum PurchaseProcessingResult { Complete, Pending }
+    public enum PurchaseFailureReason { PaymentDeclined }
+    public enum InitializationFailureReason { PurchasingUnavailable }
+
+    public static class StandInBilling
+    {
+        // Off by default; set only from test code. When on, purchases pay and reach ProcessPurchase.
+        public static bool PayForTests;
+        // Purchases handed to ProcessPurchase that answered Pending and are not confirmed yet.
+        public static readonly List<Product> Pending = new List<Product>();
+    }
+
+    public class StandardPurchasingModule
+    {
+        public AppStore appStore => AppStore.NotSpecified;
+
+        public static StandardPurchasingModule Instance()
+        {
+            return new StandardPurchasingModule();
+        }
+    }
+
+    public interface IGooglePlayConfiguration
+    {
+        void SetPublicKey(string key);
+    }
+
+    public class ConfigurationBuilder
+    {
+        class GooglePlayConfiguration : IGooglePlayConfiguration
+        {
+            public string publicKey;
+
+            public void SetPublicKey(string key)
+            {
+                publicKey = key;
+            }
+        }
+
+        internal readonly List<ProductDefinition> products = new List<ProductDefinition>();
+        readonly GooglePlayConfiguration googlePlay = new GooglePlayConfiguration();
+
+        public static ConfigurationBuilder Instance(StandardPurchasingModule module)
+        {
+            return new ConfigurationBuilder();
+        }
+
+        public ConfigurationBuilder AddProduct(string id, ProductType type)
+        {
+            products.Add(new ProductDefinition(id, id, type));
+            return this;
+        }
+
+        public T Configure<T>()
+        {
+            return (T)(object)googlePlay;
+        }
+    }
+
+    public class ProductDefinition
+    {
+        public string id { get; }
+        public string storeSpecificId { get; }
+        public ProductType type { get; }
+
+        internal ProductDefinition(string id, string storeSpecificId, ProductType type)
+        {
+            this.id = id;
+            this.storeSpecificId = storeSpecificId;
+            this.type = type;
+        }
+    }
+
+    // No store tells a price here: each product is listed at zero in the machine's currency.
+    public class ProductMetadata
+    {
+        public decimal localizedPrice { get; } = 0m;
+        public string isoCurrencyCode { get; } = RegionInfo.CurrentRegion.ISOCurrencySymbol;
+    }
+
+    public class Product
+    {
+        public ProductDefinition definition { get; }
+        public ProductMetadata metadata { get; } = new ProductMetadata();
+        public bool availableToPurchase => true;
+        public bool hasReceipt => receipt != null;
+        public string receipt { get; internal set; }
+        public string transactionID { get; internal set; }
+
+        internal Product(ProductDefinition definition)
+        {
+            this.definition = definition;
+        }
+    }
+
+    public class ProductCollection
+    {
+        readonly Product[] all;
+
+        internal ProductCollection(IEnumerable<Product> products)
+        {
+            all = products.ToArray();
+        }
+
+        public Product WithID(string id)
+        {
+            return all.FirstOrDefault(p => p.definition.id == id);
+        }
+    }
+
+    public class PurchaseEventArgs
+    {
+        public Product purchasedProduct { get; }
+
+        internal PurchaseEventArgs(Product product)
+        {
+            purchasedProduct = product;
+        }
+    }
+
+    public interface IExtensionProvider { }
+
+    public interface IStoreController
+    {
+        ProductCollection products { get; }
+        void InitiatePurchase(Product product, string payload);
+        void ConfirmPendingPurchase(Product product);
+    }
+
+    public interface IStoreListener
+    {
+        void OnInitialized(IStoreController controller, IExtensionProvider extensions);
+        void OnInitializeFailed(InitializationFailureReason error);
+        PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
+        void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
+    }
+
+    public static class UnityPurchasing
+    {
+        class Controller : IStoreController, IExtensionProvider
+        {
+            static readonly JsonSerializerOptions json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
+            readonly IStoreListener listener;
+            public ProductCollection products { get; }
+
+            public Controller(IStoreListener listener, ConfigurationBuilder builder)
+            {
+                this.listener = listener;
+                products = new ProductCollection(builder.products.Select(d => new Product(d)));
+            }
+
+            public void InitiatePurchase(Product product, string payload)
+            {
+                if (!StandInBilling.PayForTests)
+                {
+                    listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
+                    return;
+                }
+                product.transactionID = Guid.NewGuid().ToString("N");
+                string order = JsonSerializer.Serialize(new Dictionary<string, string>
+                {
+                    { "orderId", product.transactionID }, { "productId", product.definition.storeSpecificId }, { "developerPayload", payload }
+                }, json);
+                string signed = JsonSerializer.Serialize(new Dictionary<string, string> { { "json", order }, { "signature", "" } }, json);
+                product.receipt = JsonSerializer.Serialize(new Dictionary<string, string>
+                {
+                    { "Store", "StandIn" }, { "TransactionID", product.transactionID }, { "Payload", signed }
+                }, json);
+                if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending)
+                    StandInBilling.Pending.Add(product);
+            }
+
+            public void ConfirmPendingPurchase(Product product)
+            {
+                StandInBilling.Pending.Remove(product);
+            }
+        }
+
+        public static void Initialize(IStoreListener listener, ConfigurationBuilder builder)
+        {
+            var controller = new Controller(listener, builder);
+            listener.OnInitialized(controller, controller);
+        }
+    }
+}

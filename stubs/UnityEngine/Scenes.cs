@@ -1,0 +1,218 @@
+// Stand-in for Unity's scene management (UnityEngine.SceneManagement) and for the missing scene/prefab assets
+// (blank placeholders), written for this project's callers. Scenes are built from SceneTable.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.Events;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single, Additive }
+
+    public struct Scene : IEquatable<Scene>
+    {
+        readonly int h;
+        internal Scene(int handle) { h = handle; }
+        SceneManager.Data D => SceneManager.Get(h);
+        public int handle => h;
+        public string name => D?.name;
+        public bool isLoaded => D?.loaded ?? false;
+        public int buildIndex => D?.buildIndex ?? -1;
+        public bool IsValid() => D != null;
+        public GameObject[] GetRootGameObjects()
+        {
+            int x = h;
+            return Engine.objects.Where(g => !g.destroyed && g.transform.parent is null && g.sceneHandle == x).ToArray();
+        }
+        public int rootCount => GetRootGameObjects().Length;
+        public static bool operator ==(Scene a, Scene b) => a.h == b.h;
+        public static bool operator !=(Scene a, Scene b) => a.h != b.h;
+        public bool Equals(Scene o) => h == o.h;
+        public override bool Equals(object o) => o is Scene s && s.h == h;
+        public override int GetHashCode() => h;
+    }
+
+    public static class SceneManager
+    {
+        internal class Data { public string name; public int handle, buildIndex; public bool loaded; }
+        internal const int DontDestroyHandle = -1;
+        static readonly List<Data> scenes = new List<Data>();
+        static readonly List<string> built = new List<string>();
+        static int lastHandle;
+        internal static int ActiveHandle;
+
+        public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
+        public static event UnityAction<Scene> sceneUnloaded;
+
+        static SceneManager() { Reset(); }
+        internal static void Reset()
+        {
+            scenes.Clear();
+            scenes.Add(new Data { name = "DontDestroyOnLoad", handle = DontDestroyHandle, buildIndex = -1, loaded = true });
+            ActiveHandle = Add("Main").handle;
+            sceneLoaded = null;
+            sceneUnloaded = null;
+        }
+        static Data Add(string name)
+        {
+            if (!built.Contains(name)) built.Add(name);
+            var d = new Data { name = name, handle = ++lastHandle, buildIndex = built.IndexOf(name), loaded = true };
+            scenes.Add(d);
+            return d;
+        }
+        internal static Data Get(int h) => scenes.FirstOrDefault(d => d.handle == h);
+        static IEnumerable<Data> Loaded => scenes.Where(d => d.handle != DontDestroyHandle);
+
+        public static int sceneCount => Loaded.Count();
+        public static Scene GetSceneAt(int index) => new Scene(Loaded.ElementAt(index).handle);
+        public static Scene GetActiveScene() => new Scene(ActiveHandle);
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (!scene.isLoaded || scene.handle == DontDestroyHandle) return false;
+            ActiveHandle = scene.handle;
+            return true;
+        }
+        public static Scene GetSceneByName(string name) => new Scene(Loaded.FirstOrDefault(d => d.name == name)?.handle ?? 0);
+
+        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Build(sceneName, mode);
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) =>
+            new SceneLoad { name = sceneName, mode = mode };
+
+        class SceneLoad : AsyncOperation
+        {
+            public string name;
+            public LoadSceneMode mode;
+            int ticks;
+            internal override void Tick()
+            {
+                ticks++;
+                progress = ticks == 1 ? 0.5f : 0.9f;
+                if (ticks < 2 || !allowSceneActivation) return;
+                Build(name, mode);
+                Complete();
+            }
+        }
+
+        static void Build(string name, LoadSceneMode mode)
+        {
+            if (mode == LoadSceneMode.Single)
+                foreach (Data d in Loaded.ToArray()) Unload(d);
+            Data data = Add(name);
+            if (mode == LoadSceneMode.Single || Get(ActiveHandle) == null) ActiveHandle = data.handle;
+            if (!SceneTable.Scenes.TryGetValue(name, out string cls)) cls = name;
+            GameObject root = Placeholders.Build(name, new[] { cls }, false);
+            root.sceneHandle = data.handle;
+            GameObject.Refresh(root, true);
+            sceneLoaded?.Invoke(new Scene(data.handle), mode);
+        }
+
+        static void Unload(Data d)
+        {
+            foreach (GameObject g in new Scene(d.handle).GetRootGameObjects()) Object.Destroy(g);
+            d.loaded = false;
+            scenes.Remove(d);
+            if (ActiveHandle == d.handle) ActiveHandle = Loaded.FirstOrDefault()?.handle ?? 0;
+            sceneUnloaded?.Invoke(new Scene(d.handle));
+        }
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
+        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        {
+            Data d = Get(scene.handle);
+            if (d == null || d.handle == DontDestroyHandle) return null;
+            Unload(d);
+            return new AsyncOperation();
+        }
+    }
+}
+
+namespace UnityEngine
+{
+    // Blank stand-ins for the inspector-filled fields of components that a scene or a missing prefab would hold.
+    internal static class Placeholders
+    {
+        const int MaxDepth = 3;
+
+        internal static GameObject Build(string name, IEnumerable<string> classes, bool asset)
+        {
+            Engine.suspend++;
+            GameObject.creatingAsset = asset;
+            try
+            {
+                var g = new GameObject(name) { placeholder = true };
+                foreach (string cls in classes)
+                {
+                    Type t = SceneTable.FindType(cls);
+                    if (t == null) Debug.LogWarning("[stand-in] no component class " + cls + " for " + name);
+                    else Fill(g.AddComponent(t), g, 0);
+                }
+                return g;
+            }
+            finally { GameObject.creatingAsset = false; Engine.suspend--; }
+        }
+
+        internal static Component AddMissing(GameObject go, Type type)
+        {
+            if (type.IsAbstract && SceneTable.Concrete.TryGetValue(type.Name, out string concrete)) type = SceneTable.FindType(concrete) ?? type;
+            if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || go.destroyed) return null;
+            Component c;
+            Engine.suspend++;
+            GameObject.creatingAsset = go.asset;
+            try { c = go.AddComponent(type); Fill(c, go, go.depth); }
+            finally { GameObject.creatingAsset = false; Engine.suspend--; }
+            GameObject.Refresh(go, true);
+            return c;
+        }
+
+        internal static void Fill(object target, GameObject owner, int depth)
+        {
+            foreach (var f in SerializedFields.Fields(target.GetType()))
+            {
+                object v = f.GetValue(target);
+                if (v is Object o ? !(o is null) : v != null) continue;
+                object b = Blank(f.FieldType, owner, depth, f.Name);
+                if (b != null) f.SetValue(target, b);
+            }
+            (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+        }
+
+        static object Blank(Type t, GameObject owner, int depth, string name)
+        {
+            if (t == typeof(string)) return "";
+            if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
+            if (SerializedFields.IsList(t)) return Activator.CreateInstance(t);
+            if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
+            {
+                if (owner is null || depth >= MaxDepth || t.IsAbstract) return null;
+                var g = new GameObject(name) { placeholder = true, depth = depth + 1, layer = owner.layer };
+                g.transform.SetParent(owner.transform, false);
+                if (t == typeof(GameObject)) return g;
+                if (t == typeof(Transform)) return g.transform;
+                Component c = g.AddComponent(t);
+                Fill(c, g, depth + 1);
+                return c;
+            }
+            if (typeof(Object).IsAssignableFrom(t)) return t.IsAbstract ? null : Asset(t, name);
+            if (SerializedFields.IsPlainSerializable(t) && depth < 6)
+            {
+                object o = Activator.CreateInstance(t, true);
+                Fill(o, owner, depth + 1);
+                return o;
+            }
+            return null;
+        }
+
+        internal static Object Asset(Type t, string name)
+        {
+            Object o;
+            if (t == typeof(Sprite)) o = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
+            else if (t == typeof(Texture) || t == typeof(Texture2D)) o = new Texture2D(2, 2);
+            else if (t == typeof(TextAsset)) o = new TextAsset("");
+            else if (typeof(ScriptableObject).IsAssignableFrom(t)) { o = ScriptableObject.CreateInstance(t); Fill(o, null, 1); }
+            else if (t.GetConstructor(Type.EmptyTypes) != null) o = (Object)Activator.CreateInstance(t);
+            else return null;
+            o.name = name;
+            return o;
+        }
+    }
+}

@@ -1,0 +1,225 @@
+namespace Game.Tests;
+
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Net.Http;
+using System.Reflection;
+using System.Threading;
+using GameServer;
+using Sources.Backend.PendingActions;
+using UnityEngine;
+using Xunit;
+
+// Tests that talk to the game-server stand-in, run in-process on the port GameConfig.ApiUrl names.
+public abstract class ServerTestBase : GameTestBase, IDisposable
+{
+    protected static readonly int Port = new Uri(GameConfig.ApiUrl).Port;
+    protected GameServerHost server = new GameServerHost();
+
+    protected ServerTestBase()
+    {
+        Translation.Instance.setSupportedLanguages(new List<string> { "en" });
+        server.Start(Port);
+        SecuredKeyValue.init(ApiUserId.getUserDeviceId());
+        Api.relogin();
+        ApiPendingActions.Instance.init();
+    }
+
+    public new void Dispose()
+    {
+        server.Stop();
+        base.Dispose();
+    }
+
+    protected static Player serverPlayer(GameServerHost host)
+    {
+        return host.getPlayerByDevice(ApiUserId.getUserDeviceId());
+    }
+
+    // Real HTTP finishes in wall-clock time, so frames are stepped until done (at most 10 s).
+    protected static bool wait(Func<bool> done)
+    {
+        var clock = Stopwatch.StartNew();
+        while (!done() && clock.Elapsed.TotalSeconds < 10)
+        {
+            Engine.Step();
+            Thread.Sleep(1);
+        }
+        return done();
+    }
+
+    protected static bool signIn()
+    {
+        bool done = false;
+        new ApiLoading().performApiAuth(() => done = true);
+        return wait(() => done);
+    }
+
+    protected static void requestFriends()
+    {
+        bool done = false;
+        ApiFriends.Instance.getFriendsInfoByServiceIds(new List<string>(), (success, list) => done = true);
+        Assert.True(wait(() => done));
+    }
+
+    // Another device signs in by plain HTTP, as a second copy of the game would; returns its player id and session.
+    protected static (string playerId, string token) otherPlayer(string device)
+    {
+        string salt = (string)typeof(ApiLoading).GetField("DeviceIdKey", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
+        var auth = new JSONObject();
+        auth.set("auth", new JSONObject(@"{""idDevice"":{""id"":""dv"",""user"":""" + device + @""",""token"":""" + Crypto.hash64(device + salt) + @"""}}"));
+        JSONObject reply = post("/auth/", auth);
+        return (reply.getObject("player").getString("playerId"), reply.getObject("data").getString("token"));
+    }
+
+    protected static JSONObject post(string url, JSONObject body)
+    {
+        using var client = new HttpClient();
+        var response = client.PostAsync(GameConfig.ApiUrl + url, new StringContent(body.ToString())).Result;
+        return new JSONObject(response.Content.ReadAsStringAsync().Result);
+    }
+}
+
+// Issue 5: pending actions, the API client and the server stand-in.
+public class BackendTests : ServerTestBase
+{
+    private class ActionUnknownToServer : PendingAction
+    {
+        public ActionUnknownToServer() : base((PendingActionType)999) { }
+        public override void updatePlayer(Player player) { }
+    }
+
+    [Fact]
+    public void SignInTakesTheServerPlayerAndDeliversTheQueuedActions()
+    {
+        ApiPendingActions.Instance.addAction(new ChangeNicknameAction { nickname = "Ann", farmName = "Farm", petName = "Rex" });
+
+        Assert.True(signIn());
+
+        Assert.True(Api.Instance.isOnline);
+        Assert.Equal(serverPlayer(server).playerId, Api.Instance.currentPlayer.playerId);
+        Assert.Equal("Ann", serverPlayer(server).nickname);
+        ApiPendingActions.Instance.init();
+        Assert.Empty(ApiPendingActions.Instance.takePendingActions());
+    }
+
+    [Fact]
+    public void OfflineStartKeepsActionsQueuedUntilTheNextSignIn()
+    {
+        server.Stop();
+        Assert.True(signIn());
+        Assert.False(Api.Instance.isOnline);
+        ApiLevel.Instance.setLevelScore(1, 90, 0);
+        Assert.Equal(90, Api.Instance.currentPlayer.coins);
+
+        server.Start(Port);
+        Api.relogin();
+        ApiPendingActions.Instance.init();
+        Assert.True(signIn());
+
+        Assert.Equal(new List<int> { 90 }, serverPlayer(server).level);
+        Assert.Equal(90, Api.Instance.currentPlayer.coins);
+    }
+
+    [Fact]
+    public void LevelScoreReachesTheServerCappedOnceAndComesBackOnNextSignIn()
+    {
+        Assert.True(signIn());
+        ApiLevel.Instance.setLevelScore(1, 400, 0);
+        ApiLevel.Instance.setLevelScore(1, 100, 0);
+        Assert.Equal(new List<int> { 150 }, Api.Instance.currentPlayer.level);
+        requestFriends();
+
+        Api.relogin();
+        Assert.True(signIn());
+
+        Assert.Equal(new List<int> { 150 }, Api.Instance.currentPlayer.level);
+        Assert.Equal(150, Api.Instance.currentPlayer.coins);
+    }
+
+    [Fact]
+    public void ActionsTheServerRefusesGoBackToTheQueue()
+    {
+        Assert.True(signIn());
+        ApiPendingActions.Instance.addAction(new ActionUnknownToServer());
+
+        requestFriends();
+
+        Assert.IsType<ActionUnknownToServer>(Assert.Single(ApiPendingActions.Instance.takePendingActions()));
+    }
+
+    [Fact]
+    public void AReplyWithoutPendingActionResultReturnsThem()
+    {
+        Assert.True(signIn());
+        server.Stop();
+        server = new GameServerHost();
+        server.Start(Port);
+        ApiLevel.Instance.setLevelScore(1, 50, 0);
+
+        bool? reset = null;
+        Api.Instance.resetProgress(success => reset = success);
+        Assert.True(wait(() => reset != null));
+
+        Assert.False(reset);
+        Assert.IsType<LevelPassedAction>(Assert.Single(ApiPendingActions.Instance.takePendingActions()));
+    }
+
+    [Fact]
+    public void SavedQueueSurvivesARestartWithEachActionType()
+    {
+        ApiPendingActions.Instance.addAction(new LevelPassedAction { scoreData = new ScoreData { level = 0, score = 70, piggyCoins = 3 } });
+        ApiPendingActions.Instance.addAction(new ChangeAvatarAction { avatar = 4 });
+
+        ApiPendingActions.Instance.init();
+
+        List<PendingAction> queue = ApiPendingActions.Instance.takePendingActions();
+        Assert.Equal(2, queue.Count);
+        Assert.Equal(70, Assert.IsType<LevelPassedAction>(queue[0]).scoreData.score);
+        Assert.Equal(4, Assert.IsType<ChangeAvatarAction>(queue[1]).avatar);
+    }
+
+    [Fact]
+    public void ResetProgressClearsThePlayerOnTheServer()
+    {
+        Assert.True(signIn());
+        ApiLevel.Instance.setLevelScore(1, 100, 0);
+
+        bool reset = false;
+        Api.Instance.resetProgress(success => reset = success);
+        Assert.True(wait(() => reset));
+
+        Assert.Empty(serverPlayer(server).level);
+        Assert.Equal(0, serverPlayer(server).coins);
+    }
+
+    [Fact]
+    public void PingAnswersOnlyWhileTheServerRuns()
+    {
+        bool? up = null;
+        Api.Instance.apiPing(Api.SHORT_TIMEOUT, success => up = success);
+        Assert.True(wait(() => up != null));
+        Assert.True(up);
+
+        server.Stop();
+        up = null;
+        Api.Instance.apiPing(Api.SHORT_TIMEOUT, success => up = success);
+        Assert.True(wait(() => up != null));
+        Assert.False(up);
+    }
+
+    [Fact]
+    public void FriendsListHoldsOtherPlayers()
+    {
+        string other = otherPlayer("other-device").playerId;
+        Assert.True(signIn());
+
+        Sources.Platform.Social.FriendsList friends = null;
+        ApiFriends.Instance.getFriendsInfoByServiceIds(new List<string>(), (success, list) => friends = list);
+        Assert.True(wait(() => friends != null));
+
+        Assert.Contains(friends.randomFriends, p => p.playerId == other);
+        Assert.DoesNotContain(friends.randomFriends, p => p.playerId == Api.Instance.currentPlayer.playerId);
+    }
+}

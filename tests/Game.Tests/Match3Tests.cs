@@ -1,0 +1,335 @@
+namespace Game.Tests;
+
+using System.Collections.Generic;
+using System.Linq;
+using System.Text;
+using Sources.Economics.Boosters;
+using Sources.Economics.Coins;
+using UnityEngine;
+using Xunit;
+
+// The match-3 board through ShuffleMatch3Core, headless (ConsoleAnimation + EmptyInput), on the levels of
+// Resources/collections/json/col1 and on small boards written here.
+public class Match3Tests : GameTestBase
+{
+    private ShuffleMatch3Core core;
+    private int finished;
+    private bool won, lost, noMoves, bonus, swiped;
+
+    public Match3Tests()
+    {
+        if (CoreShuffleMatch3.stateId == null)
+        {
+            Match3Config.init();
+        }
+        UnityEngine.Random.InitState(7);
+    }
+
+    private Table table => core.algorithm.table;
+    private static int color(string name) => Fruit.colorFromString(name);
+    private Fruit fruit(int x, int y) => table.getCell2(x, y).fruit;
+    private static int layers(Cell cell) => cell.activeLayers.Values.Sum();
+
+    // Rows top first: R G B Y V = colours, T = a green timer fruit at 2, # = a cell without a predefined fruit, . = no cell.
+    private static LevelInfo board(string[] rows, int moves, string tasks, string extra = "")
+    {
+        int h = rows.Length, w = rows[0].Length;
+        var names = new Dictionary<char, string> { { 'R', "Red" }, { 'G', "Green" }, { 'B', "Blue" }, { 'Y', "Yellow" }, { 'V', "Violet" } };
+        var table = rows.Select(r => "[" + string.Join(",", r.Select(c => c == '.' ? "0" : "1")) + "]");
+        var fruits = new List<string>();
+        for (int row = 0; row < h; row++)
+            for (int x = 0; x < w; x++)
+                if (names.ContainsKey(rows[row][x]) || rows[row][x] == 'T')
+                    fruits.Add("[[" + x + "," + (h - 1 - row) + "]," + (rows[row][x] == 'T' ? "[\"Green\",\"Timer\",\"Timer2\"]" : "[\"" + names[rows[row][x]] + "\"]") + "]");
+        string json = "{\"score\":[30,60,90],\"moves\":" + moves + ",\"size\":[" + w + "," + h + "],\"table\":[" + string.Join(",", table)
+            + "],\"fruits\":[\"Red\",\"Green\",\"Blue\",\"Yellow\"],\"predefinedFruits\":[" + string.Join(",", fruits) + "],\"tasks\":" + tasks + extra + "}";
+        return new LevelInfo(100, new JSONObject(json), 1);
+    }
+
+    private static string aim(string task, int quantity, string tag = null, int maxActive = 1)
+    {
+        return "{\"multitask\":false,\"maxActive\":" + maxActive + ",\"list\":[{\"quantity\":" + quantity + ",\"task\":\"" + task + "\""
+            + (tag == null ? "" : ",\"taskTag\":\"" + tag + "\"") + "}]}";
+    }
+
+    private void start(LevelInfo level, params Booster[] boosters)
+    {
+        core = ShuffleMatch3Core.createGame(level, new List<Booster>(boosters));
+        var go = new GameObject("board");
+        var animation = go.AddComponent<ConsoleAnimation>();
+        core.gameRunner.setAnimation(animation);
+        core.algorithm.setUserInput(go.AddComponent<EmptyInput>());
+        animation.signalAnimationFinished.AddListener(() => finished++);
+        core.signalWin.AddListener(() => won = true);
+        core.signalLose.AddListener(() => lost = true);
+        core.signalLoseNoMoves.AddListener(() => noMoves = true);
+        core.signalBonusScoreAdded.AddListener(() => bonus = true);
+        core.signalSwipe.AddListener(() => swiped = true);
+        core.startGame();
+        core.gameRunner.startGame();
+        waitAnimation();
+    }
+
+    private void waitAnimation()
+    {
+        int before = finished;
+        Assert.True(Engine.RunUntil(() => finished > before, 3000));
+    }
+
+    private void swipe(int x1, int y1, int x2, int y2)
+    {
+        core.swipe.swipe(new Point(x1, y1), new Point(x2, y2));
+        waitAnimation();
+    }
+
+    private string snapshot()
+    {
+        var sb = new StringBuilder();
+        foreach (Cell c in table.cells)
+            sb.Append(c.fruit == null ? "_" : c.fruit.color + ":" + c.fruit.type).Append(' ');
+        return sb.ToString();
+    }
+
+    // 5x4: swapping (3,1) and (3,0) lines up the reds (1,1),(2,1),(3,1); (0,3)<->(1,3) matches nothing.
+    private static readonly string[] Rows = { "GBRGB", "RRBRY", "YRRGB", "GBGRY" };
+
+    [Fact]
+    public void CollectionsLoadAndEveryLevelParses()
+    {
+        Assert.Equal(10, LevelManager.Instance.getGameLastLevelId());
+        for (int id = 1; id <= 10; id++)
+        {
+            LevelInfo level = LevelManager.Instance.getLevelById(id);
+            Assert.True(level.moves > 0 && level.starScore3 > 0 && level.tasks.aimParts.Count > 0);
+            Assert.All(level.table.cells.Take(level.table.width * level.table.height), c => Assert.True(c.showable));
+        }
+        Assert.Null(LevelManager.Instance.getLevelById(11));
+        Assert.Contains(10, LevelManager.Instance.hardLevels);
+
+        LevelInfo jelly = LevelManager.Instance.getLevelById(3);
+        Assert.Equal(15, jelly.table.cells.Count(c => layers(c) > 0));
+        Assert.Equal("Jelly", jelly.tasks.aimParts[0].aimInfo.taskTypeName);
+    }
+
+    [Fact]
+    public void PredefinedFruitGivenByColourOnlyIsNormal()
+    {
+        // predefinedFruits [[x,y],["Red"]]: the type and the direction are optional (StandartCombinations reader).
+        start(LevelManager.Instance.getLevelById(1));
+        Assert.Equal(color("Red"), fruit(3, 6).color);
+        Assert.Equal(StandartFruitType.Normal, fruit(3, 6).type);
+    }
+
+    [Fact]
+    public void MatchingSwipeDetonatesRefillsSpendsAMoveAndCountsTheAim()
+    {
+        start(LevelManager.Instance.getLevelById(1));
+        AimPart red = core.game_status.tasks.aimParts[0];
+        Assert.Equal(20, core.game_status.moves);
+
+        swipe(3, 6, 3, 5);
+
+        Assert.True(swiped);
+        Assert.Equal(19, core.game_status.moves);
+        Assert.True(red.remaining <= 8 - 3);
+        Assert.All(table.cells.Take(table.width * table.height), c => Assert.NotNull(c.fruit));
+        Assert.False(won || lost);
+        Assert.NotEmpty(core.findMoves.moves);
+    }
+
+    [Fact]
+    public void NonMatchingSwipeIsSwappedBackAndCostsNoMove()
+    {
+        start(board(Rows, 5, aim("AimFruits", 3, "Red")));
+        string before = snapshot();
+
+        swipe(0, 3, 1, 3);
+
+        Assert.Equal(before, snapshot());
+        Assert.Equal(5, core.game_status.moves);
+    }
+
+    [Fact]
+    public void LevelIsWonWhenTheAimIsDoneThenTheEndBonusScores()
+    {
+        start(board(Rows, 10, aim("AimFruits", 3, "Red")));
+
+        swipe(3, 1, 3, 0);
+
+        Assert.True(won);
+        Assert.False(lost);
+        Assert.Equal(9, core.game_status.moves);
+
+        core.gameRunner.addBonusScore();
+        Assert.True(Engine.RunUntil(() => bonus, 3000));
+        Assert.InRange(core.calculateDetonation.calculatedScore, 1, 150);
+    }
+
+    [Fact]
+    public void LevelIsLostWhenTheMovesRunOut()
+    {
+        start(board(Rows, 1, aim("AimFruits", 30, "Red")));
+
+        swipe(3, 1, 3, 0);
+
+        Assert.Equal(0, core.game_status.moves);
+        Assert.True(lost);
+        Assert.False(won);
+        Assert.False(core.swipe.swipe(new Point(0, 3), new Point(1, 3)));
+    }
+
+    [Fact]
+    public void BoardWithoutMovesIsShuffled()
+    {
+        string[] stuck = { "BBRGG", "YGRGR", "RYBBY", "RGBYY", "YYRGB" };
+        start(board(stuck, 10, aim("AimFruits", 10, "Red")));
+
+        Assert.NotEmpty(core.findMoves.getAllPossibleMoves());
+        Assert.False(noMoves);
+        Assert.Equal(10, core.game_status.moves);
+    }
+
+    [Fact]
+    public void StartingBoostersAndExtraMoves()
+    {
+        start(LevelManager.Instance.getLevelById(2), Booster.Start_Moves5, Booster.Start_BombStripe, Booster.Start_Super);
+
+        Assert.Equal(25, core.game_status.moves);
+        var types = table.cells.Where(c => c.fruit != null).Select(c => c.fruit.type).ToList();
+        Assert.Contains(StandartFruitType.Bomb, types);
+        Assert.Contains(StandartFruitType.Line, types);
+        Assert.Contains(StandartFruitType.Super, types);
+
+        core.gameRunner.addAdditionalMoves(5);
+        Assert.Equal(30, core.game_status.moves);
+    }
+
+    [Fact]
+    public void FruitOfferPlacesSpecialFruits()
+    {
+        start(LevelManager.Instance.getLevelById(2));
+        var offer = new FruitsOffer { placeNearby = true };
+        offer.offerFruitTypes.Add(OfferFruitType.Bomb);
+        offer.offerFruitTypes.Add(OfferFruitType.Line);
+
+        core.boosters.applyFruitsOffer(offer);
+
+        var types = table.cells.Where(c => c.fruit != null).Select(c => c.fruit.type).ToList();
+        Assert.Contains(StandartFruitType.Bomb, types);
+        Assert.Contains(StandartFruitType.Line, types);
+    }
+
+    [Fact]
+    public void ShovelAndTractorBoostersClearCellsAndCostAMove()
+    {
+        start(LevelManager.Instance.getLevelById(1));
+        int shovelled = fruit(0, 0).ID;
+
+        core.boosters.useBooster(Booster.Bomb);
+        core.input.click(new PointPtr(new Point(0, 0)));
+        waitAnimation();
+
+        Assert.Equal(19, core.game_status.moves);
+        Assert.DoesNotContain(table.cells, c => c.fruit != null && c.fruit.ID == shovelled);
+
+        var row = Enumerable.Range(0, table.width).Select(x => fruit(x, 3).ID).ToList();
+        core.boosters.useBooster(Booster.Stripes);
+        core.input.click(new PointPtr(new Point(3, 3)));
+        waitAnimation();
+
+        Assert.Equal(18, core.game_status.moves);
+        Assert.DoesNotContain(table.cells, c => c.fruit != null && row.Contains(c.fruit.ID));
+    }
+
+    [Fact]
+    public void SolverStatisticsSimulateAMoveOnACopy()
+    {
+        start(board(Rows, 10, aim("Jelly", 4), ",\"jelly\":[[[1,1],1],[[2,1],1],[[3,1],1],[[0,0],1]]"));
+        string before = snapshot();
+
+        SolverMoveStatistics stats = core.solver.getMoveStatistics(new GameMove(new Point(3, 1), new Point(3, 0)));
+
+        Assert.Equal(before, snapshot());
+        Assert.Equal(4, core.game_status.tasks.aimParts[0].remaining);
+        Assert.Equal(10, core.game_status.moves);
+        Assert.Equal(3, Assert.Single(stats.aimStats).collectedByMove);
+        Assert.False(core.solver.isSolverStatisticsMode);
+    }
+
+    [Fact]
+    public void JellyUnderAMatchIsRemovedAndCounted()
+    {
+        start(board(Rows, 10, aim("Jelly", 4), ",\"jelly\":[[[1,1],1],[[2,1],1],[[3,1],1],[[0,0],1]]"));
+
+        swipe(3, 1, 3, 0);
+
+        Assert.Equal(1, core.game_status.tasks.aimParts[0].remaining);
+        Assert.Equal(0, layers(table.getCell2(2, 1)));
+        Assert.Equal(1, layers(table.getCell2(0, 0)));
+    }
+
+    [Fact]
+    public void BetonBlocksItsCellAndLosesALayerNextToAMatch()
+    {
+        string[] rows = { "GBRGB", "RR#RY", "YRRGB", "GBGRY" };
+        start(board(rows, 10, aim("AimFruits", 30, "Red"), ",\"beton\":[[[2,2],3]]"));
+        Cell beton = table.getCell2(2, 2);
+        Assert.Null(beton.fruit);
+        Assert.False(core.detonation.isMatchingCombo(new Point(2, 2), new Point(2, 1)));
+
+        swipe(3, 1, 3, 0);
+
+        Assert.InRange(layers(beton), 1, 2);
+        Assert.Null(beton.fruit);
+    }
+
+    [Fact]
+    public void TapSpawningMysteryFruitsEnablesTheirReplacements()
+    {
+        // MysteryCell's reader runs before Tap's, so enabling the feature must enable its replacement layers too.
+        start(board(Rows, 10, aim("AimFruits", 30, "Red"), ",\"tap\":[[[0,3]," + FruitSpawnType.SPAWN_MYSTERY + "]]"));
+
+        Assert.NotNull(core.algorithm.getExtension<Layers_AlgorithmExtension>(BetonFeature.AlgorithmExtensionId));
+        Assert.NotNull(core.algorithm.getExtension<Layers_AlgorithmExtension>(GrateFeature.AlgorithmExtensionId));
+    }
+
+    [Fact]
+    public void ChocolateSpreadsAfterAMoveThatDidNotHitIt()
+    {
+        string[] rows = { "GBRG#", "RRBRY", "YRRGB", "GBGRY" };
+        start(board(rows, 10, aim("AimFruits", 30, "Red"), ",\"chocolate\":[[[4,3],1]]"));
+
+        swipe(3, 1, 3, 0);
+
+        Assert.Equal(2, table.cells.Count(c => layers(c) > 0));
+    }
+
+    [Fact]
+    public void TimerFruitCountsDownEachMoveAndTurnsNormalAtZero()
+    {
+        string[] rows = { "GBRGT", "RRBRY", "YRRGB", "GBGRY" };
+        start(board(rows, 10, aim("AimFruits", 30, "Red"), ",\"timer1\":{\"probability\":0,\"on_start\":false}"));
+        Fruit timer = table.cells.Single(c => c.fruit != null && c.fruit.type == TimerFruitFeature.timerFruitType).fruit;
+        Assert.Equal(2, TimerFruit_AlgorithmExtension.getFruitTimerCount(timer));
+
+        swipe(3, 1, 3, 0);
+        Assert.Equal(1, TimerFruit_AlgorithmExtension.getFruitTimerCount(timer));
+
+        GameMove next = core.findMoves.getAllPossibleMoves()[0];
+        swipe(next.swipe.x, next.swipe.y, next.to.x, next.to.y);
+        Assert.DoesNotContain(table.cells, c => c.fruit != null && c.fruit.type == TimerFruitFeature.timerFruitType);
+    }
+
+    [Fact]
+    public void DestroyedCakeHitsTheRingAroundItsAnchor()
+    {
+        // The cake covers (1..2, 3..4), anchor (1,4); the match below its lower-right cell destroys it.
+        string[] rows = { "GBRYGB", "R##GRY", "B##BYG", "YBRGRB", "GYBRGY", "BGYBYG" };
+        start(board(rows, 10, aim("AimFruits", 30, "Red"), ",\"multiCake\":[[[[1,4],[2,4],[1,3],[2,3]],1]]"));
+        int corner = fruit(0, 5).ID;
+
+        swipe(3, 2, 3, 1);
+
+        Assert.DoesNotContain(table.cells, c => c.fruit != null && c.fruit.ID == corner);
+    }
+}

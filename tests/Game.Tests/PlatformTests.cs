@@ -1,0 +1,102 @@
+namespace Game.Tests;
+
+using System.Collections.Generic;
+using DragonBones.Unity;
+using DragonBones.Unity.Parsers;
+using UnityEngine;
+using UnityEngine.Purchasing;
+using Xunit;
+
+// Issue 3: the project's own code on the plug-in stand-ins.
+public class PlatformTests : GameTestBase
+{
+    // One bone moved over 12 frames at 24 fps: the animation lasts half a second.
+    private const string Armature = @"{""name"":""t"",""version"":""5.5"",""frameRate"":24,""armature"":[{""name"":""arm"",""frameRate"":24,
+        ""canvas"":{""x"":-50,""y"":-50,""width"":100,""height"":100},
+        ""bone"":[{""name"":""root""},{""name"":""b1"",""parent"":""root"",""transform"":{""x"":10}}],
+        ""slot"":[{""name"":""s1"",""parent"":""b1""}],
+        ""skin"":[{""slot"":[{""name"":""s1"",""display"":[{""name"":""img"",""transform"":{}}]}]}],
+        ""animation"":[{""name"":""jump"",""duration"":12,""playTimes"":1,
+            ""bone"":[{""name"":""b1"",""translateFrame"":[{""duration"":12,""tweenEasing"":0,""x"":0,""y"":0},{""duration"":0,""x"":0,""y"":40}]}]}]}]}";
+
+    [Fact]
+    public void DragonBonesClipPlaysForItsDurationAndCallsBack()
+    {
+        var file = new GameObject("file").AddComponent<DragonBonesFile>();
+        file.dragonBonesUnity = DragonBonesDataUnity.readFromJson(Armature);
+        file.armatureId = "arm";
+        file.sprites.dictionary["img"] = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 32, 32), new Vector2(0.5f, 0.5f));
+        var clip = new DragonBonesClip { parentFile = file, clipName = "jump" };
+        var root = new GameObject("root");
+        root.AddComponent<UIRoot>();
+        root.AddComponent<UIPanel>();
+        var holder = new GameObject("db");
+        holder.transform.parent = root.transform;
+        var bones = holder.AddComponent<UIDragonBones>();
+
+        float finishedAt = -1;
+        bones.playClip(clip, 2, () => finishedAt = Time.time);
+        Engine.Run(50);
+        Assert.Equal(-1, finishedAt);
+        Engine.RunUntil(() => finishedAt >= 0, 200);
+
+        Assert.InRange(finishedAt, 0.95f, 1.1f);
+    }
+
+    [Fact]
+    public void TranslationPicksSavedLanguageThenSynonymThenDefaultAndFillsPlaceholders()
+    {
+        string languageAfterInit(string saved)
+        {
+            Translation.saveLanguage(saved);
+            var translation = new Translation();
+            translation.setSupportedLanguages(new List<string> { "en", "ru", "de" });
+            translation.setLanguageSynonims(new Dictionary<string, string> { { "uk", "ru" } });
+            translation.init();
+            return translation.language;
+        }
+
+        Assert.Equal("de", languageAfterInit("de_AT"));
+        Assert.Equal("ru", languageAfterInit("uk"));
+        Assert.Equal("en", languageAfterInit("xx"));
+        Assert.Equal("Hello Ann, 3 lives", Translation._("Hello {name}, {n} lives", new Dictionary<string, string> { { "name", "Ann" }, { "n", "3" } }));
+    }
+
+    [Fact]
+    public void PaymentProviderListsProductsAndAPurchaseEndsUnpaid()
+    {
+        var provider = PaymentProvider.Instance;
+        provider.configure(new PaymentProvider.Params());
+        var product = InAppProduct.create(Sources.Economics.Transactions.PaymentCategory.Coins, 1.99m);
+        provider.addProduct("test_coins_pack", product);
+        bool? initialized = null;
+        provider.init(ok => initialized = ok);
+        Engine.Run(2);
+
+        Assert.True(initialized);
+        Assert.NotNull(product.nativeProduct);
+
+        PaymentProvider.PurchaseResult result = null;
+        provider.buyProduct(product, "payment-1", r => result = r);
+        Engine.Run(2);
+
+        Assert.NotNull(result);
+        Assert.False(result.success);
+    }
+
+    [Fact]
+    public void StatisticsFacadeHandsEventsToEveryProvider()
+    {
+        Social.init(new FacebookSocial(new FacebookParams()));
+        SocialAuthenticate.Instance.initSDK(ok => { });
+        Statistics2.addProvider(new Statistics2_Facebook());
+        Statistics2.addProvider(new Statistics2_DevToDev("app", "secret", "1.0"));
+        int facebook = Facebook.Unity.StandInGraph.AppEvents.Count;
+        int devToDev = DevToDev.Analytics.Events.Count;
+
+        Statistics2.logEvent("farm_opened", new StatisticsParameters());
+
+        Assert.True(Facebook.Unity.StandInGraph.AppEvents.Count > facebook);
+        Assert.True(DevToDev.Analytics.Events.Count > devToDev);
+    }
+}
