@@ -170,7 +170,10 @@ namespace UnityEngine
             {
                 object v = f.GetValue(target);
                 if (v is Object o ? !(o is null) : v != null) continue;
-                object b = Blank(f.FieldType, owner, depth, f.Name);
+                // A pointer to a component that the object itself already holds points at it, as in a prefab.
+                object b = typeof(Component).IsAssignableFrom(f.FieldType) && !(owner is null)
+                    ? owner.comps.FirstOrDefault(c => c != target && !(c is Transform) && f.FieldType.IsInstanceOfType(c)) : null;
+                b = b ?? Blank(f.FieldType, owner, depth, f.Name);
                 if (b != null) f.SetValue(target, b);
             }
             (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();

@@ -22,6 +22,7 @@ public abstract class ServerTestBase : GameTestBase, IDisposable
         Translation.Instance.setSupportedLanguages(new List<string> { "en" });
         server.Start(Port);
         SecuredKeyValue.init(ApiUserId.getUserDeviceId());
+        ApiAuth.setFbData(null);
         Api.relogin();
         ApiPendingActions.Instance.init();
     }
@@ -64,11 +65,12 @@ public abstract class ServerTestBase : GameTestBase, IDisposable
     }
 
     // Another device signs in by plain HTTP, as a second copy of the game would; returns its player id and session.
-    protected static (string playerId, string token) otherPlayer(string device)
+    protected static (string playerId, string token) otherPlayer(string device, string facebookUser = null)
     {
         string salt = (string)typeof(ApiLoading).GetField("DeviceIdKey", BindingFlags.NonPublic | BindingFlags.Static).GetRawConstantValue();
+        string service = facebookUser == null ? "" : @",""idService"":{""id"":""fb"",""user"":""" + facebookUser + @""",""token"":""t""}";
         var auth = new JSONObject();
-        auth.set("auth", new JSONObject(@"{""idDevice"":{""id"":""dv"",""user"":""" + device + @""",""token"":""" + Crypto.hash64(device + salt) + @"""}}"));
+        auth.set("auth", new JSONObject(@"{""idDevice"":{""id"":""dv"",""user"":""" + device + @""",""token"":""" + Crypto.hash64(device + salt) + @"""}" + service + "}"));
         JSONObject reply = post("/auth/", auth);
         return (reply.getObject("player").getString("playerId"), reply.getObject("data").getString("token"));
     }

@@ -46,9 +46,9 @@ public class Match3Tests : GameTestBase
         return new LevelInfo(100, new JSONObject(json), 1);
     }
 
-    private static string aim(string task, int quantity, string tag = null, int maxActive = 1)
+    private static string aim(string task, int quantity, string tag = null)
     {
-        return "{\"multitask\":false,\"maxActive\":" + maxActive + ",\"list\":[{\"quantity\":" + quantity + ",\"task\":\"" + task + "\""
+        return "{\"multitask\":false,\"maxActive\":1,\"list\":[{\"quantity\":" + quantity + ",\"task\":\"" + task + "\""
             + (tag == null ? "" : ",\"taskTag\":\"" + tag + "\"") + "}]}";
     }
 

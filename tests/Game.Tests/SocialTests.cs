@@ -6,7 +6,14 @@ using Sources.Platform.Analytics;
 using Sources.Platform.Pushes;
 using Sources.Platform.Social;
 using Sources.Platform.Social.Requests;
+using Sources.Platform.Social.Routes;
+using Sources.PopUps.MergeProfilesPopUp;
+using UnityEngine;
 using Xunit;
+
+public class SocialTestScene : GameScene
+{
+}
 
 // Issue 10: friends and requests, pushes, analytics and the rate prompt, against the game-server stand-in.
 public class SocialTests : ServerTestBase
@@ -17,6 +24,24 @@ public class SocialTests : ServerTestBase
         FriendsManager.relogin();
         RequestsManager.relogin();
         RequestsManager.Instance.init();
+    }
+
+    private static SocialTestScene openScene()
+    {
+        SocialTestScene scene = null;
+        LoadingTaskExecutor.execute(GameScene.getOpenSceneLoadingTask<SocialTestScene>("SocialTestScene", opened => scene = opened), () => { });
+        Assert.True(Engine.RunUntil(() => scene != null, 60));
+        Engine.Run(2);
+        SocialAuthenticate.Instance.initSDK(ready => { });
+        return scene;
+    }
+
+    private static bool? facebookLogIn(GameScene scene)
+    {
+        bool? loggedIn = null;
+        SocialLoginRoute.logIn(scene, success => loggedIn = success);
+        wait(() => loggedIn != null);
+        return loggedIn;
     }
 
     // The other player sends a request to this one, which the next player update brings in.
@@ -31,6 +56,85 @@ public class SocialTests : ServerTestBase
         ApiPendingActions.Instance.updatePlayerFromBackend(Api.LONG_TIMEOUT, (success, json, status) => done = true);
         Assert.True(wait(() => done));
         return RequestsManager.Instance.getIncomingRequests().Find(r => r.fromId == other.playerId && r.type == type);
+    }
+
+    [Fact]
+    public void FacebookSignInLinksTheAccountAndSignOutForgetsIt()
+    {
+        Assert.True(signIn());
+        var scene = openScene();
+
+        Assert.True(facebookLogIn(scene));
+
+        Assert.True(ApiAuth.Instance.isSocialLoggedIn);
+        Assert.Equal("fb:" + Facebook.Unity.StandInGraph.UserId, serverPlayer(server).verifiedServiceId);
+        Assert.Equal(serverPlayer(server).verifiedServiceId, Api.Instance.currentPlayer.verifiedServiceId);
+        bool? signedOut = null;
+        SocialLoginRoute.logOut(scene, success => signedOut = success);
+        Assert.True(signedOut);
+        Assert.False(ApiAuth.Instance.isSocialLoggedIn);
+    }
+
+    [Fact]
+    public void ProfileMergeKeepsThePlayerChosenInThePopUp()
+    {
+        var other = otherPlayer("old-phone", Facebook.Unity.StandInGraph.UserId);
+        Assert.True(signIn());
+        var scene = openScene();
+        bool? loggedIn = null;
+        SocialLoginRoute.logIn(scene, success => loggedIn = success);
+        MergeProfilesPopUp popUp = null;
+        Assert.True(wait(() => (popUp = Object.FindObjectOfType<MergeProfilesPopUp>()) != null));
+
+        popUp.currentPlayer.buttonLoad.signalOnClick.Invoke();
+
+        Assert.True(wait(() => loggedIn != null));
+        Assert.True(loggedIn);
+        Assert.Equal("fb:" + Facebook.Unity.StandInGraph.UserId, serverPlayer(server).verifiedServiceId);
+        Assert.NotEqual(other.playerId, Api.Instance.currentPlayer.playerId);
+    }
+
+    [Fact]
+    public void NameChangedInThePopUpReachesThePlayerAndTheServer()
+    {
+        Assert.True(signIn());
+        var scene = openScene();
+        ChangePlayerNamePopUp.createPopUp(scene, ChangePlayerNamePopUp.Mode.ChangeFarmName);
+        ChangePlayerNamePopUp popUp = null;
+        Assert.True(Engine.RunUntil(() => (popUp = Object.FindObjectOfType<ChangePlayerNamePopUp>()) != null, 30));
+
+        popUp.searchInput.value = "Sunny Farm";
+        popUp.okButton.signalOnClick.Invoke();
+
+        Assert.Equal("Sunny Farm", Api.Instance.currentPlayer.farmName);
+        requestFriends();
+        Assert.Equal("Sunny Farm", serverPlayer(server).farmName);
+    }
+
+    [Fact]
+    public void InvitePromptComesFromLevel14AndNotAgainInTheSameLaunch()
+    {
+        Assert.True(signIn());
+        var scene = openScene();
+        Api.Instance.currentPlayer.level = new List<int>(new int[12]);
+        bool ended = false;
+        InviteFriends.miniRouteInvite(scene, new MiniRouteParams { freshStart = true }, () => ended = true);
+        Assert.True(ended);
+
+        Api.Instance.currentPlayer.level.Add(0);
+        var args = new MiniRouteParams { freshStart = true };
+        ended = false;
+        InviteFriends.miniRouteInvite(scene, args, () => ended = true);
+        MessagePopUp popUp = null;
+        Assert.True(Engine.RunUntil(() => (popUp = Object.FindObjectOfType<MessagePopUp>()) != null, 30));
+        Assert.True(args.inviteFriendsPopUpWasJustShown);
+        popUp.continueButton.signalOnClick.Invoke();
+
+        Assert.True(ended);
+        Engine.Run(60);
+        InviteFriends.miniRouteInvite(scene, new MiniRouteParams { freshStart = true }, () => { });
+        Engine.Run(5);
+        Assert.Null(Object.FindObjectOfType<MessagePopUp>());
     }
 
     [Fact]
@@ -109,13 +213,14 @@ public class SocialTests : ServerTestBase
     {
         LoadGame.initStatistics();
         Statistics2_Firebase.onSdkReady(true);
+        SocialAuthenticate.Instance.initSDK(ready => { });
 
-        AnalyticsManager.Instance.logSocialEvent(SocialAnalyticsEvents.VisitFriendFarm);
+        AnalyticsManager.Instance.logLevelWin(new MainLevelInfoExtra(null));
 
-        Assert.Contains(Firebase.Analytics.FirebaseAnalytics.Events, e => e.Key == "social");
-        Assert.Contains(DevToDev.Analytics.Events, e => e.Key == "Social");
-        Assert.Contains(UnityEngine.Analytics.Analytics.Events, e => e.Key == "Social");
-        Assert.Contains(Facebook.Unity.StandInGraph.AppEvents, e => e.Key == "Social");
+        Assert.Contains(Firebase.Analytics.FirebaseAnalytics.Events, e => e.Key.StartsWith("level"));
+        Assert.Contains(DevToDev.Analytics.Events, e => e.Key == "Level Win");
+        Assert.Contains(UnityEngine.Analytics.Analytics.Events, e => e.Key == "LevelWin");
+        Assert.Contains(Facebook.Unity.StandInGraph.AppEvents, e => e.Key == "Level Win");
     }
 
     [Fact]

@@ -23,7 +23,7 @@ namespace Sources.Platform.Social.Routes
             int launch = Api.Instance.currentPlayer.launch;
             int lastShown = InviteFriendsPopUp.getLastShownLaunch();
             bool show = args.freshStart && !args.rateGamePopUpWasJustShown && !args.likePopUpWasJustShown
-                && ApiAuth.Instance.isSocialSupported && !InviteFriendsPopUp.isInvited()
+                && !InviteFriendsPopUp.isInvited()
                 && LevelManager.Instance.playerNextLevel >= GameStory.Invite_Friends_PopUp_MinLevel
                 && (lastShown == 0 || launch - lastShown >= LaunchesBetweenPrompts);
             if (!show)
