@@ -26,7 +26,7 @@ public class LevelTutorial_x4 : LevelTutorial
         hideOverlay();
         if (movesMade == 1)
         {
-            FirstSession.logFirstSessionStep(FirstSessionEvent.Level4_Move1);
+            FirstSession.logFirstSessionStep(FirstSessionEvent.Level5_Move1);
         }
     }
 

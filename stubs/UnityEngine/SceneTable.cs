@@ -35,8 +35,55 @@ namespace UnityEngine
         // Prefab path in Resources -> classes of the components on its root object.
         public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
         {
-            { "LoadPrefabsBeforeGame", new[] { "GlobalIconStorage" } },
+            { "LoadPrefabsBeforeGame", new[] { "GlobalIconStorage", "MapConfig", "MapConfig_Heroes", "MDialogHerosHolder" } },
+            { "CoreShuffleMatch3", new[] { "CoreShuffleMatch3Prefab" } },
+            { "StandartCombinations", new[] { "FruitSprites" } },
+            { "TimerFruit", new[] { "TimerFruit_Prefab" } },
+            { "SpecialSale", new[] { "SaleButton", "GGButton" } },
+            { "WeekendSale", new[] { "SaleButton", "GGButton" } },
+            { "HalloweenSale", new[] { "SaleButton", "GGButton" } },
         };
+
+        // The match-3 features' prefabs, by feature name -> the class of its component.
+        static readonly Dictionary<string, string> features = new Dictionary<string, string>
+        {
+            { "Layers_Prefab", "Beton Jelly Grate Shell BlackShell Gum Chocolate ChocolateMaker FindUnderLayer MoveDownLayer Honey Rock PortalIn "
+                + "PortalOut MultiCake Plate FindUnderBigCover FindUnderBig RollOut RollOutCreator Tap BlueBeton RedBeton YellowBeton GreenBeton OrangeBeton VioletBeton" },
+            { "FruitCreatorPrefab", "FruitCreator2 FruitCreator5 FruitCreator6" },
+            { "FlyingLayer_Prefab", "PositiveFlying NegativeFlying" },
+            { "ColorEater_Prefab", "ColorEater1 ColorEater2 ColorEater3 ColorEater4 ColorEater5 ColorEater6" },
+            { "CustomFruit_Prefab", "Spiral Collect1 Collect2 MysteryCell FindUnder MoveDown1 MoveDown2 Chameleon1 Chameleon2 Chameleon3 BeeHoney" },
+        };
+
+        static SceneTable()
+        {
+            foreach (KeyValuePair<string, string> f in features)
+                foreach (string n in f.Value.Split(' ')) Prefabs[n] = new[] { f.Key };
+        }
+
+        // Inspector-filled lists of the prefabs, "Class.field[.field]" -> the names of their entries: an entry's string field
+        // holds the name, an int field its index, a GameObject field the prefab of that name (Prefabs).
+        public static readonly Dictionary<string, Func<IEnumerable<string>>> Lists = new Dictionary<string, Func<IEnumerable<string>>>
+        {
+            { "GlobalIconStorage.extensions.prefabs", () => new[] { "CoreShuffleMatch3", "StandartCombinations", "TimerFruit" }
+                .Concat(features.Values.SelectMany(v => v.Split(' '))) },
+            { "GlobalIconStorage.saleButtons.prefabs", () => new[] { "SpecialSale", "WeekendSale", "HalloweenSale" } },
+            { "FruitSprites.fruitSprites", () => FruitColors },
+            { "FruitSprites.ColorFruits", () => FruitColors },
+            { "FruitSprites.Sound_Pop", () => Enumerable.Range(0, 9).Select(i => "Pop" + i) },
+            // A StateLayout's states: the names of the enums that the editor offers it; a state shows and hides nothing here.
+            { "StateLayout.variants", () => AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
+                .Where(t => t.IsEnum && t.GetCustomAttributes(false).Any(a => a.GetType().Name == "StateLayoutEnum"))
+                .SelectMany(Enum.GetNames).Distinct() },
+        };
+
+        static readonly string[] FruitColors = { "Special", "Green", "Yellow", "Violet", "Orange", "Red", "Blue", "Pink" };
+
+        static Type[] Types(Assembly a)
+        {
+            try { return a.GetTypes(); }
+            catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
+        }
 
         // An abstract component asked of a placeholder object -> the class that the prefab would have held.
         public static readonly Dictionary<string, string> Concrete = new Dictionary<string, string>
@@ -59,10 +106,7 @@ namespace UnityEngine
                             try { Assembly.Load(n); } catch (Exception) { }
                 foreach (Assembly a in pass == 0 ? loaded : AppDomain.CurrentDomain.GetAssemblies())
                 {
-                    Type[] all;
-                    try { all = a.GetTypes(); }
-                    catch (ReflectionTypeLoadException e) { all = e.Types.Where(t => t != null).ToArray(); }
-                    r = all.FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
+                    r = Types(a).FirstOrDefault(t => (t.Name == name || t.FullName == name) && typeof(Component).IsAssignableFrom(t));
                     if (r != null) break;
                 }
             }

@@ -1,6 +1,7 @@
 // Stand-in for Unity's scene management (UnityEngine.SceneManagement) and for the missing scene/prefab assets
 // (blank placeholders), written for this project's callers. Scenes are built from SceneTable.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine.Events;
@@ -131,11 +132,12 @@ namespace UnityEngine
     // Blank stand-ins for the inspector-filled fields of components that a scene or a missing prefab would hold.
     internal static class Placeholders
     {
-        const int MaxDepth = 3;
+        const int MaxDepth = 8;
 
         internal static GameObject Build(string name, IEnumerable<string> classes, bool asset)
         {
             Engine.suspend++;
+            bool was = GameObject.creatingAsset;
             GameObject.creatingAsset = asset;
             try
             {
@@ -148,7 +150,7 @@ namespace UnityEngine
                 }
                 return g;
             }
-            finally { GameObject.creatingAsset = false; Engine.suspend--; }
+            finally { GameObject.creatingAsset = was; Engine.suspend--; }
         }
 
         internal static Component AddMissing(GameObject go, Type type)
@@ -157,36 +159,68 @@ namespace UnityEngine
             if (!typeof(Component).IsAssignableFrom(type) || type.IsAbstract || go.destroyed) return null;
             Component c;
             Engine.suspend++;
+            bool was = GameObject.creatingAsset;
             GameObject.creatingAsset = go.asset;
             try { c = go.AddComponent(type); Fill(c, go, go.depth); }
-            finally { GameObject.creatingAsset = false; Engine.suspend--; }
+            finally { GameObject.creatingAsset = was; Engine.suspend--; }
             GameObject.Refresh(go, true);
             return c;
         }
 
-        internal static void Fill(object target, GameObject owner, int depth)
+        internal static void Fill(object target, GameObject owner, int depth, string path = null)
         {
+            path = path ?? target.GetType().Name;
             foreach (var f in SerializedFields.Fields(target.GetType()))
             {
                 object v = f.GetValue(target);
+                if (SceneTable.Lists.TryGetValue(path + "." + f.Name, out var names) && (v == null || ((IList)v).Count == 0))
+                {
+                    f.SetValue(target, Entries(f.FieldType, names(), owner, depth));
+                    continue;
+                }
+                if (v != null && depth < 6 && SerializedFields.IsPlainSerializable(v.GetType())) Fill(v, owner, depth + 1, path + "." + f.Name);
                 if (v is Object o ? !(o is null) : v != null) continue;
                 // A pointer to a component that the object itself already holds points at it, as in a prefab.
                 object b = typeof(Component).IsAssignableFrom(f.FieldType) && !(owner is null)
                     ? owner.comps.FirstOrDefault(c => c != target && !(c is Transform) && f.FieldType.IsInstanceOfType(c)) : null;
-                b = b ?? Blank(f.FieldType, owner, depth, f.Name);
+                b = b ?? Blank(f.FieldType, owner, depth, f.Name, path + "." + f.Name);
                 if (b != null) f.SetValue(target, b);
             }
             (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
 
-        static object Blank(Type t, GameObject owner, int depth, string name)
+        // A list as the inspector filled it: one entry per name, its string field the name, its GameObject field that prefab.
+        static IList Entries(Type listType, IEnumerable<string> names, GameObject owner, int depth)
+        {
+            var list = (IList)Activator.CreateInstance(listType);
+            Type e = listType.GetGenericArguments()[0];
+            foreach (string n in names)
+            {
+                if (typeof(Object).IsAssignableFrom(e))
+                {
+                    list.Add(Asset(e, n));
+                    continue;
+                }
+                object entry = Activator.CreateInstance(e, true);
+                foreach (var f in SerializedFields.Fields(e))
+                    if (f.FieldType == typeof(string)) f.SetValue(entry, n);
+                    else if (f.FieldType == typeof(int)) f.SetValue(entry, list.Count);
+                    else if (f.FieldType == typeof(GameObject))
+                        f.SetValue(entry, Build(n, SceneTable.Prefabs.TryGetValue(n, out string[] c) ? c : new string[0], true));
+                Fill(entry, owner, depth + 1);
+                list.Add(entry);
+            }
+            return list;
+        }
+
+        static object Blank(Type t, GameObject owner, int depth, string name, string path)
         {
             if (t == typeof(string)) return "";
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
             if (SerializedFields.IsList(t)) return Activator.CreateInstance(t);
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
-                if (owner is null || depth >= MaxDepth || t.IsAbstract) return null;
+                if (owner is null || depth >= MaxDepth || t.IsAbstract || t != typeof(Transform) && OnPath(owner, t)) return null;
                 var g = new GameObject(name) { placeholder = true, depth = depth + 1, layer = owner.layer };
                 g.transform.SetParent(owner.transform, false);
                 if (t == typeof(GameObject)) return g;
@@ -199,10 +233,18 @@ namespace UnityEngine
             if (SerializedFields.IsPlainSerializable(t) && depth < 6)
             {
                 object o = Activator.CreateInstance(t, true);
-                Fill(o, owner, depth + 1);
+                Fill(o, owner, depth + 1, path);
                 return o;
             }
             return null;
+        }
+
+        // A placeholder that holds this type further up its own tree does not hold it again (no endless loops).
+        static bool OnPath(GameObject owner, Type t)
+        {
+            for (Transform p = owner.transform; !(p is null) && p.gameObject.placeholder; p = p.parent)
+                if (p.gameObject.comps.Any(c => c.GetType() == t)) return true;
+            return false;
         }
 
         internal static Object Asset(Type t, string name)

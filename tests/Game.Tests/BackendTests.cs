@@ -11,6 +11,21 @@ using Sources.Backend.PendingActions;
 using UnityEngine;
 using Xunit;
 
+// Points the game at a free loopback port of this test process before GameConfig is first read.
+internal static class TestServerPort
+{
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void Pick()
+    {
+        var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+        probe.Start();
+        int port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        Environment.SetEnvironmentVariable("GAME_API_URL", "http://127.0.0.1:" + port);
+        Environment.SetEnvironmentVariable("GAME_NOTIFICATION_API_URL", "http://127.0.0.1:" + port);
+    }
+}
+
 // Tests that talk to the game-server stand-in, run in-process on the port GameConfig.ApiUrl names.
 public abstract class ServerTestBase : GameTestBase, IDisposable
 {

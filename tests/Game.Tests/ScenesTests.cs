@@ -46,18 +46,25 @@ public class ScenesTests : GameTestBase
     }
 
     [Fact]
-    public void OpeningASceneReplacesTheActiveOne()
+    public void ScenesSwitchThroughTheLoadingSceneAndBack()
     {
         var first = open<SceneA>("SceneA");
         Assert.Same(first, GameScene.activeScene);
         Assert.True(first.isActive);
         Assert.Equal(1, first.fullyVisible);
 
+        bool loaded = false;
+        var task = new LoadingTaskSimple((p, done) => { p(50); done(); });
+        LoadingScene.executeLoadingTaskInteractive(task, () => loaded = true);
+        Assert.True(Engine.RunUntil(() => loaded, 120));
+        Assert.IsType<LoadingScene>(GameScene.activeScene);
+        Assert.True(first.destroyedByReplace);
+
         var second = open<SceneB>("SceneB");
 
         Assert.Same(second, GameScene.activeScene);
-        Assert.True(first.destroyedByReplace);
         Assert.True(first == null);
+        Assert.Empty(Object.FindObjectsOfType<LoadingScene>());
         Assert.True(second.myDepth > first.myDepth);
     }
 

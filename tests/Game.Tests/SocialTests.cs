@@ -138,6 +138,24 @@ public class SocialTests : ServerTestBase
     }
 
     [Fact]
+    public void TermsOfServiceAreAskedUntilAcceptedOnce()
+    {
+        openScene();
+        bool accepted = false;
+        Sources.PopUps.TermsOfServicePopUp.EnsureTermsOfServiceRoute.startRoute(() => accepted = true);
+        Sources.PopUps.TermsOfServicePopUp.TermsOfServicePopUp popUp = null;
+        Assert.True(Engine.RunUntil(() => (popUp = Object.FindObjectOfType<Sources.PopUps.TermsOfServicePopUp.TermsOfServicePopUp>()) != null, 30));
+        Assert.False(accepted);
+
+        popUp.buttonAccept.signalOnClick.Invoke();
+        Assert.True(Engine.RunUntil(() => accepted, 120));
+
+        bool again = false;
+        Sources.PopUps.TermsOfServicePopUp.EnsureTermsOfServiceRoute.startRoute(() => again = true);
+        Assert.True(again);
+    }
+
+    [Fact]
     public void AcceptedFriendRequestMakesBothFriendsAndDeleteUndoesIt()
     {
         var other = otherPlayer("friend-device");
@@ -211,6 +229,7 @@ public class SocialTests : ServerTestBase
     [Fact]
     public void AnalyticsEventsReachEveryProvider()
     {
+        Statistics2.setPlayerContext(new Statistics2.UserData { playerId = "me", level = 1 }, null);
         LoadGame.initStatistics();
         Statistics2_Firebase.onSdkReady(true);
         SocialAuthenticate.Instance.initSDK(ready => { });

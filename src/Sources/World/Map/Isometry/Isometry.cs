@@ -219,7 +219,9 @@ namespace Sources.World.Map.Isometry
         private void Awake()
         {
             currentInput = this;
-            baseSize = _camera != null && _camera.orthographicSize > 0 ? _camera.orthographicSize : 5f;
+            if (_camera.orthographicSize <= 0)
+                _camera.orthographicSize = 5f;
+            baseSize = _camera.orthographicSize;
         }
 
         private void OnDestroy()

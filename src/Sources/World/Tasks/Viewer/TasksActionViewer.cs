@@ -20,7 +20,7 @@ namespace Sources.World.Tasks.Viewer
 {
     public class TasksActionViewer : MonoBehaviour
     {
-        public static TasksActionViewer Instance;
+        private static TasksActionViewer last;
 
         public MainDialogViewer mainDialogViewer;
         public FloatingDialogViewer floatingDialogViewer;
@@ -40,16 +40,45 @@ namespace Sources.World.Tasks.Viewer
             }
         }
 
+        // The viewer, map and big dialog of the map scene shown, else the ones set on this viewer.
+        public static TasksActionViewer Instance
+        {
+            get
+            {
+                var scene = GameScene.activeScene as ChooseLevelScene;
+                return scene != null && scene.actionViewer != null ? scene.actionViewer : last;
+            }
+        }
+
+        private WorldRenderer map
+        {
+            get
+            {
+                var scene = GameScene.activeScene as ChooseLevelScene;
+                return scene != null && scene.worldRenderer != null ? scene.worldRenderer : worldRenderer;
+            }
+        }
+
+        private MainDialogViewer dialogViewer
+        {
+            get
+            {
+                var scene = GameScene.activeScene as ChooseLevelScene;
+                MainDialogViewer viewer = scene != null && scene.dialogViewer != null ? scene.dialogViewer : mainDialogViewer;
+                viewer.worldRenderer = map;
+                return viewer;
+            }
+        }
+
         private void Awake()
         {
-            Instance = this;
-            mainDialogViewer.worldRenderer = worldRenderer;
+            last = this;
         }
 
         private void OnDestroy()
         {
-            if (Instance == this)
-                Instance = null;
+            if (last == this)
+                last = null;
         }
 
         public void showTask(SerTask task, bool afterTimer, CallbackSuccess callback)
@@ -106,16 +135,17 @@ namespace Sources.World.Tasks.Viewer
 
         private SerGroup getGroup(SerTask task)
         {
-            return task.groupId != null && worldRenderer.world != null ? worldRenderer.getStateGroup(task.groupId) : null;
+            return task.groupId != null && map.world != null ? map.getStateGroup(task.groupId) : null;
         }
 
         private Hero3D getHero(string heroId)
         {
-            return worldRenderer.heroesController.getVisibleHero(heroId);
+            return map.heroesController.getVisibleHero(heroId);
         }
 
         private void runAction(SerTask task, SerTaskAction action, CallbackVoid next)
         {
+            WorldRenderer worldRenderer = map;
             Hero3D hero = getHero(action.heroId);
             SerGroup group = getGroup(task);
             switch (action.type)
@@ -162,7 +192,7 @@ namespace Sources.World.Tasks.Viewer
                     if (dialog == null)
                         next();
                     else
-                        mainDialogViewer.startDialog(dialog, success => next());
+                        dialogViewer.startDialog(dialog, success => next());
                     break;
                 }
                 case TaskActionType.ChangeStateChoose:

@@ -1,0 +1,404 @@
+namespace Game.Tests;
+
+using System.Collections.Generic;
+using Sources.Backend.PendingActions;
+using Sources.Economics.Boosters;
+using Sources.Economics.Boosters.Routes;
+using Sources.Economics.Coins;
+using Sources.Economics.Coins.UI;
+using Sources.Economics.DailyBonus;
+using Sources.Economics.GrowUpEvent;
+using Sources.Economics.Lives;
+using Sources.Economics.Lives.Routes;
+using Sources.Economics.PiggyEvent;
+using Sources.Economics.Sales;
+using Sources.Economics.Sales.Info;
+using Sources.Economics.Transactions;
+using Sources.Economics.Transactions.Routes;
+using Sources.GameEvents.BackendEvents;
+using Sources.GameEvents.BonusCollection;
+using Sources.PopUps.BuyBoosterPopUp;
+using Sources.PopUps.CoinsPacksPopUp;
+using Sources.PopUps.LivesPopUp;
+using UnityEngine;
+using Xunit;
+
+// Issue 7: the economy managers through their routes and pop-ups, on a local player at level 20 (no server).
+public class EconomyTests : GameTestBase
+{
+    protected Player player;
+
+    public EconomyTests()
+    {
+        Translation.Instance.setSupportedLanguages(new List<string> { "en" });
+        SecuredKeyValue.init("economy-tests");
+        Api.relogin();
+        ApiPendingActions.Instance.init();
+        player = new Player { coins = 100, level = new List<int>(), created = TimeUtilsMS.Now, isLocalTime = true };
+        for (int i = 0; i < 19; i++)
+            player.level.Add(10);
+        Api.Instance.currentPlayer = player;
+        initEconomy();
+    }
+
+    internal static void initEconomy()
+    {
+        PricelistManager.relogin();
+        if (ProductId.getInAppProduct(ProductId.InApp_Coins5) == null)
+            ProductId.init();
+        BackendEventsManager.Instance.removeAllActiveEvents();
+        LifeManager.relogin(); CoinsManager.relogin(); BoosterManager.relogin(); PaymentsManager.relogin(); SaleManager.relogin();
+        PiggyEventManager.relogin(); GrowUpEventManager.relogin(); DailyBonusManager.relogin(); BonusCollectionManager.relogin();
+        LifeManager.Instance.init(); CoinsManager.Instance.init(); BoosterManager.Instance.init(); PaymentsManager.Instance.init(); SaleManager.Instance.init();
+        PiggyEventManager.Instance.init(); GrowUpEventManager.Instance.init(); DailyBonusManager.Instance.init(); BonusCollectionManager.Instance.init();
+    }
+
+    internal static GameScene openScene()
+    {
+        GameScene opened = null;
+        bool done = false;
+        LoadingTaskExecutor.execute(GameScene.getOpenSceneLoadingTask<GameScene>("GameScene", scene => opened = scene), () => done = true);
+        Assert.True(Engine.RunUntil(() => done, 60));
+        Engine.Run(2);
+        return opened;
+    }
+
+    protected static T find<T>() where T : Object
+    {
+        Engine.Run(5);
+        return Object.FindObjectOfType<T>();
+    }
+
+    internal static void close(PopUp popUp)
+    {
+        popUp.blackOverlay.signalOnClick.Invoke();
+        Engine.Run(30);
+    }
+
+    private static List<PendingAction> queued()
+    {
+        return ApiPendingActions.Instance.takePendingActions();
+    }
+
+    [Fact]
+    public void CoinsBuyAnInnerProductAndShortCoinsOpenTheShopInstead()
+    {
+        GameScene scene = openScene();
+        InnerProduct pack = ProductId_Inner.getBoosterPurhcases(Booster.Bomb)[1];
+        var args = new BuyInnerProductRoute.Params(RefererCategory.LevelScene) { immediateTransaction = true };
+        bool? bought = null;
+
+        scene.buyInnerProductRoute.startBuyInnerProductRoute(pack, args, ok => bought = ok);
+
+        Assert.True(bought);
+        Assert.Equal(100 - pack.coinsPrice, player.coins);
+        Assert.Equal(3, BoosterManager.Instance.getBoosterQuantity(Booster.Bomb));
+
+        player.coins = 5;
+        bought = null;
+        scene.buyInnerProductRoute.startBuyInnerProductRoute(pack, args, ok => bought = ok);
+        var shop = find<CoinsPacksPopUp>();
+        Assert.NotNull(shop);
+        close(shop);
+
+        Assert.False(bought);
+        Assert.Equal(5, player.coins);
+        Assert.Equal(3, BoosterManager.Instance.getBoosterQuantity(Booster.Bomb));
+        Assert.Single(queued(), a => a is Sources.Economics.Transactions.PendingActions.BuyInnerProductAction);
+    }
+
+    [Fact]
+    public void LivesRunOutAndTheRefillTimerGivesThemBack()
+    {
+        LifeManager lives = LifeManager.Instance;
+        for (int i = 0; i < LifeManager.MAX_LIVES; i++)
+            Assert.True(lives.useLife());
+
+        Assert.False(lives.useLife());
+        Assert.False(lives.canStartLevel());
+        Assert.InRange(lives.timeToNext, 1, LifeManager.REFILL_TIME);
+
+        // The game comes back one refill period and a bit later.
+        KeyValue.writeLong("lives.refillStart", TimeUtilsMS.Now - LifeManager.REFILL_TIME - 1000);
+        LifeManager.relogin();
+        LifeManager.Instance.init();
+        Assert.Equal(1, LifeManager.Instance.lifeQuantity);
+        LifeManager.Instance.returnLife();
+        Assert.Equal(2, LifeManager.Instance.lifeQuantity);
+    }
+
+    [Fact]
+    public void WithoutLivesTheLivesPopUpRefillsForCoinsAndTheLevelStarts()
+    {
+        GameScene scene = openScene();
+        for (int i = 0; i < LifeManager.MAX_LIVES; i++)
+            LifeManager.Instance.useLife();
+        bool? started = null;
+
+        scene.livesRoute.startUseLifeRoute(ok => started = ok);
+        var popUp = find<LivesPopUp>();
+        popUp.signalRefillLivesClick.Invoke();
+        popUp.hide();
+        Engine.Run(30);
+
+        Assert.True(started);
+        Assert.Equal(LifeManager.MAX_LIVES - 1, LifeManager.Instance.lifeQuantity);
+        Assert.Equal(100 - ProductId_Inner.RefillLivesFull.coinsPrice, player.coins);
+    }
+
+    [Fact]
+    public void FreeUnlimitedLivesComeAfterThreeDaysAwayAndMakeStartingFree()
+    {
+        player.previousLaunch = TimeUtilsMS.Now - TimeUtilsMS.hoursToMs(1);
+        Assert.False(FreeULivesRoute.isTimeForULives());
+        player.previousLaunch = TimeUtilsMS.Now - TimeUtilsMS.hoursToMs(73);
+        player.unlimitedLifesStartTime = TimeUtilsMS.Now - TimeUtilsMS.hoursToMs(73);
+        Assert.True(FreeULivesRoute.isTimeForULives());
+
+        GameScene scene = openScene();
+        bool ended = false;
+        FreeULivesRoute.startULivesRoute(scene, () => ended = true);
+        close(find<MessagePopUp>());
+
+        Assert.True(ended);
+        Assert.True(LifeManager.Instance.isUnlimitedLives());
+        Assert.True(LifeManager.Instance.useLife());
+        Assert.Equal(LifeManager.MAX_LIVES, LifeManager.Instance.lifeQuantity);
+        Assert.False(FreeULivesRoute.isTimeForULives());
+    }
+
+    [Fact]
+    public void BoughtBoostersAreChargedOnceChosenAndMissingOnesOpenTheShop()
+    {
+        GameScene scene = openScene();
+        bool? bought = null;
+        scene.buyBoosterRoute.startBuyBoosterRoute(Booster.Start_Super, new BuyBoosterRoute.Params(RefererCategory.StartLevelPopUp), ok => bought = ok);
+        var popUp = find<BuyBoosterPopUp>();
+        popUp.signalBoosterClick.Invoke(BoosterManager.Instance.getBoosterPrice(Booster.Start_Super)[1].product);
+        popUp.hide();
+        Engine.Run(30);
+        Assert.True(bought);
+        Assert.Equal(3, BoosterManager.Instance.getBoosterQuantity(Booster.Start_Super));
+
+        BoosterManager boosters = BoosterManager.Instance;
+        Assert.False(boosters.useMultipleBoosters(new List<Booster> { Booster.Start_Super, Booster.Start_Moves5 }));
+        Assert.Equal(3, boosters.getBoosterQuantity(Booster.Start_Super));
+        Assert.True(boosters.useMultipleBoosters(new List<Booster> { Booster.Start_Super }));
+        Assert.Equal(2, boosters.getBoosterQuantity(Booster.Start_Super));
+
+        Booster asked = Booster.Start_Super;
+        boosters.signalInitiateBoosterBuyPopUp.AddListener(b => asked = b);
+        boosters.onBoosterClick(Booster.Bomb, true, true);
+        Assert.Equal(Booster.Bomb, asked);
+
+        boosters.makeNextBoosterUnlimited(true, Booster.Bomb);
+        boosters.decrementBooster(Booster.Bomb);
+        boosters.decrementBooster(Booster.Start_Super);
+        Assert.Equal(1, boosters.getBoosterQuantity(Booster.Start_Super));
+        Assert.Equal(2, queued().FindAll(a => a is Sources.Economics.Boosters.PendingActions.UseBoosterAction).Count);
+    }
+
+    [Fact]
+    public void ANewPlayerGetsTheStarterPackWithItsPopUpEveryThreeHours()
+    {
+        Sale sale = SaleManager.Instance.getActiveSale();
+
+        Assert.Equal(StarterPackInfo.SaleId, sale.info.getSaleId());
+        Assert.InRange(sale.endTime - TimeUtilsMS.Now, TimeUtilsMS.hoursToMs(6) - 60000, TimeUtilsMS.hoursToMs(6));
+        Assert.True(SaleManager.Instance.isTimeToShowPopUp(sale));
+        SaleManager.Instance.commitSaleInfoLastPopUp(sale);
+        Assert.False(SaleManager.Instance.isTimeToShowPopUp(sale));
+    }
+
+    [Fact]
+    public void TheSalePopUpBuysTheSaleProductThroughThePaymentRoute()
+    {
+        GameScene scene = openScene();
+        Sale sale = SaleManager.Instance.getActiveSale();
+        bool closed = false;
+
+        sale.info.createPopUp(null, sale, () => closed = true);
+        Engine.Run(5);
+        var popUp = find<Sources.PopUps.SaleWithBoostersPopUp.SaleWithBoostersPopUp>();
+        popUp.onBuyClick();
+        Engine.Run(30);
+
+        Assert.True(closed);
+        Assert.Equal(100, player.coins);
+    }
+
+    [Fact]
+    public void NoSaleBelowItsLevelAndAnEndedSaleWaitsItsPause()
+    {
+        player.level.RemoveRange(10, 9);
+        Assert.Null(SaleManager.Instance.getActiveSale());
+
+        player.level.AddRange(new int[9]);
+        Assert.NotNull(SaleManager.Instance.getActiveSale());
+        KeyValue.writeLong("sale.active.end", TimeUtilsMS.Now - 1);
+        SaleManager.relogin();
+        SaleManager.Instance.init();
+        bool finished = false;
+        SaleManager.Instance.saleFinished.AddListener(() => finished = true);
+
+        Assert.Null(SaleManager.Instance.getActiveSale());
+        Assert.True(finished);
+        Assert.NotEqual(0, SaleManager.Instance.timeOfTheLastSaleEnd(StarterPackInfo.SaleId));
+    }
+
+    [Fact]
+    public void PiggyBankFillsFromWonLevelsUpToItsMaximumAndPaysOutWhenBought()
+    {
+        PiggyEventManager piggy = PiggyEventManager.Instance;
+        Assert.True(piggy.canStartPiggyEvent());
+        piggy.startPiggyEvent();
+        Assert.True(piggy.isPiggyEventActive());
+
+        piggy.onLevelStart();
+        ApiLevel.Instance.setLevelScore(LevelManager.Instance.playerNextLevel, 10, piggy.getGeneratedPiggyCoinsForLevel());
+        Assert.Equal(PiggyEventManager.COINS_PER_LEVEL, piggy.piggyCoins);
+
+        player.piggyCoins = PiggyEventManager.MAXIMUM_COINS - 10;
+        piggy.onLevelStart();
+        Assert.Equal(10, piggy.getGeneratedPiggyCoinsForLevel());
+        player.piggyCoins = PiggyEventManager.MAXIMUM_COINS;
+        Assert.True(piggy.hasMaximumPiggyCoins());
+
+        int coins = player.coins;
+        piggy.finishPiggyEvent();
+        Assert.Equal(coins, player.coins);
+        player.piggyPass = 1; // the server counts the bought-out bank
+        bool finished = false;
+        piggy.signalOnPiggyEventFinished.AddListener(() => finished = true);
+        piggy.finishPiggyEvent();
+
+        Assert.True(finished);
+        Assert.Equal(coins + PiggyEventManager.MAXIMUM_COINS, player.coins);
+        Assert.False(piggy.isPiggyEventActive());
+        Assert.False(piggy.hasValidPendingReward());
+    }
+
+    [Fact]
+    public void GrowUpEventGivesItsGiftAtTheFourthLevelOnce()
+    {
+        GrowUpEventManager growUp = GrowUpEventManager.Instance;
+        Assert.True(growUp.canStartGrowUpEvent());
+        growUp.startGrowUpEvent();
+        Assert.True(growUp.isGrowUpEventNow());
+        player.level.AddRange(new int[3]);
+        Assert.False(growUp.isGiftTime());
+
+        player.level.Add(10);
+        Assert.True(growUp.isGiftTime());
+        int number = growUp.getGiftNumber();
+        growUp.scoreUpGrowUpEventGift(growUp.getGrowUpEventGift(number), growUp.getGiftLevel());
+
+        Assert.True(growUp.hasBeenGiftReceived(4));
+        Assert.False(growUp.isGiftTime());
+        Assert.True(LifeManager.Instance.isUnlimitedLives());
+        Assert.False(growUp.canStartGrowUpEvent());
+    }
+
+    [Fact]
+    public void DailyBonusCreditsTheWheelSectorGiftOncePerDay()
+    {
+        DailyBonusManager daily = DailyBonusManager.Instance;
+        Assert.False(daily.isDailyBonusTime());
+        player.isDailyBonus = true;
+        int sector = daily.getDailyBonusSector();
+        BonusGift gift = daily.getSectorGift(7);
+        Assert.InRange(sector, 0, 7);
+
+        daily.getDailyBonusReward(gift);
+        daily.getDailyBonusReward(gift);
+
+        Assert.Equal(100 + gift.coins, player.coins);
+        Assert.Equal(1, BoosterManager.Instance.getBoosterQuantity(Booster.Bomb));
+        Assert.True(LifeManager.Instance.isUnlimitedLives());
+        Assert.False(daily.isDailyBonusTime());
+        Assert.NotEqual(0, daily.dailyBonusTimeUsage);
+    }
+
+    [Fact]
+    public void BonusCollectionEventPlaysItsLevelsOpensGiftsAndRefillsLives()
+    {
+        var data = new BonusCollectionEventData { refillPrice = 30, refillDuration = TimeUtilsMS.hoursToMs(1), prizes = new List<BonusGift> { new BonusGift { coins = 7 } } };
+        var e = new BackendEventData { id = 5, type = BackendEventsTypes.BonusCollection, startDate = TimeUtilsMS.Now - 1000, duration = TimeUtilsMS.daysToMs(2), data = data.toJSON() };
+        BackendEventsManager.Instance.updateActiveEvents(new List<BackendEventData> { e }, TimeUtilsMS.Now, TimeUtilsMS.Now);
+        BonusCollectionManager bonus = BonusCollectionManager.Instance;
+        Assert.True(bonus.canStartEvent());
+        bonus.startEvent();
+        Assert.True(bonus.isEventActive());
+        Assert.Equal(3, bonus.getRemainingLives());
+
+        for (int level = 1; level <= 3; level++)
+            ApiPendingActions.Instance.addAction(new Sources.GameEvents.BonusCollection.PendingActions.BonusCollectionLevelWin { eventId = 5, scoreData = new ScoreData { level = bonus.getNextLevelId(), score = 1 } });
+        Assert.Equal(1, bonus.getNextAvailableGiftId());
+        bonus.useGift(1);
+        Assert.Equal(100 + 3 + 7, player.coins);
+        Assert.Equal(0, bonus.getNextAvailableGiftId());
+
+        for (int i = 0; i < 3; i++)
+            ApiPendingActions.Instance.addAction(new Sources.GameEvents.BonusCollection.PendingActions.BonusCollectionLevelLose { eventId = 5 });
+        Assert.False(bonus.hasEnoughLives());
+        Assert.Equal(1, bonus.getNextLevelId());
+        Assert.False(bonus.refillIfCan());
+        bonus.refillForCoins();
+        Assert.Equal(3, bonus.getRemainingLives());
+        Assert.Equal(100 + 3 + 7 - 30, player.coins);
+    }
+
+    [Fact]
+    public void CoinsLabelFollowsThePlayersCoins()
+    {
+        var widget = new GameObject("coins").AddComponent<CoinsQuantityAutoupdate>();
+        widget.coinsLabel = widget.gameObject.AddComponent<UILabel>();
+        Engine.Run(2);
+        Assert.Equal(NumbersFormat.formatLongNumber(100), widget.coinsLabel.text);
+
+        ApiPendingActions.Instance.addAction(new Sources.Economics.Coins.PendingActions.UseCoinsAction { coins = 40 });
+
+        Assert.Equal(NumbersFormat.formatLongNumber(60), widget.coinsLabel.text);
+    }
+}
+
+// Issue 7: real-money purchases against the game-server stand-in and the billing stand-in. The piggy bank is
+// bought, as its result needs no PurchasePopUp (whose inspector sprite lists are empty on the stand-in).
+public class EconomyPaymentTests : ServerTestBase
+{
+    private bool? buyPiggyBank()
+    {
+        Assert.True(signIn());
+        EconomyTests.initEconomy();
+        GameScene scene = EconomyTests.openScene();
+        bool? paid = null;
+        scene.paymentRoute.startPaymentRoute(new PaymentRoute.Params(RefererCategory.PiggyEventPopUp) { product = ProductId.getInAppProduct(ProductId.InApp_PiggyBank) }, ok => paid = ok);
+        wait(() => paid != null);
+        return paid;
+    }
+
+    [Fact]
+    public void RealMoneyPurchaseEndsUnpaidAndCreditsNothing()
+    {
+        Assert.False(buyPiggyBank());
+        Assert.Empty(serverPlayer(server).paymentHistory);
+        Assert.Equal(0, serverPlayer(server).piggyPass);
+    }
+
+    [Fact]
+    public void APaidPurchaseIsAcceptedAsPendingPaymentAndCredited()
+    {
+        UnityEngine.Purchasing.StandInBilling.PayForTests = true;
+        try
+        {
+            Assert.True(buyPiggyBank());
+        }
+        finally
+        {
+            UnityEngine.Purchasing.StandInBilling.PayForTests = false;
+        }
+        Assert.Single(serverPlayer(server).paymentHistory);
+        Assert.Empty(serverPlayer(server).pendingPayments);
+        Assert.Equal(1, serverPlayer(server).piggyPass);
+    }
+}
