@@ -39,9 +39,9 @@ namespace UnityEngine
             { "CoreShuffleMatch3", new[] { "CoreShuffleMatch3Prefab" } },
             { "StandartCombinations", new[] { "FruitSprites" } },
             { "TimerFruit", new[] { "TimerFruit_Prefab" } },
-            { "SpecialSale", new[] { "SaleButton", "GGButton" } },
-            { "WeekendSale", new[] { "SaleButton", "GGButton" } },
-            { "HalloweenSale", new[] { "SaleButton", "GGButton" } },
+            { "SpecialSale", new[] { "SaleIcon", "SaleButton", "GGButton" } },
+            { "WeekendSale", new[] { "SaleIcon", "SaleButton", "GGButton" } },
+            { "HalloweenSale", new[] { "SaleIcon", "SaleButton", "GGButton" } },
         };
 
         // The match-3 features' prefabs, by feature name -> the class of its component.
@@ -70,7 +70,15 @@ namespace UnityEngine
             { "GlobalIconStorage.saleButtons.prefabs", () => new[] { "SpecialSale", "WeekendSale", "HalloweenSale" } },
             { "FruitSprites.fruitSprites", () => FruitColors },
             { "FruitSprites.ColorFruits", () => FruitColors },
-            { "FruitSprites.Sound_Pop", () => Enumerable.Range(0, 9).Select(i => "Pop" + i) },
+            { "FruitSprites.Sound_Pop", () => Count("Pop", 9) },
+            { "GlobalIconStorage.avatars", () => Count("Avatar", 6) },
+            { "StartingBoosterPanel.boosterButtons", () => Count("Booster", 3) },
+            { "LevelPopUp.aimsIcons", () => Count("Aim", 4) },
+            { "LevelPopUp.bonusCollectionGifts", () => Count("Gift", 3) },
+            { "BonusCollectionScene.levelButtons", () => Count("Level", 8) },
+            { "BonusCollectionScene.prizes", () => Count("Prize", 3) },
+            { "GrowUpEventBar.gifts", () => Count("Gift", 3) },
+            { "GrowUpEventBar.giftsAnimations", () => Count("Gift", 3) },
             // A StateLayout's states: the names of the enums that the editor offers it; a state shows and hides nothing here.
             { "StateLayout.variants", () => AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                 .Where(t => t.IsEnum && t.GetCustomAttributes(false).Any(a => a.GetType().Name == "StateLayoutEnum"))
@@ -78,6 +86,8 @@ namespace UnityEngine
         };
 
         static readonly string[] FruitColors = { "Special", "Green", "Yellow", "Violet", "Orange", "Red", "Blue", "Pink" };
+
+        static IEnumerable<string> Count(string name, int n) => Enumerable.Range(0, n).Select(i => name + i);
 
         static Type[] Types(Assembly a)
         {

@@ -167,9 +167,19 @@ namespace UnityEngine
             return c;
         }
 
+        // The classes being filled: a field of one of them gets no placeholder further down (no endless loops).
+        static readonly List<Type> filling = new List<Type>();
+
         internal static void Fill(object target, GameObject owner, int depth, string path = null)
         {
-            path = path ?? target.GetType().Name;
+            filling.Add(target.GetType());
+            try { FillFields(target, owner, depth, path ?? target.GetType().Name); }
+            finally { filling.RemoveAt(filling.Count - 1); }
+            (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
+        }
+
+        static void FillFields(object target, GameObject owner, int depth, string path)
+        {
             foreach (var f in SerializedFields.Fields(target.GetType()))
             {
                 object v = f.GetValue(target);
@@ -186,7 +196,6 @@ namespace UnityEngine
                 b = b ?? Blank(f.FieldType, owner, depth, f.Name, path + "." + f.Name);
                 if (b != null) f.SetValue(target, b);
             }
-            (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
 
         // A list as the inspector filled it: one entry per name, its string field the name, its GameObject field that prefab.
@@ -198,7 +207,7 @@ namespace UnityEngine
             {
                 if (typeof(Object).IsAssignableFrom(e))
                 {
-                    list.Add(Asset(e, n));
+                    list.Add(Blank(e, owner, depth, n, null));
                     continue;
                 }
                 object entry = Activator.CreateInstance(e, true);
@@ -220,7 +229,7 @@ namespace UnityEngine
             if (SerializedFields.IsList(t)) return Activator.CreateInstance(t);
             if (t == typeof(GameObject) || typeof(Component).IsAssignableFrom(t))
             {
-                if (owner is null || depth >= MaxDepth || t.IsAbstract || t != typeof(Transform) && OnPath(owner, t)) return null;
+                if (owner is null || depth >= MaxDepth || t.IsAbstract || filling.Contains(t)) return null;
                 var g = new GameObject(name) { placeholder = true, depth = depth + 1, layer = owner.layer };
                 g.transform.SetParent(owner.transform, false);
                 if (t == typeof(GameObject)) return g;
@@ -237,14 +246,6 @@ namespace UnityEngine
                 return o;
             }
             return null;
-        }
-
-        // A placeholder that holds this type further up its own tree does not hold it again (no endless loops).
-        static bool OnPath(GameObject owner, Type t)
-        {
-            for (Transform p = owner.transform; !(p is null) && p.gameObject.placeholder; p = p.parent)
-                if (p.gameObject.comps.Any(c => c.GetType() == t)) return true;
-            return false;
         }
 
         internal static Object Asset(Type t, string name)

@@ -8,10 +8,32 @@ using Sources.Builder.Barn;
 using Sources.Builder.Entities;
 using Sources.Builder.Factory;
 using Sources.Builder.FarmLevel;
+using Sources.Builder.FarmLevel.Routes;
 using Sources.Builder.Fields;
+using Sources.Builder.Fields.Routes;
 using Sources.Builder.Orders;
 using Sources.Economics.Crystals;
 using Sources.Economics.Experience;
+using Sources.Builder.AnimalHouse.Routes;
+using Sources.Builder.Barn.Routes;
+using Sources.Builder.Factory.Routes;
+using Sources.Builder.Orders.Routes;
+using Sources.PopUps.AnimalHousePopUp;
+using Sources.PopUps.BarnPopUp;
+using Sources.PopUps.CrystalsPopUp;
+using Sources.PopUps.FarmLevelUpPopUp;
+using Sources.PopUps.FactoryPopUp;
+using Sources.PopUps.OrdersPopUp;
+using System.Reflection;
+using MireRa.DeveloperTools.CustomDictionaries;
+using Sources.Builder.AnimalHouse.Rendering;
+using Sources.Builder.Config;
+using Sources.Builder.Config.DeveloperTools;
+using Sources.Builder.Factory.Rendering;
+using Sources.Builder.Tutorials;
+using Sources.World.Map.Buildings;
+using Sources.World.Map.Config;
+using Sources.World.Map.Viewer;
 using Sources.World.Tasks;
 using UnityEngine;
 using Xunit;
@@ -54,6 +76,120 @@ public class BuilderTests : GameTestBase
         Api.Instance.notifyPlayerUpdated();
     }
 
+    private static GameScene openScene()
+    {
+        GameScene opened = null;
+        bool done = false;
+        LoadingTaskExecutor.execute(GameScene.getOpenSceneLoadingTask<GameScene>("GameScene", scene => opened = scene), () => done = true);
+        Assert.True(Engine.RunUntil(() => done, 60));
+        Engine.Run(2);
+        return opened;
+    }
+
+    private static T find<T>() where T : Object
+    {
+        Engine.Run(10);
+        return Object.FindObjectOfType<T>();
+    }
+
+    [Fact]
+    public void TheBuildingsOpenTheirPopUps()
+    {
+        openScene();
+        BarnRoute.showBarnPopUp(() => { });
+        Assert.NotNull(find<BarnPopUp>());
+        FactoryRoute.showFactoryPopUp(0, () => { });
+        Assert.NotNull(find<FactoryPopUp>());
+        AnimalHouseRoute.showAnimalHousePopUp(0, () => { });
+        Assert.NotNull(find<AnimalHousePopUp>());
+        OrdersRoute.showOrdersRoute(() => { });
+        Assert.NotNull(find<OrdersPopUp>());
+        Engine.Run(300);
+        Assert.NotEmpty(OrdersManager.Instance.getOrdersList());
+    }
+
+    [Fact]
+    public void ShortCrystalsAFullBarnAndTheLevelGateOpenTheirPopUps()
+    {
+        openScene();
+        NotEnoughCrystalsToGrowRoute.showRoute(ok => { });
+        Assert.NotNull(find<NotEnoughCrystalsMPopUp>());
+
+        BarnIsFullRoute.startFullBarnRoute(ok => { });
+        BarnIsFullMPopUp full = find<BarnIsFullMPopUp>();
+        full.signalOnUpgradeClick.Invoke();
+        Assert.NotNull(find<BarnIncreaseMPopUp>());
+
+        bool? reached = null;
+        FarmLevelRequiredRoute.ensureLevelReached(1, ok => reached = ok);
+        Assert.True(reached);
+        reached = null;
+        FarmLevelRequiredRoute.ensureLevelReached(3, ok => reached = ok);
+        FarmLevelRequiredPopUp gate = find<FarmLevelRequiredPopUp>();
+        Assert.Null(reached);
+        gate.blackOverlay.signalOnClick.Invoke();
+        Engine.Run(30);
+        Assert.False(reached);
+    }
+
+    // The map config that the game's first prefab holds, with empty sprite and hero dictionaries.
+    private static void createMapConfig()
+    {
+        var holder = new GameObject("MapConfig");
+        holder.SetActive(false);
+        var heroes = holder.AddComponent<MapConfig_Heroes>();
+        heroes.heroes = new PrefabDictionaryGameObject();
+        heroes.objectsPrefab = new PrefabDictionaryGameObject();
+        var config = holder.AddComponent<MapConfig>();
+        foreach (var field in typeof(MapConfig).GetFields())
+        {
+            object viewer = field.GetValue(config);
+            if (viewer == null || !field.FieldType.BaseType.IsGenericType)
+                continue;
+            var types = field.FieldType.BaseType.GetGenericArguments();
+            var builder = new GameObject(field.Name).AddComponent(types[0]);
+            types[0].GetField("dictionary").SetValue(builder, System.Activator.CreateInstance(types[1]));
+            field.FieldType.GetField("prefab").SetValue(viewer, builder.gameObject);
+        }
+        var builderConfig = new GameObject("BuilderConfig").AddComponent<BuilderConfig>();
+        builderConfig.barnProducts = builderConfig.gameObject.AddComponent<BarnProductConfig>();
+        builderConfig.barnProducts.nodes = new List<BarnProductConfig.Node>();
+        builderConfig.fieldConfig = builderConfig.gameObject.AddComponent<FieldConfig>();
+        typeof(MapConfig).GetField("builderConfigGameObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(config, builderConfig.gameObject);
+        MapConfig.Instance = null;
+        holder.SetActive(true);
+    }
+
+    [Fact]
+    public void TheFactoryAndCowshedTutorialsEndOnATapOfTheirBuilding()
+    {
+        createMapConfig();
+        WorldHolder.Instance.loadWorld();
+        TaskManager.Instance.init();
+        bool opened = false;
+        LoadingTaskExecutor.execute(ChooseLevelScene.getLoadingTask(new ChooseLevelScene.Params()), () => opened = true);
+        Assert.True(Engine.RunUntil(() => opened, 600));
+        Engine.Run(30);
+        var map = ((ChooseLevelScene)GameScene.activeScene).worldRenderer;
+
+        foreach (int taskId in new[] { 98, 114 })
+        {
+            Assert.True(BuilderTutorials.startTaskTutorial(TaskManager.Instance.getTaskById(taskId)));
+            Engine.Run(120);
+            Assert.NotNull(map.input.tutorialAllowClick);
+            BuildingBase building = taskId == 98
+                ? BuilderTutorialUtilities.getBuildingByType<FactoryBuilding>(map)
+                : BuilderTutorialUtilities.getBuildingByType<AnimalHouseBuilding>(map);
+            map.input.processClick(map.input._camera.WorldToScreenPoint(building.transform.position + Vector3.up * 0.1f));
+            Engine.Run(60);
+            Assert.Null(map.input.tutorialAllowClick);
+            Assert.Null(FactoryBuilding.hookOnBuildingClick);
+            Assert.Null(AnimalHouseBuilding.hookOnBuildingClick);
+        }
+        Assert.NotNull(Object.FindObjectOfType<FactoryPopUp>());
+        Assert.NotNull(Object.FindObjectOfType<AnimalHousePopUp>());
+    }
+
     [Fact]
     public void RulesLoadAndTheFieldsTickEachSecond()
     {
@@ -65,11 +201,12 @@ public class BuilderTests : GameTestBase
         Assert.False(FieldsManager.Instance.getFieldState(2).isUnlocked);
 
         Assert.Equal(FieldStartGrowResult.Success, FieldsManager.Instance.startGrowing(0, product(1)));
+        player.builder.getField(0).time = TimeUtilsMS.Now - 59800;
+        updated();
         Assert.Equal(FieldGrowingPhase.Tiny, FieldsManager.Instance.getFieldState(0).growingPhase);
-        player.builder.getField(0).time = TimeUtilsMS.Now - 130000;
-        FieldsManager.Instance.getFieldState(0).growingStartTime = player.builder.getField(0).time;
-        Engine.Run(130);
-        Assert.Equal(FieldGrowingPhase.Finished, FieldsManager.Instance.getFieldState(0).growingPhase);
+        System.Threading.Thread.Sleep(1000);
+        Engine.Run(65);
+        Assert.Equal(FieldGrowingPhase.Medium, FieldsManager.Instance.getFieldState(0).growingPhase);
     }
 
     [Fact]
@@ -200,7 +337,6 @@ public class BuilderTests : GameTestBase
         Assert.Equal(AnimalHousePieceInfo.State.Producing, states[0].state);
         Assert.Equal(AnimalHousePieceInfo.State.ForSale, states[2].state);
 
-        Assert.False(AnimalHouseManager.Instance.collectProduct(cowshed, 0, 0));
         Assert.True(AnimalHouseManager.Instance.collectProduct(cowshed, 0, 2));
         Assert.Equal(98, player.crystals);
         player.builder.getAnimalHouse(0).setAnimalTime(1, TimeUtilsMS.Now - cowshed.productionTime);

@@ -217,11 +217,11 @@ public class EconomyTests : GameTestBase
         Sale sale = SaleManager.Instance.getActiveSale();
         bool closed = false;
 
-        sale.info.createPopUp(null, sale, () => closed = true);
+        Sources.PopUps.SaleWithBoostersPopUp.SaleWithBoostersPopUp.showPopUp(scene, sale, Sources.PopUps.SaleWithBoostersPopUp.SaleWithBoostersPopUp.SaleTypeState.StarterPack, () => closed = true);
         Engine.Run(5);
         var popUp = find<Sources.PopUps.SaleWithBoostersPopUp.SaleWithBoostersPopUp>();
         popUp.onBuyClick();
-        Engine.Run(30);
+        close(find<MessagePopUp>()); // offline: the payment route reports no internet
 
         Assert.True(closed);
         Assert.Equal(100, player.coins);

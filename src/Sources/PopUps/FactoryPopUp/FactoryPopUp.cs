@@ -75,12 +75,12 @@ namespace Sources.PopUps.FactoryPopUp
             overlayPanel.depth = myDepth + 1;
             chooseProductPanel.setDepth(myDepth + 2);
             boxAnimations.init(factoryInfo);
-            chooseProductPanel.init(factoryInfo);
             buyBoxButton.signalBuyBoxClick.AddListener(boxAnimations.startBuyBox);
             speedUpButton.signalOnClick.AddListener(onSpeedUpClick);
             for (int i = 0; i < shelves.Count; i++)
                 shelves[i].init(i, this);
             refreshFactory();
+            chooseProductPanel.init(factoryInfo);
         }
 
         public FactoryBoxItem getBox(int index)
