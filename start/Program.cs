@@ -2,6 +2,7 @@
 // frames run until the game waits for the player (or the frame limit). Everything else is the
 // game's own code. Usage: dotnet run --project start [frames]
 using System;
+using System.Linq;
 using UnityEngine;
 
 public static class Program
@@ -12,7 +13,9 @@ public static class Program
         new GameObject("Launcher").AddComponent<Launcher>();
         Engine.RunUntil(() => GameScene.activeScene != null && GameScene.activeScene.isActive && !(GameScene.activeScene is LoadingScene), frames);
         Engine.Run(120);
-        Console.WriteLine("[start] active scene: " + (GameScene.activeScene != null ? GameScene.activeScene.GetType().Name : "none"));
+        string popUps = string.Join(", ", UnityEngine.Object.FindObjectsOfType<PopUp>().Select(p => p.GetType().Name));
+        Console.WriteLine("[start] active scene: " + (GameScene.activeScene != null ? GameScene.activeScene.GetType().Name : "none")
+            + (popUps.Length > 0 ? "; open pop-ups: " + popUps : ""));
         Application.Quit();
         return 0;
     }

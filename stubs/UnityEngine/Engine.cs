@@ -70,7 +70,9 @@ namespace UnityEngine
         // For tests: destroys every object, clears scenes, resets time and reloads PlayerPrefs.
         public static void Reset()
         {
-            foreach (GameObject g in objects.ToArray()) if (g.transform.parent is null) DestroyNow(g);
+            // Objects made while the old ones are destroyed (an OnDisable reaching for a singleton) go too.
+            while (objects.Any(g => !g.destroyed))
+                foreach (GameObject g in objects.ToArray()) if (!g.destroyed && g.transform.parent is null) DestroyNow(g);
             objects.Clear(); behaviours.Clear(); coroutines.Clear(); operations.Clear(); doomed.Clear();
             suspend = 0;
             SceneManager.Reset();

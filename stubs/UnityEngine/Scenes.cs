@@ -188,7 +188,7 @@ namespace UnityEngine
                     f.SetValue(target, Entries(f.FieldType, names(), owner, depth));
                     continue;
                 }
-                if (v != null && depth < 6 && SerializedFields.IsPlainSerializable(v.GetType())) Fill(v, owner, depth + 1, path + "." + f.Name);
+                if (v != null && !filling.Contains(v.GetType()) && SerializedFields.IsPlainSerializable(v.GetType())) Fill(v, owner, depth + 1, path + "." + f.Name);
                 if (v is Object o ? !(o is null) : v != null) continue;
                 // A pointer to a component that the object itself already holds points at it, as in a prefab.
                 object b = typeof(Component).IsAssignableFrom(f.FieldType) && !(owner is null)
@@ -239,7 +239,7 @@ namespace UnityEngine
                 return c;
             }
             if (typeof(Object).IsAssignableFrom(t)) return t.IsAbstract ? null : Asset(t, name);
-            if (SerializedFields.IsPlainSerializable(t) && depth < 6)
+            if (SerializedFields.IsPlainSerializable(t) && !filling.Contains(t))
             {
                 object o = Activator.CreateInstance(t, true);
                 Fill(o, owner, depth + 1, path);

@@ -35,6 +35,16 @@ using Sources.World.Map.Buildings;
 using Sources.World.Map.Config;
 using Sources.World.Map.Viewer;
 using Sources.World.Tasks;
+using Sources.Builder.Barn.Rendering;
+using Sources.Builder.Fields.Rendering;
+using Sources.Builder.Orders.Rendering;
+using Sources.World.Map.Buildings.UI.DraggableScrollView;
+using Sources.World.Map.Buildings.UI.FieldGather;
+using Sources.World.Map.Buildings.UI.FieldSpeedUp;
+using Sources.World.Map.Buildings.UI.FieldStartGrowing;
+using Sources.World.Map.Heroes.MapObjects;
+using Sources.World.Map.Isometry;
+using Sources.World.Map.Walking;
 using UnityEngine;
 using Xunit;
 
@@ -132,7 +142,7 @@ public class BuilderTests : GameTestBase
         Assert.False(reached);
     }
 
-    // The map config that the game's first prefab holds, with empty sprite and hero dictionaries.
+    // The map config that the game's first prefab holds, with empty sprite dictionaries and only the orders car among the heroes.
     private static void createMapConfig()
     {
         var holder = new GameObject("MapConfig");
@@ -140,6 +150,13 @@ public class BuilderTests : GameTestBase
         var heroes = holder.AddComponent<MapConfig_Heroes>();
         heroes.heroes = new PrefabDictionaryGameObject();
         heroes.objectsPrefab = new PrefabDictionaryGameObject();
+        var car = new GameObject("OrdersCar");
+        car.transform.SetParent(holder.transform);
+        var walk = car.AddComponent<WalkController>();
+        walk.isoTr = car.AddComponent<IsoTransform>();
+        walk.animator = car.AddComponent<Animator>();
+        car.AddComponent<OrdersCarHero3D>().walkContorller = walk;
+        heroes.heroes.dictionary["OrdersCar"] = car;
         var config = holder.AddComponent<MapConfig>();
         foreach (var field in typeof(MapConfig).GetFields())
         {
@@ -160,8 +177,8 @@ public class BuilderTests : GameTestBase
         holder.SetActive(true);
     }
 
-    [Fact]
-    public void TheFactoryAndCowshedTutorialsEndOnATapOfTheirBuilding()
+    // The farm map (ChooseLevelScene) as the game opens it, with the world and tasks loaded.
+    private static WorldRenderer openMap()
     {
         createMapConfig();
         WorldHolder.Instance.loadWorld();
@@ -170,7 +187,19 @@ public class BuilderTests : GameTestBase
         LoadingTaskExecutor.execute(ChooseLevelScene.getLoadingTask(new ChooseLevelScene.Params()), () => opened = true);
         Assert.True(Engine.RunUntil(() => opened, 600));
         Engine.Run(30);
-        var map = ((ChooseLevelScene)GameScene.activeScene).worldRenderer;
+        return ((ChooseLevelScene)GameScene.activeScene).worldRenderer;
+    }
+
+    private static void tap(WorldRenderer map, BuildingBase building)
+    {
+        map.input.processClick(map.input._camera.WorldToScreenPoint(building.transform.position + Vector3.up * 0.1f));
+        Engine.Run(60);
+    }
+
+    [Fact]
+    public void TheFactoryAndCowshedTutorialsEndOnATapOfTheirBuilding()
+    {
+        var map = openMap();
 
         foreach (int taskId in new[] { 98, 114 })
         {
@@ -180,8 +209,7 @@ public class BuilderTests : GameTestBase
             BuildingBase building = taskId == 98
                 ? BuilderTutorialUtilities.getBuildingByType<FactoryBuilding>(map)
                 : BuilderTutorialUtilities.getBuildingByType<AnimalHouseBuilding>(map);
-            map.input.processClick(map.input._camera.WorldToScreenPoint(building.transform.position + Vector3.up * 0.1f));
-            Engine.Run(60);
+            tap(map, building);
             Assert.Null(map.input.tutorialAllowClick);
             Assert.Null(FactoryBuilding.hookOnBuildingClick);
             Assert.Null(AnimalHouseBuilding.hookOnBuildingClick);
@@ -306,18 +334,28 @@ public class BuilderTests : GameTestBase
     [Fact]
     public void TheFactoryReplaysProductsFinishedWhileTheGameWasClosed()
     {
-        player.builder.barn.addProduct(1, 6);
-        FactoryManager.Instance.addProductToBox(0, product(4));
+        player.builder.barn.addProduct(1, 4);
+        player.builder.barn.addProduct(2, 2);
         FactoryManager.Instance.addProductToBox(0, product(4));
         FactoryManager.Instance.moveBoxFromQueueToActive(0);
-        player.builder.getFactory(0).activeProductTime = TimeUtilsMS.Now - 3600000;
-
-        FactoryManager.Instance.calculateFinishedProducts();
-
+        FactoryManager.Instance.addProductToBox(0, product(5));
+        FactoryManager.Instance.addProductToBox(0, product(4));
         PlayerFactory factory = player.builder.getFactory(0);
-        Assert.Equal(new List<int> { 4, 4 }, factory.shelfContent);
-        Assert.Equal(0, factory.activeProductId);
+        long start = TimeUtilsMS.Now - 600000;
+        factory.activeProductTime = start;
+
+        // Bread ends at 3 min, popcorn starts 10 s later and ends at 9 min 10 s, then bread again: not done yet.
+        FactoryManager.Instance.calculateFinishedProducts();
+        Assert.Equal(new List<int> { 4, 5 }, factory.shelfContent);
+        Assert.Equal(4, factory.activeProductId);
+        Assert.Equal(start + 560000, factory.activeProductTime);
         Assert.Empty(factory.boxContent);
+
+        // Both shelves taken: a finished product stays active.
+        factory.activeProductTime = start - 3600000;
+        FactoryManager.Instance.calculateFinishedProducts();
+        Assert.Equal(4, factory.activeProductId);
+        Assert.Equal(2, factory.shelfContent.Count);
         Assert.Equal(100, player.crystals);
     }
 
@@ -353,7 +391,7 @@ public class BuilderTests : GameTestBase
     }
 
     [Fact]
-    public void OrdersAreGeneratedSentCollectedCancelledAndClosed()
+    public void OrdersAreGeneratedRefusedWhenShortAndClosedWhenTheirCancelExpires()
     {
         Assert.True(OrdersManager.Instance.isOrdersUnlocked());
         List<OneOrder> created = OrdersManager.Instance.generateNewOrders();
@@ -362,40 +400,40 @@ public class BuilderTests : GameTestBase
         List<OneOrder> orders = OrdersManager.Instance.getOrdersList();
         Assert.Equal(created.Count, orders.Count);
 
-        OneOrder first = orders[0];
-        Assert.Null(OrdersManager.Instance.sendOrder(first.orderId));
-        foreach (var item in first.products)
-            player.builder.barn.addProduct(item.productId, item.quantity);
-        Assert.NotNull(OrdersManager.Instance.sendOrder(first.orderId));
-        Assert.Null(player.builder.getOrder(first.orderId));
-        Assert.Equal(0, BarnManager.Instance.getBarnTotalProducts());
-        int crystals = player.crystals;
-        OrdersManager.Instance.collectCarReward();
-        Assert.Null(player.builder.orderReward);
-        Assert.Equal(crystals + first.crystals, player.crystals);
+        OneOrder order = orders[0];
+        Assert.Null(OrdersManager.Instance.sendOrder(order.orderId));
+        Assert.NotNull(player.builder.getOrder(order.orderId));
 
-        OneOrder second = orders[orders.Count - 1];
-        OrdersManager.Instance.cancelOrder(second.orderId);
-        OneOrder canceled = OrdersManager.Instance.getOrderStateById(second.orderId);
-        Assert.Equal(OrderState.CanceledOrder, canceled.state);
+        OrdersManager.Instance.cancelOrder(order.orderId);
+        Assert.Equal(OrderState.CanceledOrder, OrdersManager.Instance.getOrderStateById(order.orderId).state);
         OrdersManager.Instance.closeExpiredOrders();
-        Assert.NotNull(player.builder.getOrder(second.orderId));
-        player.builder.getOrder(second.orderId).canceledTime -= rules.config.cancelOrderWaitTime;
+        Assert.NotNull(player.builder.getOrder(order.orderId));
+        player.builder.getOrder(order.orderId).canceledTime -= rules.config.cancelOrderWaitTime;
         OrdersManager.Instance.closeExpiredOrders();
-        Assert.Null(player.builder.getOrder(second.orderId));
+        Assert.Null(player.builder.getOrder(order.orderId));
     }
 
     [Fact]
-    public void ACancelledOrderIsSpedUpForCrystals()
+    public void OnTheBoardACancelledOrderIsSpedUpAndANewOneTakesItsPlace()
     {
-        OrdersManager.Instance.saveGeneratedOrders(OrdersManager.Instance.generateNewOrders());
+        createMapConfig();
+        openScene();
+        OrdersRoute.showOrdersRoute(() => { });
+        OrdersPopUp board = find<OrdersPopUp>();
+        Engine.Run(120);
+        int count = OrdersManager.Instance.getOrdersList().Count;
         OneOrder order = OrdersManager.Instance.getOrdersList()[0];
-        OrdersManager.Instance.cancelOrder(order.orderId);
-        int price = OrdersManager.Instance.getOrderStateById(order.orderId).speedUpPrice;
-        Assert.True(price > 0);
-        OrdersManager.Instance.speedUpCanceledOrder(order.orderId, price);
-        Assert.Null(player.builder.getOrder(order.orderId));
-        Assert.Equal(100 - price, player.crystals);
+
+        board.pointers[order.orderId].button.onClick();
+        board.deleteOrderButton.onClick();
+        OneOrder canceled = OrdersManager.Instance.getOrderStateById(order.orderId);
+        Assert.Equal(OrderState.CanceledOrder, canceled.state);
+        Assert.True(canceled.speedUpPrice > 0);
+        board.speedUpButton.onClick();
+        Engine.Run(120);
+        Assert.Equal(100 - canceled.speedUpPrice, player.crystals);
+        Assert.Equal(count, OrdersManager.Instance.getOrdersList().Count);
+        Assert.DoesNotContain(OrdersManager.Instance.getOrdersList(), o => o.state == OrderState.CanceledOrder);
     }
 
     [Fact]
@@ -411,5 +449,105 @@ public class BuilderTests : GameTestBase
         Assert.False(FarmLevelManager.Instance.isTimeToLevelUp());
         Assert.Equal(BarnProductUnlockState.State.Available, FactoryManager.Instance.getAvailableFactoryProducts(0)[1].state);
         Assert.True(FieldsManager.Instance.getFieldState(3).isUnlocked);
+    }
+    // A finger on the icon: pressed, pulled up out of its scroll, held over each field in turn (a frame each), then lifted.
+    private static void dragOver(Component icon, WorldRenderer map, IEnumerable<FieldBuilding> fields)
+    {
+        Camera ui = NGUITools.FindCameraForLayer(icon.gameObject.layer);
+        UICamera.Press(icon.gameObject, icon.transform.position);
+        for (int i = 0; i < 2; i++)
+        {
+            UICamera.Drag(Vector2.up * 60, icon.transform.position);
+            Engine.Step();
+        }
+        foreach (var field in fields)
+        {
+            Vector3 over = map.input._camera.WorldToScreenPoint(field.transform.position);
+            over.z = ui.WorldToScreenPoint(icon.transform.position).z;
+            icon.transform.position = ui.ScreenToWorldPoint(over);
+            UICamera.Drag(Vector2.zero, icon.transform.position);
+            Engine.Step();
+        }
+        UICamera.Release();
+        Engine.Run(60);
+    }
+
+    [Fact]
+    public void TheTask9TutorialsPlantSpeedUpGatherAndSell()
+    {
+        var map = openMap();
+        Assert.True(BuilderTutorials.startTaskTutorial(TaskManager.Instance.getTaskById(9)));
+        Engine.Run(120);
+        var fields = BuilderTutorialUtilities.getVisibleFields(map);
+        Assert.Equal(2, fields.Count);
+
+        tap(map, fields[0]);
+        var grow = (FieldStartGrowingWidget)map.activeBuildingUI;
+        dragOver(grow.scrollView.grid.transform.GetChild(0).GetComponentInChildren<FieldStartGrowDraggableIcon>(), map, fields);
+        Assert.Equal(1, player.builder.getField(0).product);
+        Assert.Equal(1, player.builder.getField(1).product);
+        Engine.Run(120);
+
+        tap(map, fields[0]);
+        ((FieldSpeedUpWidget)map.activeBuildingUI).popupRendering.upgrateButton.onClick();
+        Engine.Run(120);
+        Assert.Equal(FieldGrowingPhase.Finished, fields[1].state.growingPhase);
+
+        tap(map, fields[0]);
+        var gather = (FieldGatherWidget)map.activeBuildingUI;
+        dragOver(gather.scrollView.grid.transform.GetChild(0).GetComponentInChildren<FieldGatherDraggableIcon>(), map, fields);
+        Assert.Equal(2, stock(1));
+        Assert.Equal(0, player.builder.getField(1).product);
+        Engine.Run(120);
+
+        tap(map, BuilderTutorialUtilities.getBuildingByType<BarnBuilding>(map));
+        find<BarnPopUp>().barnTable.transform.GetChild(0).GetComponentInChildren<GGButton>().onClick();
+        find<BarnSellItemMPopUp>().sellButton.onClick();
+        Engine.Run(120);
+        Assert.Equal(1, stock(1));
+        Assert.Equal(101, player.crystals);
+        Assert.Null(map.input.tutorialAllowClick);
+        Assert.Null(FieldDraggableIcon.hookDragStart);
+        Assert.False(FieldSpeedUpWidget.tutorialMode);
+        Assert.Null(BarnPopUp.hookOnPopUpCreated);
+        Assert.Null(Object.FindObjectOfType<BarnPopUp>());
+    }
+
+    [Fact]
+    public void TheTask19TutorialSendsItsOrderAndTheCarsRewardRaisesTheFarmLevel()
+    {
+        player.builder.barn.addProduct(1, 2);
+        var map = openMap();
+        Assert.True(BuilderTutorials.startTaskTutorial(TaskManager.Instance.getTaskById(19)));
+        Engine.Run(120);
+        OneOrder order = OrdersManager.Instance.getOrderStateById(2);
+        Assert.Equal(OrderState.ReadyForShipping, order.state);
+
+        var board = BuilderTutorialUtilities.getBuildingByType<OrdersBuilding>(map);
+        tap(map, board);
+        OrdersPopUp popUp = find<OrdersPopUp>();
+        popUp.pointers[2].button.onClick();
+        popUp.sendOrderButton.onClick();
+        Engine.Run(120);
+        Assert.Null(player.builder.getOrder(2));
+        Assert.Equal(0, stock(1));
+        Assert.NotNull(player.builder.orderReward);
+        Assert.Null(map.input.tutorialAllowClick);
+        Assert.Null(OrdersPopUp.hookOnOrderSelected);
+        Assert.False(OrdersPopUp.tutorialNoNewOrders);
+        Assert.Null(Object.FindObjectOfType<OrdersPopUp>());
+
+        tap(map, board);
+        find<OrdersDeliveryPopUp>().collectButton.onClick();
+        Engine.Run(300);
+        Assert.Null(player.builder.orderReward);
+        Assert.Equal(100 + order.crystals, player.crystals);
+        Assert.Equal(order.experience, player.experience);
+
+        // The order's experience reaches farm level 2: its pop-up follows, and closing it credits the level's crystals.
+        find<FarmLevelUpPopUp>().okButton.onClick();
+        Engine.Run(60);
+        Assert.Equal(2, FarmLevelManager.Instance.farmLevel);
+        Assert.Equal(105 + order.crystals, player.crystals);
     }
 }

@@ -23,12 +23,12 @@ using Sources.PopUps.LivesPopUp;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: the economy managers through their routes and pop-ups, on a local player at level 20 (no server).
-public class EconomyTests : GameTestBase
+// Issue 7: a local player at level 20 (no server) with the economy managers started as the loading tree starts them.
+public abstract class EconomyTestBase : GameTestBase
 {
     protected Player player;
 
-    public EconomyTests()
+    protected EconomyTestBase()
     {
         Translation.Instance.setSupportedLanguages(new List<string> { "en" });
         SecuredKeyValue.init("economy-tests");
@@ -39,6 +39,8 @@ public class EconomyTests : GameTestBase
             player.level.Add(10);
         Api.Instance.currentPlayer = player;
         initEconomy();
+        // The weekend sale goes by the real day of the week; it is kept out by its pause after a (seeming) last run.
+        KeyValue.writeLong("sale.lastEnd." + WeekendSaleInfo.SaleId, TimeUtilsMS.Now);
     }
 
     internal static void initEconomy()
@@ -75,10 +77,15 @@ public class EconomyTests : GameTestBase
         Engine.Run(30);
     }
 
-    private static List<PendingAction> queued()
+    protected static List<PendingAction> queued()
     {
         return ApiPendingActions.Instance.takePendingActions();
     }
+}
+
+// Issue 7: the economy managers through their routes and pop-ups.
+public class EconomyTests : EconomyTestBase
+{
 
     [Fact]
     public void CoinsBuyAnInnerProductAndShortCoinsOpenTheShopInstead()
@@ -362,43 +369,67 @@ public class EconomyTests : GameTestBase
     }
 }
 
-// Issue 7: real-money purchases against the game-server stand-in and the billing stand-in. The piggy bank is
-// bought, as its result needs no PurchasePopUp (whose inspector sprite lists are empty on the stand-in).
+// Issue 7: real-money purchases against the game-server stand-in and the billing stand-in.
 public class EconomyPaymentTests : ServerTestBase
 {
-    private bool? buyPiggyBank()
+    private int coinsBefore;
+
+    private bool? buy(string productId, System.Action onTheWay = null)
     {
         Assert.True(signIn());
+        coinsBefore = Api.Instance.currentPlayer.coins;
         EconomyTests.initEconomy();
         GameScene scene = EconomyTests.openScene();
         bool? paid = null;
-        scene.paymentRoute.startPaymentRoute(new PaymentRoute.Params(RefererCategory.PiggyEventPopUp) { product = ProductId.getInAppProduct(ProductId.InApp_PiggyBank) }, ok => paid = ok);
+        scene.paymentRoute.startPaymentRoute(new PaymentRoute.Params(RefererCategory.ChooseLevelScene) { product = ProductId.getInAppProduct(productId) }, ok => paid = ok);
+        onTheWay?.Invoke();
         wait(() => paid != null);
         return paid;
     }
 
-    [Fact]
-    public void RealMoneyPurchaseEndsUnpaidAndCreditsNothing()
-    {
-        Assert.False(buyPiggyBank());
-        Assert.Empty(serverPlayer(server).paymentHistory);
-        Assert.Equal(0, serverPlayer(server).piggyPass);
-    }
-
-    [Fact]
-    public void APaidPurchaseIsAcceptedAsPendingPaymentAndCredited()
+    private bool? buyPaid(string productId, System.Action onTheWay = null)
     {
         UnityEngine.Purchasing.StandInBilling.PayForTests = true;
         try
         {
-            Assert.True(buyPiggyBank());
+            return buy(productId, onTheWay);
         }
         finally
         {
             UnityEngine.Purchasing.StandInBilling.PayForTests = false;
         }
+    }
+
+    [Fact]
+    public void RealMoneyPurchaseEndsUnpaidAndCreditsNothing()
+    {
+        Assert.False(buy(ProductId.InApp_PiggyBank));
+        Assert.Empty(serverPlayer(server).paymentHistory);
+        Assert.Equal(0, serverPlayer(server).piggyPass);
+    }
+
+    // The piggy bank's buy-out has no result window.
+    [Fact]
+    public void APaidPurchaseIsAcceptedAsPendingPaymentAndCredited()
+    {
+        Assert.True(buyPaid(ProductId.InApp_PiggyBank));
         Assert.Single(serverPlayer(server).paymentHistory);
         Assert.Empty(serverPlayer(server).pendingPayments);
         Assert.Equal(1, serverPlayer(server).piggyPass);
+    }
+
+    [Fact]
+    public void APaidCoinsPackShowsItsResultWindowWhoseCoinsFlyIntoTheCounter()
+    {
+        PurchasePopUp popUp = null;
+        Assert.True(buyPaid(ProductId.InApp_Coins5, () =>
+        {
+            wait(() => (popUp = Object.FindObjectOfType<PurchasePopUp>()) != null);
+            popUp.continueButton.onClick(); // the coins fly, then the window closes
+        }));
+        Engine.Run(60);
+        Assert.True(popUp == null);
+        Assert.Equal(coinsBefore + 55, Api.Instance.currentPlayer.coins);
+        Assert.Equal(coinsBefore + 55, serverPlayer(server).coins);
     }
 }

@@ -30,7 +30,13 @@ public class Match3Tests : GameTestBase
     private Fruit fruit(int x, int y) => table.getCell2(x, y).fruit;
     private static int layers(Cell cell) => cell.activeLayers.Values.Sum();
 
-    // Rows top first: R G B Y V = colours, T = a green timer fruit at 2, # = a cell without a predefined fruit, . = no cell.
+    // Rows top first: R G B Y V = colours, the Specials below, # = a cell without a predefined fruit, . = no cell.
+    private static readonly Dictionary<char, string> Specials = new Dictionary<char, string>
+    {
+        { 'T', "[\"Green\",\"Timer\",\"Timer2\"]" }, { 'C', "[\"Red\",\"Collect1\"]" }, { 'M', "[\"Red\",\"MoveDown1\"]" },
+        { 'H', "[\"Blue\",\"Chameleon1\"]" }, { 'Q', "[\"Red\",\"MysteryCell\"]" },
+    };
+
     private static LevelInfo board(string[] rows, int moves, string tasks, string extra = "")
     {
         int h = rows.Length, w = rows[0].Length;
@@ -39,8 +45,8 @@ public class Match3Tests : GameTestBase
         var fruits = new List<string>();
         for (int row = 0; row < h; row++)
             for (int x = 0; x < w; x++)
-                if (names.ContainsKey(rows[row][x]) || rows[row][x] == 'T')
-                    fruits.Add("[[" + x + "," + (h - 1 - row) + "]," + (rows[row][x] == 'T' ? "[\"Green\",\"Timer\",\"Timer2\"]" : "[\"" + names[rows[row][x]] + "\"]") + "]");
+                if (names.ContainsKey(rows[row][x]) || Specials.ContainsKey(rows[row][x]))
+                    fruits.Add("[[" + x + "," + (h - 1 - row) + "]," + (Specials.TryGetValue(rows[row][x], out string s) ? s : "[\"" + names[rows[row][x]] + "\"]") + "]");
         string json = "{\"score\":[30,60,90],\"moves\":" + moves + ",\"size\":[" + w + "," + h + "],\"table\":[" + string.Join(",", table)
             + "],\"fruits\":[\"Red\",\"Green\",\"Blue\",\"Yellow\"],\"predefinedFruits\":[" + string.Join(",", fruits) + "],\"tasks\":" + tasks + extra + "}";
         return new LevelInfo(100, new JSONObject(json), 1);
@@ -331,5 +337,148 @@ public class Match3Tests : GameTestBase
         swipe(3, 2, 3, 1);
 
         Assert.DoesNotContain(table.cells, c => c.fruit != null && c.fruit.ID == corner);
+    }
+
+    // Board features by kind. On Rows, the swipe (3,1)<->(3,0) clears the reds (1,1),(2,1),(3,1).
+    // The same with a free cell at the top right (Corner) or beside the match (Side).
+    private static readonly string[] Corner = { "GBRG#", "RRBRY", "YRRGB", "GBGRY" }, Side = { "GBRGB", "RRBRY", "YRRG#", "GBGRY" };
+    private static readonly string Reds = aim("AimFruits", 30, "Red");
+
+    [Fact]
+    public void FindUnderBearIsCollectedOnceTheMatchBesideItClearsItsCover()
+    {
+        start(board(Rows, 10, aim("FindUnder", 1), ",\"findUnderLayer\":[[[2,0],1]],\"findUnder\":{\"on_start\":1}"));
+        Assert.Equal(FindUnderFeature.fruitType, fruit(2, 0).type);
+
+        swipe(3, 1, 3, 0);
+
+        Assert.Equal(0, layers(table.getCell2(2, 0)));
+        Assert.DoesNotContain(table.cells, c => c.fruit != null && c.fruit.type == FindUnderFeature.fruitType);
+        Assert.True(won);
+    }
+
+    [Fact]
+    public void RollOutSpreadsOverTheMatchAndBlackShellGrowsWhenNotHit()
+    {
+        start(board(Rows, 10, aim("RollOut", 3), ",\"rollOut\":[[[1,1],1]]"));
+        swipe(3, 1, 3, 0);
+        Assert.Equal(1, table.getCell2(2, 1).getLayer(RollOutFeature.LAYER_ID) * table.getCell2(3, 1).getLayer(RollOutFeature.LAYER_ID));
+        Assert.Equal(1, core.game_status.tasks.aimParts[0].remaining);
+
+        start(board(Corner, 10, Reds, ",\"blackShell\":[[[4,3],1]]"));
+        swipe(3, 1, 3, 0);
+        Assert.Equal(2, layers(table.getCell2(4, 3)));
+    }
+
+    [Fact]
+    public void CollectFruitBesideAMatchAndAnimalReachingItsExitAreCollected()
+    {
+        start(board(new[] { "GBRGB", "RRCRY", "YRRGB", "GBGRY" }, 10, aim("Collect1", 1), ",\"collect1\":{\"probability\":0,\"on_start\":false}"));
+        swipe(3, 1, 3, 0);
+        Assert.True(won);
+
+        // The animal at (2,3) falls one cell, onto the exit at (2,2).
+        won = false;
+        start(board(new[] { "GBMGB", "RRBRY", "YRRGB", "GBGRY" }, 10, aim("MoveDown1", 1),
+            ",\"moveDownLayer\":[[[2,2],1]],\"moveDown1\":{\"max_on_level\":1,\"max_on_table\":1,\"on_start\":0}"));
+        int animal = fruit(2, 3).ID;
+        swipe(3, 1, 3, 0);
+        Assert.True(won);
+        Assert.DoesNotContain(table.cells, c => c.fruit != null && c.fruit.ID == animal);
+    }
+
+    [Fact]
+    public void FullFruitCreatorHitBesideAMatchThrowsThreeFruitsOfItsColour()
+    {
+        // Three hits fill the creator; the next one throws three yellow fruits (the board and its refills hold none) and it
+        // starts filling again. Where they land is random: some may be matched at once, and counted by the aim.
+        start(board(new[] { "GBRGB", "RRBRG", "GRRB#", "BGBRG" }, 10, aim("AimFruits", 30, "Yellow"),
+            ",\"fruitCreator2\":[[[4,1],3]],\"fruits\":[\"Red\",\"Green\",\"Blue\"]"));
+
+        swipe(3, 1, 3, 0);
+
+        int yellow = table.cells.Count(c => c.fruit != null && c.fruit.color == color("Yellow"));
+        Assert.Equal(3, yellow + 30 - core.game_status.tasks.aimParts[0].remaining);
+        Assert.InRange(layers(table.getCell2(4, 1)), 1, 2);
+    }
+
+    [Fact]
+    public void ChocolateMakerPutsChocolateBesideItAndRollOutCreatorLeavesCarpetWhenCleared()
+    {
+        start(board(Corner, 10, Reds, ",\"chocolateMaker\":[[[4,3],1]]"));
+        swipe(3, 1, 3, 0);
+        int chocolate = core.algorithm.getExtension<Layers_AlgorithmExtension>(ChocolateFeature.AlgorithmExtensionId).rules.layerId;
+        Assert.Equal(1, table.getCell2(3, 3).getLayer(chocolate) + table.getCell2(4, 2).getLayer(chocolate));
+
+        start(board(Side, 10, aim("RollOut", 3), ",\"rollOutCreator\":[[[4,1],1]]"));
+        swipe(3, 1, 3, 0);
+        Cell creator = table.getCell2(4, 1);
+        Assert.Equal(1, creator.getLayer(RollOutFeature.LAYER_ID));
+        Assert.Equal(1, layers(creator));
+        Assert.NotNull(creator.fruit);
+    }
+
+    [Fact]
+    public void ColourEaterEatsItsColourAroundItThenJumps()
+    {
+        // The green eater sits on (6,1); its green neighbour (5,2) is eaten after the move.
+        start(board(new[] { "GBRGBYG", "RRBRYGB", "YRRGBYG", "GBGRYBY" }, 10, Reds, ",\"colorEater1\":[[[6,1],1]]"));
+        int eaten = fruit(5, 2).ID;
+
+        swipe(3, 1, 3, 0);
+
+        Assert.DoesNotContain(table.cells, c => c.fruit != null && c.fruit.ID == eaten);
+        Assert.Equal(0, layers(table.getCell2(6, 1)));
+        Assert.Equal(1, table.cells.Count(c => layers(c) > 0));
+    }
+
+    [Fact]
+    public void PortalPassesTheFruitAboveItToItsExit()
+    {
+        start(board(new[] { "GBRGB", "RRBRY", ".....", "YRRGB", "GBGRY" }, 10, Reds, ",\"portals\":[[[2,3],[2,1]]]"));
+        int above = fruit(2, 3).ID;
+
+        swipe(3, 1, 3, 0);
+
+        Assert.Equal(above, fruit(2, 1).ID);
+        Assert.Null(fruit(1, 1));
+    }
+
+    [Fact]
+    public void ChameleonSwitchesItsColourEachMove()
+    {
+        start(board(new[] { "HBRGB", "RRBRY", "YRRGB", "GBGRY" }, 10, Reds, ",\"chameleon1\":{\"probability\":0,\"on_start\":false}"));
+        Assert.Equal(color("Blue"), fruit(0, 3).color);
+
+        swipe(3, 1, 3, 0);
+
+        Assert.Equal(color("Orange"), fruit(0, 3).color);
+    }
+
+    [Fact]
+    public void TapSpawnsItsFruitsIntoItsColumnOnly()
+    {
+        start(board(Rows, 20, Reds, ",\"tap\":[[[2,3]," + FruitSpawnType.SPAWN_COLLECT1 + "]]"));
+        for (int i = 0; i < 10 && !table.cells.Any(c => c.fruit != null && c.fruit.type == Collect1Feature.FruitTypeId); i++)
+        {
+            GameMove next = core.findMoves.getAllPossibleMoves()[0];
+            swipe(next.swipe.x, next.swipe.y, next.to.x, next.to.y);
+        }
+
+        var spawned = Enumerable.Range(0, table.width * table.height).Where(i => table.cells[i]?.fruit?.type == Collect1Feature.FruitTypeId).ToList();
+        Assert.NotEmpty(spawned);
+        Assert.All(spawned, i => Assert.Equal(2, i % table.width));
+    }
+
+    [Fact]
+    public void MysteryFruitHitByAMatchTurnsIntoOneOfItsReplacements()
+    {
+        start(board(new[] { "GBRGB", "RRBRY", "YRRGB", "GBQRY" }, 10, Reds, ",\"mysteryCell\":{\"probability\":0,\"on_start\":false}"));
+
+        swipe(3, 1, 3, 0);
+
+        Cell cell = table.getCell2(2, 0);
+        Assert.NotEqual(MysteryCellFeature.FruitTypeId, cell.fruit?.type);
+        Assert.True(layers(cell) > 0 || cell.fruit.type != StandartFruitType.Normal);
     }
 }

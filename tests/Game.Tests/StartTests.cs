@@ -30,6 +30,7 @@ public class StartTests : GameTestBase
             launched = true;
             new GameObject("Launcher").AddComponent<Launcher>();
         }
+        Random.InitState(11); // the boards refill the same way from run to run
     }
 
     private static T find<T>() where T : Object => Object.FindObjectOfType<T>();
@@ -48,18 +49,23 @@ public class StartTests : GameTestBase
         return find<T>();
     }
 
-    // The player accepts the terms and taps through the welcome dialog.
-    private static LevelScene firstLaunch()
+    // The player taps through the welcome dialog on the map, then level 1 opens.
+    private static LevelScene welcome(ChooseLevelScene map)
     {
-        launch();
-        popUp<TermsOfServicePopUp>().buttonAccept.signalOnClick.Invoke();
-        var map = scene<ChooseLevelScene>();
         for (int i = 0; i < 100 && GameScene.activeScene == map; i++)
         {
             map.dialogViewer.buttonSkip.signalOnClick.Invoke();
             Engine.Run(30);
         }
         return scene<LevelScene>();
+    }
+
+    // The player accepts the terms and taps through the welcome dialog.
+    private static LevelScene firstLaunch()
+    {
+        launch();
+        popUp<TermsOfServicePopUp>().buttonAccept.signalOnClick.Invoke();
+        return welcome(scene<ChooseLevelScene>());
     }
 
     // The player swipes the best move on the board until the level is over.
@@ -109,13 +115,7 @@ public class StartTests : GameTestBase
         Assert.False(Api.Instance.isOnline);
         Engine.Run(120);
         Assert.IsType<ChooseLevelScene>(GameScene.activeScene);
-
-        for (int i = 0; i < 100 && GameScene.activeScene == map; i++)
-        {
-            map.dialogViewer.buttonSkip.signalOnClick.Invoke();
-            Engine.Run(30);
-        }
-        Assert.Equal(1, scene<LevelScene>().manager.level_info.levelId);
+        Assert.Equal(1, welcome(map).manager.level_info.levelId);
     }
 
     [Fact]
@@ -159,10 +159,19 @@ public class StartTests : GameTestBase
     {
         levelOneDone();
         launch();
+        scene<LoadingScene>();
         var map = scene<ChooseLevelScene>();
         Assert.Null(find<TermsOfServicePopUp>());
         Assert.Null(map._params.customRoute);
-        Assert.True(Engine.RunUntil(() => find<Tutorial>() != null, 600));
+
+        // The routes before it pass; the level-2 tutorial route tells its dialog, then points at the tasks button.
+        Assert.True(Engine.RunUntil(() => map.dialogViewer.gameObject.activeSelf, 600));
+        for (int i = 0; i < 100 && find<Tutorial>() == null; i++)
+        {
+            map.dialogViewer.buttonSkip.signalOnClick.Invoke();
+            Engine.Run(30);
+        }
+        Assert.NotNull(find<Tutorial>());
     }
 
     [Fact]
@@ -207,6 +216,35 @@ public class StartTests : GameTestBase
         play(level);
         scene<Sources.scenes.BonusCollectionScene>();
         Assert.Equal(2, bonus.getNextLevelId());
+    }
+
+    [Fact]
+    public void WithTheServerTheStartSignsInOnlineDeliversTheWinAndAResetStartsAgainFromLevelOne()
+    {
+        var server = new GameServer.GameServerHost();
+        server.Start(new System.Uri(GameConfig.ApiUrl).Port);
+        try
+        {
+            var level = firstLaunch();
+            Assert.True(Api.Instance.isOnline);
+            play(level);
+            scene<ChooseLevelScene>();
+            launch();
+            scene<LoadingScene>();
+            var map = scene<ChooseLevelScene>();
+            Assert.Single(server.getPlayerByDevice(ApiUserId.getUserDeviceId()).level);
+
+            ResetProgressRoute.startResetProgressRoute(map, () => { });
+            popUp<MessagePopUp>().yesButton.signalOnClick.Invoke();
+            scene<LoadingScene>();
+            map = scene<ChooseLevelScene>();
+            Assert.Empty(server.getPlayerByDevice(ApiUserId.getUserDeviceId()).level);
+            Assert.Equal(1, welcome(map).manager.level_info.levelId);
+        }
+        finally
+        {
+            server.Stop();
+        }
     }
 }
 

@@ -48,6 +48,7 @@ public class WorldTests : GameTestBase
         Engine.Run(2);
         TaskManager.Instance.init();
         BuilderManager.Instance.init();
+        Random.InitState(9); // the heroes' idle walks and the butterflies repeat from run to run
     }
 
     private void done(int taskId, int serverId = 0)
@@ -69,20 +70,25 @@ public class WorldTests : GameTestBase
             .dictionary.dictionary["alice"] = portrait.gameObject;
     }
 
-    private static ChooseLevelScene openMap()
+    private static ChooseLevelScene openMap(List<float> progress = null)
     {
         ChooseLevelScene opened = null;
         bool ready = false;
-        LoadingTaskExecutor.execute(ChooseLevelScene.getLoadingTask(new ChooseLevelScene.Params(), s => opened = s), () => ready = true);
+        LoadingTaskExecutor.execute(ChooseLevelScene.getLoadingTask(new ChooseLevelScene.Params(), s => opened = s),
+            p => progress?.Add(p), () => ready = true);
         Assert.True(Engine.RunUntil(() => ready, 600));
         Engine.Run(2);
         return opened;
     }
 
-    // The scene file points the map at the scene's task viewer (placeholders get one each).
+    // The scene holds one map and one task viewer pointing at each other; placeholders made a blank one for each field.
     private static ChooseLevelScene link(ChooseLevelScene scene)
     {
+        Object.Destroy(scene.worldRenderer.actionViewer.gameObject);
+        Object.Destroy(scene.actionViewer.worldRenderer.gameObject);
         scene.worldRenderer.actionViewer = scene.actionViewer;
+        scene.actionViewer.worldRenderer = scene.worldRenderer;
+        Engine.Run(1);
         return scene;
     }
 
@@ -128,8 +134,11 @@ public class WorldTests : GameTestBase
     public void TheFarmIsDrawnFromTheCompletedTasksForThePlayerAndForAFriend()
     {
         done(1);
-        var scene = openMap();
+        var progress = new List<float>();
+        var scene = openMap(progress);
         WorldRenderer map = scene.worldRenderer;
+
+        Assert.Equal(progress.OrderBy(p => p), progress);
 
         Assert.Equal("clean", map.world.stateGroups["loc1-yard"].currentState);
         Assert.Equal("default", map.world.stateGroups["loc1-fence"].currentState);
@@ -296,8 +305,8 @@ public class WorldTests : GameTestBase
         ended = false;
         TasksNewDayRoute.route(scene, () => ended = true);
         readDialog(scene.dialogViewer, () => Object.FindObjectOfType<CompleteDayPopUp>() != null);
-        close(Object.FindObjectOfType<CompleteDayPopUp>());
-        close(find<NewDayPopUp>());
+        Object.FindObjectOfType<CompleteDayPopUp>().continueButton.signalOnClick.Invoke();
+        Assert.NotNull(find<NewDayPopUp>());
         readDialog(scene.dialogViewer, () => ended);
 
         Assert.Equal(1, player.finishedDay);
@@ -342,7 +351,7 @@ public class WorldTests : GameTestBase
     }
 
     [Fact]
-    public void ABubbleDialogFollowsItsHeroAndEnds()
+    public void ABubbleDialogShowsTheHerosPhraseAndEnds()
     {
         addHeroPrefabs();
         var scene = link(openMap());
@@ -364,7 +373,7 @@ public class WorldTests : GameTestBase
         var phrase = new SerDialogPhrase { text = "Hi {name}, *1*look*1*|**at {dog}", isTranslated = true };
         var parser = new MDialogPhraseParser(phrase);
 
-        Assert.Equal("[884a05]Hi Ann, [-][098200]look[-][098200][-][884a05]at Rex[-]".Replace("[098200][-]", ""), parser.getFullPhrase());
+        Assert.Equal("[884a05]Hi Ann, [-][098200]look[-][884a05]at Rex[-]", parser.getFullPhrase());
         Assert.Equal(1, parser.getPause("Hi Ann, look".Length + 1));
         Assert.Equal("[884a05]Hi A[-]", parser.getFormattedPhrase(4));
     }

@@ -1,0 +1,55 @@
+namespace Game.Tests;
+
+using System.Linq;
+using System.Reflection;
+using Sources.Economics.Boosters;
+using UnityEngine;
+using Xunit;
+
+// The level tutorials (LevelTutorial_*, registered in LevelScene.Tutorials) on LevelScene opened as the game opens it
+// (StartTests' first launch and map), the player's moves made by touch on the board (MouseInput). The name puts them with the
+// start tests, first in the process (StartTestsFirst): the game can start only before Match3Tests registers the features.
+public class LevelTutorialStartTests : GameTestBase
+{
+    private static T startTests<T>(string name, params object[] args) =>
+        (T)typeof(StartTests).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, args);
+
+    private static Tutorial[] overlays() => Object.FindObjectsOfType<Tutorial>();
+
+    // A touch pressed on one cell and dragged to the next, in the frame of the board's input.
+    private static void touch(LevelScene level, Point from, Point to)
+    {
+        Transform input = level.user_input.transform;
+        Vector3 a = input.TransformPoint(level._animation.pointToPoint((Vector2)from)), b = input.TransformPoint(level._animation.pointToPoint((Vector2)to));
+        UICamera.Press(level.user_input.gameObject, a);
+        UICamera.Drag(b - a, b);
+        UICamera.Release();
+    }
+
+    private static void touchAnyMove(LevelScene level)
+    {
+        GameMove move = level.manager.findMoves.getAllPossibleMoves().First();
+        touch(level, move.swipe, move.to);
+    }
+
+    [Fact]
+    public void LevelOneTutorialLetsOnlyItsMoveThroughThenCirclesTheAimsUntilContinue()
+    {
+        LevelScene level = startTests<LevelScene>("firstLaunch");
+        ShuffleMatch3Core core = level.manager;
+        Assert.True(Engine.RunUntil(() => overlays().Length == 1, 600));
+
+        GameMove other = core.findMoves.getAllPossibleMoves().First(m => m.swipe.x != 3 && m.to.x != 3);
+        touch(level, other.swipe, other.to);
+        Assert.Equal(20, core.game_status.moves);
+
+        touch(level, new Point(3, 6), new Point(3, 5));
+        Assert.Equal(19, core.game_status.moves);
+        Assert.True(Engine.RunUntil(() => overlays().Any(o => o.overlay.uipanel.baseClipRegion.z > 0), 600));
+
+        overlays().Last().content.girl.continueButton.signalOnClick.Invoke();
+        Assert.True(Engine.RunUntil(() => overlays().Length == 0, 300));
+        touchAnyMove(level);
+        Assert.Equal(18, core.game_status.moves);
+    }
+}
