@@ -1,8 +1,8 @@
 // Stand-in for the game's server (not rebuilt here), written for this project's client (src/Api*.cs).
 // HTTP on 127.0.0.1: players kept in memory by device id (and social id), with the pending actions
 // they send applied through the game's own PendingAction classes; sessions, friends, requests,
-// payments, planned pushes and one daily bonus a day. A wrong device token, a wrong session token, an unknown payment or
-// transaction are refused ("success": false).
+// payments, planned pushes, one daily bonus a day and the cross-promotion list that the host is given.
+// A wrong device token, a wrong session token, an unknown payment or transaction are refused ("success": false).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,6 +50,9 @@ namespace GameServer
         private Thread _thread;
 
         public int Port { get; private set; }
+
+        // The cross-promotion list sent with each sign-in ({"zones": {zone: [game ids]}, "games": {id: game}}), none if null.
+        public JSONObject promo;
 
         // port 0 takes a free one.
         public void Start(int port)
@@ -237,6 +240,8 @@ namespace GameServer
             data.set("a_token", acc.aToken);
             data.set("pricelist", _pricelistJson);
             data.set("backendEvents", new JSONArray());
+            if (promo != null)
+                data.set("promo", promo);
             reply.set("data", data);
             reply.set("player", playerJson(acc));
             return reply;

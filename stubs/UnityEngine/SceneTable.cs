@@ -79,6 +79,9 @@ namespace UnityEngine
             { "BonusCollectionScene.prizes", () => Count("Prize", 3) },
             { "GrowUpEventBar.gifts", () => Count("Gift", 3) },
             { "GrowUpEventBar.giftsAnimations", () => Count("Gift", 3) },
+            { "FarmFriendsPopUp.tabsSprites", () => Count("Tab", 2) },
+            { "OneFarmMessage.mesagesPossibleIcons", () => Count("Message", 4) },
+            { "PlayerAvatarPopUp.allButtons", () => Count("Avatar", 6) },
             // A StateLayout's states: the names of the enums that the editor offers it; a state shows and hides nothing here.
             { "StateLayout.variants", () => AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                 .Where(t => t.IsEnum && t.GetCustomAttributes(false).Any(a => a.GetType().Name == "StateLayoutEnum"))

@@ -69,6 +69,17 @@ public class BuilderTests : GameTestBase
         ExperienceManager.Instance.init();
         rules = RulesManager.Instance.rules;
         BuilderManager.Instance.init();
+        // Inspector lists of the orders and level-up pop-ups, until the stand-in's table holds them.
+        SceneTable.Lists.TryAdd("OrdersPopUp.pointers", () => names("Pointer", OrdersManager.MAX_ORDERS));
+        SceneTable.Lists.TryAdd("OrdersPopUp.productsList", () => names("Product", 9));
+        SceneTable.Lists.TryAdd("OrdersPopUp.activeHeroPossiblePhotos", () => names("Hero", OrdersManager.MAX_HEROES));
+        SceneTable.Lists.TryAdd("OrdersOnePointer.allHeroesList", () => names("Hero", OrdersManager.MAX_HEROES));
+        SceneTable.Lists.TryAdd("FarmLevelUpPopUp.levelUpSpritesPlaces", () => names("Place", 6));
+    }
+
+    private static IEnumerable<string> names(string name, int count)
+    {
+        return System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, count), i => name + i);
     }
 
     private BarnProduct product(int id)
@@ -187,7 +198,16 @@ public class BuilderTests : GameTestBase
         LoadingTaskExecutor.execute(ChooseLevelScene.getLoadingTask(new ChooseLevelScene.Params()), () => opened = true);
         Assert.True(Engine.RunUntil(() => opened, 600));
         Engine.Run(30);
-        return ((ChooseLevelScene)GameScene.activeScene).worldRenderer;
+        var map = ((ChooseLevelScene)GameScene.activeScene).worldRenderer;
+        // The field widgets' prefabs that the scene file gives the map, until the stand-in's table holds prefab fields.
+        var grow = Resources.Load<FieldStartGrowingWidget>("FieldStartGrowingWidget");
+        grow.scrollView.prefabSingleDraggableIcon = Resources.Load<FieldStartGrowDraggableIcon>("FieldStartGrowDraggableIcon").gameObject;
+        var gather = Resources.Load<FieldGatherWidget>("FieldGatherWidget");
+        gather.scrollView.prefabSingleDraggableIcon = Resources.Load<FieldGatherDraggableIcon>("FieldGatherDraggableIcon").gameObject;
+        map.prefabFieldStartGrowing = grow.gameObject;
+        map.prefabFieldGather = gather.gameObject;
+        map.prefabFieldSpeedUp = Resources.Load<FieldSpeedUpWidget>("FieldSpeedUpWidget").gameObject;
+        return map;
     }
 
     private static void tap(WorldRenderer map, BuildingBase building)
@@ -450,6 +470,7 @@ public class BuilderTests : GameTestBase
         Assert.Equal(BarnProductUnlockState.State.Available, FactoryManager.Instance.getAvailableFactoryProducts(0)[1].state);
         Assert.True(FieldsManager.Instance.getFieldState(3).isUnlocked);
     }
+
     // A finger on the icon: pressed, pulled up out of its scroll, held over each field in turn (a frame each), then lifted.
     private static void dragOver(Component icon, WorldRenderer map, IEnumerable<FieldBuilding> fields)
     {

@@ -32,6 +32,8 @@ public abstract class EconomyTestBase : GameTestBase
     {
         Translation.Instance.setSupportedLanguages(new List<string> { "en" });
         SecuredKeyValue.init("economy-tests");
+        // A test against the server stand-in leaves the process in online mode (the game never leaves it); these run offline.
+        typeof(ApiOnline).GetField("is_online", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Api.relogin();
         ApiPendingActions.Instance.init();
         player = new Player { coins = 100, level = new List<int>(), created = TimeUtilsMS.Now, isLocalTime = true };

@@ -1,7 +1,10 @@
 namespace Game.Tests;
 
 using System.Collections.Generic;
+using System.Linq;
 using Sources.Backend.PendingActions;
+using Sources.Economics.Lives;
+using Sources.Platform.CrossPromo.Routes;
 using Sources.Platform.Analytics;
 using Sources.Platform.Pushes;
 using Sources.Platform.Social;
@@ -15,7 +18,7 @@ public class SocialTestScene : GameScene
 {
 }
 
-// Issue 10: friends and requests, pushes, analytics and the rate prompt, against the game-server stand-in.
+// Issue 10: friends and requests, pushes, analytics, cross-promotion, the rate and like prompts and the profile, against the game-server stand-in.
 public class SocialTests : ServerTestBase
 {
     public SocialTests()
@@ -24,6 +27,56 @@ public class SocialTests : ServerTestBase
         FriendsManager.relogin();
         RequestsManager.relogin();
         RequestsManager.Instance.init();
+    }
+
+    private static T popUp<T>() where T : PopUp
+    {
+        T found = null;
+        Assert.True(wait(() => (found = Object.FindObjectOfType<T>()) != null), "no " + typeof(T).Name);
+        Engine.Run(2);
+        return found;
+    }
+
+    // The game's icons (avatars...), from the prefab that the loading loads first.
+    private static void loadIcons()
+    {
+        LoadingTaskExecutor.execute(LoadGame.getPrefabLoadingTask(), () => { });
+        Assert.True(Engine.RunUntil(() => GlobalIconStorage.Instance != null, 30));
+    }
+
+    // The requests waiting for the other player on the server.
+    private static List<RequestInfo> requestsOf((string playerId, string token) other)
+    {
+        var body = new JSONObject();
+        body.set("token", other.token);
+        body.set("playerId", other.playerId);
+        body.set("data", new JSONObject());
+        return JSONArray.read<RequestInfo>(post("/play/player/", body).getObject("player").getArray("requests"));
+    }
+
+    // The other player becomes a friend through an accepted friend request.
+    private static void befriend((string playerId, string token) other)
+    {
+        RequestsManager.Instance.acceptRequest(requestFrom(other, RequestType.FriendRequest));
+        Assert.True(wait(() => FriendsManager.Instance.gameFriends.Exists(p => p.playerId == other.playerId)));
+    }
+
+    // The server promotes these games (by custom id) in its pop-up zone; their images are asked of the server itself.
+    private void setPromo(params string[] customIds)
+    {
+        var games = new JSONObject();
+        var ids = new List<object>();
+        foreach (string id in customIds)
+        {
+            string image = GameConfig.ApiUrl + "/promo/" + id + ".png";
+            games.set(id, new JSONObject(@"{""title"":""" + id + @""",""description"":""d"",""image"":""" + image + @""",""bigImage"":""" + image
+                + @""",""customId"":""" + id + @""",""package"":{""androidPackage"":""com.example." + id + @"""}}"));
+            ids.Add(id);
+        }
+        server.promo = new JSONObject();
+        server.promo.set("zones", new JSONObject());
+        server.promo.getObject("zones").set("popup", new JSONArray(ids));
+        server.promo.set("games", games);
     }
 
     private static SocialTestScene openScene()
@@ -189,12 +242,7 @@ public class SocialTests : ServerTestBase
         Assert.Empty(serverPlayer(server).requests);
         Assert.False(RequestsManager.Instance.canSendRequest(RequestType.SendLives, other.playerId));
         Assert.True(RequestsManager.Instance.canSendRequest(RequestType.AskLives, other.playerId));
-        var reply = new JSONObject();
-        reply.set("token", other.token);
-        reply.set("playerId", other.playerId);
-        reply.set("data", new JSONObject());
-        List<RequestInfo> received = JSONArray.read<RequestInfo>(post("/play/player/", reply).getObject("player").getArray("requests"));
-        Assert.Equal(RequestType.SendLives, Assert.Single(received).type);
+        Assert.Equal(RequestType.SendLives, Assert.Single(requestsOf(other)).type);
     }
 
     [Fact]
@@ -266,5 +314,218 @@ public class SocialTests : ServerTestBase
         Assert.True(showsAt(25));
         player.level = new List<int>(new int[9]);
         Assert.False(showsAt(40));
+    }
+
+    [Fact]
+    public void CrossPromoPopUpListsTheGamesTheServerPromotes()
+    {
+        setPromo("farm-two", "zoo-rescue");
+        Assert.True(signIn());
+        var scene = openScene();
+        bool ended = false;
+
+        CrossPromoRoute.showPromo(scene, () => ended = true);
+
+        var popUp = popUp<CrossPromoPopUp>();
+        Assert.Equal(2, popUp.itemList.GetComponentsInChildren<CrossPromoViewer>().Length);
+        Assert.False(ended);
+        popUp.popUpBackground.signalOnClose.Invoke();
+        Assert.True(ended);
+    }
+
+    [Fact]
+    public void ZooPromoOpensFromLevel26OnceAndSavesWhenItWasShown()
+    {
+        setPromo("zoo-rescue");
+        Assert.True(signIn());
+        var scene = openScene();
+        Api.Instance.currentPlayer.level = new List<int>(new int[24]);
+        bool ended = false;
+        СustomCrossPromoRoute.miniRoute(scene, new MiniRouteParams { freshStart = true }, () => ended = true);
+        Assert.True(ended);
+
+        Api.Instance.currentPlayer.level.Add(0);
+        ended = false;
+        СustomCrossPromoRoute.miniRoute(scene, new MiniRouteParams { freshStart = true }, () => ended = true);
+        var popUp = popUp<Sources.PopUps.ZooCrossPromoPopUp.ZooCrossPromoPopUp>();
+        Assert.InRange(KeyValue.readLong("ZooCrossPromoPopUpTimestamp"), TimeUtilsMS.Now - 60000, TimeUtilsMS.Now);
+        popUp.popUpBackground.signalOnClose.Invoke();
+        Assert.True(ended);
+
+        Engine.Run(60);
+        СustomCrossPromoRoute.miniRoute(scene, new MiniRouteParams { freshStart = true }, () => { });
+        Engine.Run(5);
+        Assert.Null(Object.FindObjectOfType<Sources.PopUps.ZooCrossPromoPopUp.ZooCrossPromoPopUp>());
+    }
+
+    [Fact]
+    public void LikePromptComesOnceBetweenLevelsAndSavesTheLike()
+    {
+        var scene = openScene();
+        Api.Instance.currentPlayer.level = new List<int>(new int[15]);
+        bool ended = false;
+        LikeMiniRoute.miniRoute(scene, new MiniRouteParams { freshStart = true }, () => ended = true);
+        Assert.True(ended);
+
+        var args = new MiniRouteParams();
+        ended = false;
+        LikeMiniRoute.miniRoute(scene, args, () => ended = true);
+        var popUp = popUp<MessagePopUp>();
+        Assert.True(args.likePopUpWasJustShown && LikeGamePopUp.isShown() && !LikeGamePopUp.isLiked());
+        popUp.continueButton.signalOnClick.Invoke();
+
+        Assert.True(ended && LikeGamePopUp.isLiked());
+        Assert.False(LikeMiniRoute.isTimeToShow(new MiniRouteParams()));
+    }
+
+    [Fact]
+    public void AvatarPickedInThePopUpReachesThePlayerAndTheServer()
+    {
+        Assert.True(signIn());
+        var scene = openScene();
+        Sources.PopUps.PlayerAvatarPopUp.PlayerAvatarPopUp.createPopUp(scene);
+        var popUp = popUp<Sources.PopUps.PlayerAvatarPopUp.PlayerAvatarPopUp>();
+
+        popUp.allButtons[3].avatar.signalOnClick.Invoke();
+
+        Assert.Equal(3, Api.Instance.currentPlayer.avatar);
+        requestFriends();
+        Assert.Equal(3, serverPlayer(server).avatar);
+    }
+
+    [Fact]
+    public void LanguageChosenInThePopUpIsSavedAndApplied()
+    {
+        Assert.True(signIn());
+        Translation.saveLanguage("en");
+        Translation.Instance.setSupportedLanguages(new List<string> { "en", "ru" });
+        Translation.resetLanguage();
+        var scene = openScene();
+        Sources.PopUps.LanguageSettingPopUp.LanguageSettingPopUp.createPopUp(scene);
+        OneLanguageButton russian = popUp<Sources.PopUps.LanguageSettingPopUp.LanguageSettingPopUp>().defaultLanguage;
+        russian.languageToSet = OneLanguageButton.Language.ru;
+
+        russian.GetComponent<GGButton>().signalOnClick.Invoke();
+
+        Assert.Equal("ru", PlayerPrefs.GetString("uc_lang"));
+        Assert.Equal("ru", Translation.Instance.language);
+        Translation.saveLanguage("en");
+        Translation.resetLanguage();
+    }
+
+    [Fact]
+    public void ALifeSentByAFriendIsTakenInTheFriendsPopUp()
+    {
+        var other = otherPlayer("giving-device");
+        Assert.True(signIn());
+        LifeManager.Instance.init();
+        LifeManager.Instance.useLife();
+        requestFrom(other, RequestType.SendLives);
+        bool loaded = false;
+        FriendsManager.Instance.ensureFriendsLoaded(() => loaded = true);
+        Assert.True(wait(() => loaded));
+        loadIcons();
+        openScene();
+        FarmFriendsRoute.startRoute(null, () => { });
+        var popUp = popUp<Sources.PopUps.FarmFriendsPopUp.FarmFriendsPopUp>();
+
+        Assert.Single(popUp.messagesGrid.GetComponentsInChildren<Sources.PopUps.FarmFriendsPopUp.OneFarmMessage>()).acceptLifeButton.signalOnClick.Invoke();
+
+        Assert.Equal(LifeManager.MAX_LIVES, LifeManager.Instance.lifeQuantity);
+        requestFriends();
+        Assert.Empty(serverPlayer(server).requests);
+    }
+
+    [Fact]
+    public void LifeSentToAFriendFromThePopUpArrivesAndTheFriendIsNotAskedAgainWithinFourHours()
+    {
+        var other = otherPlayer("friend-device");
+        Assert.True(signIn());
+        befriend(other);
+        loadIcons();
+        openScene();
+        FarmFriendsRoute.startRoute(null, () => { });
+        var popUp = popUp<Sources.PopUps.FarmFriendsPopUp.FarmFriendsPopUp>();
+        var row = popUp.friendsGrid.GetComponentsInChildren<Sources.PopUps.FarmFriendsPopUp.OneFarmFriend>().Single(r => r.friend.playerId == other.playerId);
+
+        row.buttonSendLife.signalOnClick.Invoke();
+
+        Assert.True(wait(() => requestsOf(other).Exists(r => r.type == RequestType.SendLives)));
+        RequestsManager.Instance.init();
+        Assert.False(RequestsManager.Instance.canSendRequest(RequestType.SendLives, other.playerId));
+        Assert.True(RequestsManager.Instance.canSendRequest(RequestType.AskLives, other.playerId));
+        long fiveHoursAgo = TimeUtilsMS.Now - TimeUtilsMS.hoursToMs(5);
+        KeyValue.writeString("requests.sent", @"{""pairs"":[[""" + (int)RequestType.SendLives + "::" + other.playerId + @"""," + fiveHoursAgo + "]]}");
+        RequestsManager.Instance.init();
+        Assert.True(RequestsManager.Instance.canSendRequest(RequestType.SendLives, other.playerId));
+    }
+
+    [Fact]
+    public void AnEmptyNameIsNotOfferedThePopUpFillsTheDefault()
+    {
+        Assert.True(signIn());
+        Api.Instance.currentPlayer.farmName = "Farm";
+        var scene = openScene();
+        ChangePlayerNamePopUp.createPopUp(scene, ChangePlayerNamePopUp.Mode.ChangePetName);
+        var popUp = popUp<ChangePlayerNamePopUp>();
+        Assert.Equal("Dog", popUp.searchInput.value);
+
+        popUp.okButton.signalOnClick.Invoke();
+
+        requestFriends();
+        Assert.Equal("Dog", serverPlayer(server).petName);
+        Assert.Equal("Farm", serverPlayer(server).farmName);
+    }
+
+    [Fact]
+    public void ClosingTheMergePopUpCancelsTheSignInMergeAndKeepsTheDevicePlayer()
+    {
+        otherPlayer("old-phone", Facebook.Unity.StandInGraph.UserId);
+        Assert.True(signIn());
+        string me = Api.Instance.currentPlayer.playerId;
+        var scene = openScene();
+        bool? loggedIn = null;
+        SocialLoginRoute.logIn(scene, success => loggedIn = success);
+        var popUp = popUp<MergeProfilesPopUp>();
+
+        popUp.popUpBackground.signalOnClose.Invoke();
+
+        Assert.True(wait(() => loggedIn != null));
+        Assert.Equal(me, Api.Instance.currentPlayer.playerId);
+        Assert.Equal(me, serverPlayer(server).playerId);
+        Assert.Null(serverPlayer(server).verifiedServiceId);
+        Assert.False(SocialEnsureProfilesMergedRoute.isProfileMerged(ApiAuth.getFbData()));
+    }
+
+    [Fact]
+    public void TheFacebookAvatarSignsInFirstAndTheChoiceStaysOpen()
+    {
+        Assert.True(signIn());
+        loadIcons();
+        var scene = openScene();
+        Sources.PopUps.PlayerAvatarPopUp.PlayerAvatarPopUp.createPopUp(scene);
+        var popUp = popUp<Sources.PopUps.PlayerAvatarPopUp.PlayerAvatarPopUp>();
+
+        popUp.allButtons[0].avatar.signalOnClick.Invoke();
+
+        Assert.True(wait(() => serverPlayer(server).verifiedServiceId == "fb:" + Facebook.Unity.StandInGraph.UserId));
+        Assert.True(ApiAuth.Instance.isSocialLoggedIn);
+        Assert.False(popUp.hideStarted);
+    }
+
+    [Fact]
+    public void DecliningTheResetKeepsTheProgress()
+    {
+        Assert.True(signIn());
+        ApiLevel.Instance.setLevelScore(1, 100, 0);
+        var scene = openScene();
+        bool ended = false;
+        ResetProgressRoute.startResetProgressRoute(scene, () => ended = true);
+
+        popUp<MessagePopUp>().noButton.signalOnClick.Invoke();
+
+        Assert.True(ended);
+        requestFriends();
+        Assert.Equal(new List<int> { 100 }, serverPlayer(server).level);
     }
 }

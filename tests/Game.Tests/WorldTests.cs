@@ -14,6 +14,7 @@ using Sources.World.Dialogs.Viewer;
 using Sources.World.Map.Butterflies;
 using Sources.World.Map.Config;
 using Sources.World.Map.MainCharacters;
+using Sources.World.Map.MainCharacters.Actions;
 using Sources.World.Map.Viewer;
 using Sources.World.Map.Walking;
 using Sources.World.Tasks;
@@ -62,7 +63,10 @@ public class WorldTests : GameTestBase
         var alice = Resources.Load<AliceHero3D>("Alice");
         alice.walkContorller.heroTrack = TrackHeroType.MainHero;
         MapConfig.Instance.heroes.dictionary["Alice"] = alice.gameObject;
-        MapConfig.Instance.heroes.dictionary["Butterfly"] = Resources.Load<ButterflyController>("Butterfly").gameObject;
+        MapConfig.Instance.heroes.dictionary["Dog"] = Resources.Load<DogHero3D>("Dog").gameObject;
+        var butterfly = Resources.Load<ButterflyController>("Butterfly");
+        butterfly._materials = new[] { Resources.Load<Material>("butterfly") };
+        MapConfig.Instance.heroes.dictionary["Butterfly"] = butterfly.gameObject;
         var portrait = Resources.Load<MDialogHero>("alice");
         portrait.heroName = "Alice";
         portrait.mapHeroID = "Alice";
@@ -379,8 +383,9 @@ public class WorldTests : GameTestBase
     }
 
     [Fact]
-    public void HeroesWalkToATargetReactToATappedObjectAndButterfliesFindTheFlowers()
+    public void HeroesWalkToATargetActReactToATappedObjectAndButterfliesFindTheFlowers()
     {
+        done(1); // the dog comes with task 1
         addHeroPrefabs();
         WorldRenderer map = link(openMap()).worldRenderer;
         Hero3D alice = map.heroesController.getVisibleHero("Alice");
@@ -402,6 +407,10 @@ public class WorldTests : GameTestBase
         map.input.processClick(screenPoint(map, "flowers-1"));
         Assert.True(alice.isBusy());
         Assert.True(Engine.RunUntil(() => Vector3.Distance(alice.walkContorller.isoTr.Position, new Vector3(2, 0, 0)) < 0.1f, 1200));
+        IHeroAction.Result? slept = null;
+        map.heroesController.getVisibleHero("Dog").runHeroActionByName("Sleep", new HeroActionParameter(), r => slept = r);
+        Assert.True(Engine.RunUntil(() => slept != null, 600));
+        Assert.Equal(IHeroAction.Result.Success, slept);
         var butterflies = Object.FindObjectsOfType<ButterflyController>();
         Assert.InRange(butterflies.Length, 1, 3);
         Assert.All(butterflies, b => Assert.Equal(ClickActionCategory.Flowers, b._occupied_spot.clickAction.customAnimationAction));

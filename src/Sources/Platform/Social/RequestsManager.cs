@@ -1,7 +1,7 @@
 /*
  * Requests between players (friend request, ask for a life, send a life). Incoming ones arrive in
  * the player's data; accepting acts on the request's type and closes it, cancelling only closes it
- * (a CloseRequestPendingAction). A request of one type goes to one player once a day.
+ * (a CloseRequestPendingAction). A request of one type goes to one player once in a RequestsHistory interval (4 h).
  */
 using System.Collections.Generic;
 using Sources.Backend.PendingActions;
@@ -15,7 +15,6 @@ namespace Sources.Platform.Social
     public class RequestsManager
     {
         private const string STORAGE_SENT = "requests.sent";
-        private const long RESEND_INTERVAL_MS = 24L * 3600 * 1000;
 
         private static RequestsManager _instance;
         public static RequestsManager Instance
@@ -28,11 +27,11 @@ namespace Sources.Platform.Social
             _instance = null;
         }
 
-        private JSONObject _sent = new JSONObject();
+        private RequestsHistory _sent = new RequestsHistory();
 
         public void init()
         {
-            _sent = new JSONObject(KeyValue.readString(STORAGE_SENT, "{}"));
+            _sent = JSONObject.read<RequestsHistory>(new JSONObject(KeyValue.readString(STORAGE_SENT, "{}")));
         }
 
         public List<RequestInfo> getIncomingRequests()
@@ -42,13 +41,13 @@ namespace Sources.Platform.Social
 
         public bool canSendRequest(RequestType type, string playerId)
         {
-            return TimeUtilsMS.Now - _sent.getLong((int)type + ":" + playerId) >= RESEND_INTERVAL_MS;
+            return _sent.canSendRequest(type, playerId);
         }
 
         public void sendRequest(RequestType type, string playerId)
         {
-            _sent.set((int)type + ":" + playerId, TimeUtilsMS.Now);
-            KeyValue.writeString(STORAGE_SENT, _sent.ToString());
+            _sent.onRequestSent(type, playerId);
+            KeyValue.writeString(STORAGE_SENT, _sent.toJSON().ToString());
             ApiFriends.Instance.sendRequest(type, playerId, success => { });
         }
 
