@@ -62,7 +62,8 @@ namespace UnityEngine
         }
 
         // Inspector-filled lists of the prefabs, "Class.field[.field]" -> the names of their entries: an entry's string field
-        // holds the name, an int field its index, a GameObject field the prefab of that name (Prefabs).
+        // holds the name, an int field its index, an enum field the value of that name,
+        // a GameObject field the prefab of that name (Prefabs).
         public static readonly Dictionary<string, Func<IEnumerable<string>>> Lists = new Dictionary<string, Func<IEnumerable<string>>>
         {
             { "GlobalIconStorage.extensions.prefabs", () => new[] { "CoreShuffleMatch3", "StandartCombinations", "TimerFruit" }
@@ -73,6 +74,7 @@ namespace UnityEngine
             { "FruitSprites.Sound_Pop", () => Count("Pop", 9) },
             { "GlobalIconStorage.avatars", () => Count("Avatar", 6) },
             { "StartingBoosterPanel.boosterButtons", () => Count("Booster", 3) },
+            { "BoosterPanel.boosters", () => new[] { "Bomb", "Stripes" } },
             { "LevelPopUp.aimsIcons", () => Count("Aim", 4) },
             { "LevelPopUp.bonusCollectionGifts", () => Count("Gift", 3) },
             { "BonusCollectionScene.levelButtons", () => Count("Level", 8) },

@@ -214,6 +214,7 @@ namespace UnityEngine
                 foreach (var f in SerializedFields.Fields(e))
                     if (f.FieldType == typeof(string)) f.SetValue(entry, n);
                     else if (f.FieldType == typeof(int)) f.SetValue(entry, list.Count);
+                    else if (f.FieldType.IsEnum && Enum.IsDefined(f.FieldType, n)) f.SetValue(entry, Enum.Parse(f.FieldType, n));
                     else if (f.FieldType == typeof(GameObject))
                         f.SetValue(entry, Build(n, SceneTable.Prefabs.TryGetValue(n, out string[] c) ? c : new string[0], true));
                 Fill(entry, owner, depth + 1);

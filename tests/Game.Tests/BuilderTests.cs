@@ -471,22 +471,21 @@ public class BuilderTests : GameTestBase
         Assert.True(FieldsManager.Instance.getFieldState(3).isUnlocked);
     }
 
-    // A finger on the icon: pressed, pulled up out of its scroll, held over each field in turn (a frame each), then lifted.
+    // A finger on the icon: pressed, pulled up out of its scroll, moved over each field in turn (a frame each), then lifted.
     private static void dragOver(Component icon, WorldRenderer map, IEnumerable<FieldBuilding> fields)
     {
         Camera ui = NGUITools.FindCameraForLayer(icon.gameObject.layer);
         UICamera.Press(icon.gameObject, icon.transform.position);
-        for (int i = 0; i < 2; i++)
-        {
-            UICamera.Drag(Vector2.up * 60, icon.transform.position);
-            Engine.Step();
-        }
+        UICamera.Drag(Vector2.up * 60, icon.transform.position);
+        Engine.Step();
+        float from = ui.WorldToScreenPoint(icon.transform.position).y;
+        UICamera.Drag(Vector2.up * 60, icon.transform.position);
+        Engine.Step();
+        float scale = (ui.WorldToScreenPoint(icon.transform.position).y - from) / 60;
         foreach (var field in fields)
         {
-            Vector3 over = map.input._camera.WorldToScreenPoint(field.transform.position);
-            over.z = ui.WorldToScreenPoint(icon.transform.position).z;
-            icon.transform.position = ui.ScreenToWorldPoint(over);
-            UICamera.Drag(Vector2.zero, icon.transform.position);
+            Vector3 delta = map.input._camera.WorldToScreenPoint(field.transform.position) - ui.WorldToScreenPoint(icon.transform.position);
+            UICamera.Drag(delta / scale, icon.transform.position);
             Engine.Step();
         }
         UICamera.Release();

@@ -52,4 +52,32 @@ public class LevelTutorialStartTests : GameTestBase
         touchAnyMove(level);
         Assert.Equal(18, core.game_status.moves);
     }
+
+    [Fact]
+    public void ShovelTutorialCirclesTheShovelThenLetsItClearOnlyTheChainedPiece()
+    {
+        startTests<LevelScene>("firstLaunch");
+        Assert.True(Engine.RunUntil(() => overlays().Length == 1, 600));
+        for (int id = 1; id < 9; id++)
+            LevelManager.Instance.setLevelScore(id, 100, 0);
+        LevelManager.Instance.openChooseLevelScene();
+        Assert.True(Engine.RunUntil(() => GameScene.activeScene is ChooseLevelScene && GameScene.activeScene.isActive, 600));
+        Engine.Run(300);
+        LevelScene level = startTests<LevelScene>("playFromMap", GameScene.activeScene, 9);
+        Table table = level.manager.algorithm.table;
+        Assert.True(Engine.RunUntil(() => overlays().Any(o => o.overlay.uipanel.baseClipRegion.z > 0), 600));
+
+        var shovel = level.panel.boosterPanel.getBoosterButton(Booster.Bomb);
+        Assert.True(shovel.isUnlimited);
+        shovel.signalOnClick.Invoke(Booster.Bomb);
+        Engine.Run(60);
+        int below = table.getCell2(0, 3).fruit.ID;
+        touch(level, new Point(0, 3), new Point(0, 3));
+        Assert.Equal(below, table.getCell2(0, 3).fruit.ID);
+
+        touch(level, new Point(0, 4), new Point(0, 4));
+        Assert.Equal(0, table.getCell2(0, 4).activeLayers.Values.Sum());
+        Assert.Equal(24, level.manager.game_status.moves);
+        Assert.True(Engine.RunUntil(() => overlays().Length == 0, 600));
+    }
 }
