@@ -84,10 +84,35 @@ namespace UnityEngine
             { "FarmFriendsPopUp.tabsSprites", () => Count("Tab", 2) },
             { "OneFarmMessage.mesagesPossibleIcons", () => Count("Message", 4) },
             { "PlayerAvatarPopUp.allButtons", () => Count("Avatar", 6) },
+            { "OrdersPopUp.pointers", () => Count("Pointer", 10) },
+            { "OrdersPopUp.productsList", () => Count("Product", 9) },
+            { "OrdersPopUp.activeHeroPossiblePhotos", () => Count("Hero", 10) },
+            { "OrdersOnePointer.allHeroesList", () => Count("Hero", 10) },
+            { "FarmLevelUpPopUp.levelUpSpritesPlaces", () => Count("Place", 6) },
+            { "PurchasePopUp.purchaseIconSprites", () => Count("Icon", 9) },
+            { "PurchasePopUp.purchaseStatusAllIcons", () => Count("Status", 2) },
+            { "DailyBonusPopUp.prizeIcons", () => Count("Prize", 2) },
+            { "DailyBonusPopUp.jackpotList", () => Count("Jackpot", 5) },
+            { "Wheel.categoryIcons", () => Count("Category", 8) },
+            { "CrystalsPopUp.rows", () => Count("Row", 7) },
             // A StateLayout's states: the names of the enums that the editor offers it; a state shows and hides nothing here.
             { "StateLayout.variants", () => AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                 .Where(t => t.IsEnum && t.GetCustomAttributes(false).Any(a => a.GetType().Name == "StateLayoutEnum"))
                 .SelectMany(Enum.GetNames).Distinct() },
+        };
+
+        // Prefab GameObject fields, "Class.field[.field]" -> the classes of the prefab's root components (a nested key names a
+        // field of a field).
+        public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>
+        {
+            { "WorldRenderer.prefabFieldStartGrowing", new[] { "FieldStartGrowingWidget" } },
+            { "WorldRenderer.prefabFieldGather", new[] { "FieldGatherWidget" } },
+            { "WorldRenderer.prefabFieldSpeedUp", new[] { "FieldSpeedUpWidget" } },
+            { "WorldRenderer.prefabBuildingTimer", new[] { "BuildingTimer" } },
+            { "WorldRenderer.prefabEditingArrow", new[] { "EditingArrow" } },
+            { "WorldRenderer.prefabFarmNameLabel", new[] { "UILabel" } },
+            { "FieldStartGrowingWidget.scrollView.prefabSingleDraggableIcon", new[] { "FieldStartGrowDraggableIcon" } },
+            { "FieldGatherWidget.scrollView.prefabSingleDraggableIcon", new[] { "FieldGatherDraggableIcon" } },
         };
 
         static readonly string[] FruitColors = { "Special", "Green", "Yellow", "Violet", "Orange", "Red", "Blue", "Pink" };

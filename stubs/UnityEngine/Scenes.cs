@@ -175,6 +175,13 @@ namespace UnityEngine
             filling.Add(target.GetType());
             try { FillFields(target, owner, depth, path ?? target.GetType().Name); }
             finally { filling.RemoveAt(filling.Count - 1); }
+            foreach (var e in SceneTable.PrefabFields.Where(e => e.Key.StartsWith(target.GetType().Name + ".")))
+            {
+                string[] p = e.Key.Split('.');
+                object o = target;
+                for (int i = 1; i < p.Length - 1 && o != null; i++) o = o.GetType().GetField(p[i])?.GetValue(o);
+                o?.GetType().GetField(p[p.Length - 1])?.SetValue(o, Build(p[p.Length - 1], e.Value, true));
+            }
             (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
 

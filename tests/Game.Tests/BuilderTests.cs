@@ -69,18 +69,8 @@ public class BuilderTests : GameTestBase
         ExperienceManager.Instance.init();
         rules = RulesManager.Instance.rules;
         BuilderManager.Instance.init();
-        // Inspector lists of the orders and level-up pop-ups, until the stand-in's table holds them.
-        SceneTable.Lists.TryAdd("OrdersPopUp.pointers", () => names("Pointer", OrdersManager.MAX_ORDERS));
-        SceneTable.Lists.TryAdd("OrdersPopUp.productsList", () => names("Product", 9));
-        SceneTable.Lists.TryAdd("OrdersPopUp.activeHeroPossiblePhotos", () => names("Hero", OrdersManager.MAX_HEROES));
-        SceneTable.Lists.TryAdd("OrdersOnePointer.allHeroesList", () => names("Hero", OrdersManager.MAX_HEROES));
-        SceneTable.Lists.TryAdd("FarmLevelUpPopUp.levelUpSpritesPlaces", () => names("Place", 6));
     }
 
-    private static IEnumerable<string> names(string name, int count)
-    {
-        return System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, count), i => name + i);
-    }
 
     private BarnProduct product(int id)
     {
@@ -199,14 +189,6 @@ public class BuilderTests : GameTestBase
         Assert.True(Engine.RunUntil(() => opened, 600));
         Engine.Run(30);
         var map = ((ChooseLevelScene)GameScene.activeScene).worldRenderer;
-        // The field widgets' prefabs that the scene file gives the map, until the stand-in's table holds prefab fields.
-        var grow = Resources.Load<FieldStartGrowingWidget>("FieldStartGrowingWidget");
-        grow.scrollView.prefabSingleDraggableIcon = Resources.Load<FieldStartGrowDraggableIcon>("FieldStartGrowDraggableIcon").gameObject;
-        var gather = Resources.Load<FieldGatherWidget>("FieldGatherWidget");
-        gather.scrollView.prefabSingleDraggableIcon = Resources.Load<FieldGatherDraggableIcon>("FieldGatherDraggableIcon").gameObject;
-        map.prefabFieldStartGrowing = grow.gameObject;
-        map.prefabFieldGather = gather.gameObject;
-        map.prefabFieldSpeedUp = Resources.Load<FieldSpeedUpWidget>("FieldSpeedUpWidget").gameObject;
         return map;
     }
 
