@@ -60,6 +60,8 @@ namespace Facebook.Unity
         public static readonly List<Dictionary<string, object>> Feed = new List<Dictionary<string, object>>();
         public static readonly List<KeyValuePair<string, Dictionary<string, object>>> AppEvents = new List<KeyValuePair<string, Dictionary<string, object>>>();
 
+        // The player closes the log-in dialog: the next log-ins answer "cancelled" (tests set it).
+        public static bool CancelLogIn;
         public static string UserId => Environment.GetEnvironmentVariable("FB_STANDIN_USER_ID") ?? "1000";
         public static string UserName => Environment.GetEnvironmentVariable("FB_STANDIN_USER_NAME") ?? "Local Player";
 
@@ -162,6 +164,11 @@ namespace Facebook.Unity
             if (!IsInitialized)
             {
                 callback?.Invoke(new Result(null, "FB.Init has not been called"));
+                return;
+            }
+            if (StandInGraph.CancelLogIn)
+            {
+                callback?.Invoke(new Result(null, null, true));
                 return;
             }
             var token = AccessToken.CurrentAccessToken;

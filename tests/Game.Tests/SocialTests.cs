@@ -129,6 +129,25 @@ public class SocialTests : ServerTestBase
     }
 
     [Fact]
+    public void ACancelledFacebookSignInLeavesThePlayerUnlinked()
+    {
+        Assert.True(signIn());
+        var scene = openScene();
+        Facebook.Unity.StandInGraph.CancelLogIn = true;
+        try
+        {
+            Assert.False(facebookLogIn(scene));
+        }
+        finally
+        {
+            Facebook.Unity.StandInGraph.CancelLogIn = false;
+        }
+
+        Assert.False(ApiAuth.Instance.isSocialLoggedIn);
+        Assert.True(string.IsNullOrEmpty(serverPlayer(server).verifiedServiceId));
+    }
+
+    [Fact]
     public void ProfileMergeKeepsThePlayerChosenInThePopUp()
     {
         var other = otherPlayer("old-phone", Facebook.Unity.StandInGraph.UserId);
