@@ -87,16 +87,6 @@ public class BuilderTests : GameTestBase
         Api.Instance.notifyPlayerUpdated();
     }
 
-    private static GameScene openScene()
-    {
-        GameScene opened = null;
-        bool done = false;
-        LoadingTaskExecutor.execute(GameScene.getOpenSceneLoadingTask<GameScene>("GameScene", scene => opened = scene), () => done = true);
-        Assert.True(Engine.RunUntil(() => done, 60));
-        Engine.Run(2);
-        return opened;
-    }
-
     private static T find<T>() where T : Object
     {
         Engine.Run(10);

@@ -57,16 +57,6 @@ public abstract class EconomyTestBase : GameTestBase
         PiggyEventManager.Instance.init(); GrowUpEventManager.Instance.init(); DailyBonusManager.Instance.init(); BonusCollectionManager.Instance.init();
     }
 
-    internal static GameScene openScene()
-    {
-        GameScene opened = null;
-        bool done = false;
-        LoadingTaskExecutor.execute(GameScene.getOpenSceneLoadingTask<GameScene>("GameScene", scene => opened = scene), () => done = true);
-        Assert.True(Engine.RunUntil(() => done, 60));
-        Engine.Run(2);
-        return opened;
-    }
-
     protected static T find<T>() where T : Object
     {
         Engine.Run(5);

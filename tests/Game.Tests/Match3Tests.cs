@@ -35,6 +35,7 @@ public class Match3Tests : GameTestBase
     {
         { 'T', "[\"Green\",\"Timer\",\"Timer2\"]" }, { 'C', "[\"Red\",\"Collect1\"]" }, { 'M', "[\"Red\",\"MoveDown1\"]" },
         { 'H', "[\"Blue\",\"Chameleon1\"]" }, { 'Q', "[\"Red\",\"MysteryCell\"]" },
+        { 'S', "[\"Spiral\",\"Spiral\"]" }, { 'E', "[\"BeeColor\",\"Bee\"]" },
     };
 
     private static LevelInfo board(string[] rows, int moves, string tasks, string extra = "")
@@ -480,5 +481,114 @@ public class Match3Tests : GameTestBase
         Cell cell = table.getCell2(2, 0);
         Assert.NotEqual(MysteryCellFeature.FruitTypeId, cell.fruit?.type);
         Assert.True(layers(cell) > 0 || cell.fruit.type != StandartFruitType.Normal);
+    }
+
+    private void shovel(int x, int y)
+    {
+        core.boosters.useBooster(Booster.Bomb);
+        core.input.click(new PointPtr(new Point(x, y)));
+        waitAnimation();
+    }
+
+    [Fact]
+    public void BlockingLayersGoByTheirOwnRules()
+    {
+        // Grate on a matched cell goes, its fruit with it; gum, shell and the spiral fruit go as neighbours (gum leaves its
+        // fruit); rock beside the match stays and goes only when hit itself.
+        start(board(new[] { "GBRGB", "R##RY", "SRRGB", "GBGRY" }, 10, aim("Shell", 2),
+            ",\"grate\":[[[2,1],1]],\"gum\":[[[4,1],1]],\"shell\":[[[1,2],1]],\"rock\":[[[2,2],1]],\"spiral\":{\"probability\":0,\"on_start\":false}"));
+        int gummed = fruit(4, 1).ID, spiral = fruit(0, 1).ID;
+        Assert.Equal(SpiralFeature.FruitTypeId, fruit(0, 1).type);
+
+        swipe(3, 1, 3, 0);
+
+        Assert.Equal(0, layers(table.getCell2(2, 1)));
+        Assert.Equal(0, layers(table.getCell2(4, 1)));
+        Assert.Equal(gummed, fruit(4, 1).ID);
+        Assert.Equal(0, layers(table.getCell2(1, 2)));
+        Assert.Equal(1, core.game_status.tasks.aimParts[0].remaining);
+        Assert.DoesNotContain(table.cells, c => c.fruit != null && c.fruit.ID == spiral);
+        Assert.Equal(1, layers(table.getCell2(2, 2)));
+
+        shovel(2, 2);
+        Assert.Equal(0, layers(table.getCell2(2, 2)));
+    }
+
+    [Fact]
+    public void ColourBetonBesideAMatchGoesOnlyWhenTheMatchHasItsColour()
+    {
+        string[] rows = { "GBRGB", "R###Y", "#RRG#", "G#GRY" };
+        start(board(rows, 10, Reds, ",\"redBeton\":[[[4,1],1]],\"blueBeton\":[[[0,1],1]],\"greenBeton\":[[[1,0],1]],"
+            + "\"yellowBeton\":[[[1,2],1]],\"orangeBeton\":[[[2,2],1]],\"violetBeton\":[[[3,2],1]]"));
+
+        swipe(3, 1, 3, 0);
+
+        Assert.Equal(0, layers(table.getCell2(4, 1)));
+        foreach (var p in new[] { (0, 1), (1, 0), (1, 2), (2, 2), (3, 2) })
+            Assert.Equal(1, layers(table.getCell2(p.Item1, p.Item2)));
+    }
+
+    [Fact]
+    public void HoneyUnderAMatchIsCountedAndABeeLeavesHoneyWhereItIsHit()
+    {
+        start(board(new[] { "GBRGB", "RRBRY", "YRRGB", "GBGRE" }, 10, aim("Honey", 2), ",\"honey\":[[[2,1],1],[[0,3],1]],"
+            + "\"beeHoney\":{\"probability\":0,\"on_start\":false}"));
+
+        swipe(3, 1, 3, 0);
+        Assert.Equal(0, layers(table.getCell2(2, 1)));
+        Assert.Equal(1, core.game_status.tasks.aimParts[0].remaining);
+
+        shovel(4, 0);
+        Assert.Equal(1, table.getCell2(4, 0).getLayer(HoneyFeature.LayerId));
+    }
+
+    [Fact]
+    public void BigFindUnderIsFoundOnlyOnceItsCoverIsGone()
+    {
+        // The big piece lies under (1..2, 0..1); the match crosses its top half, the cover on (1,0) still shields it.
+        start(board(Rows, 10, aim("FindUnderBig", 1), ",\"findUnderBig\":[[[[1,1],[2,1],[1,0],[2,0]],1]],"
+            + "\"findUnderBigCover\":[[[1,0],1]]"));
+        int big = core.algorithm.getExtension<Layers_AlgorithmExtension>(FindUnderBigFeature.AlgorithmExtensionId).rules.layerId;
+
+        swipe(3, 1, 3, 0);
+        Assert.NotNull(table.getCell2(2, 1).getMultiLayer(big));
+        Assert.Equal(1, core.game_status.tasks.aimParts[0].remaining);
+
+        shovel(1, 0);
+        Assert.Equal(0, table.getCell2(1, 0).getLayer(FindUnderBigCoverLayerFeature.LayerId));
+        shovel(2, 0);
+        Assert.Null(table.getCell2(2, 1).getMultiLayer(big));
+        Assert.True(won);
+    }
+
+    [Fact]
+    public void PlateTurnsItsFourFruitsAfterAMove()
+    {
+        start(board(new[] { "GBRGBYG", "RRBRYGB", "YRRGBYG", "GBGRYBY" }, 10, Reds, ",\"plate\":[[[[5,3],[5,2],[6,2],[6,3]],1]]"));
+        int[] before = { fruit(5, 3).ID, fruit(5, 2).ID, fruit(6, 2).ID, fruit(6, 3).ID };
+
+        swipe(3, 1, 3, 0);
+
+        Assert.Equal(before, new[] { fruit(5, 2).ID, fruit(6, 2).ID, fruit(6, 3).ID, fruit(5, 3).ID });
+    }
+
+    [Fact]
+    public void FlyingLadybirdsMoveAfterAMoveAndActOnTheCellTheyLeave()
+    {
+        // Positive: the fruit it leaves is detonated. Negative: the cell it leaves gets a replacement (a layer or a spiral).
+        start(board(Rows, 10, Reds, ",\"positiveFlying\":[[[4,3],1]]"));
+        int left = fruit(4, 3).ID;
+        swipe(3, 1, 3, 0);
+        Assert.Equal(0, layers(table.getCell2(4, 3)));
+        Assert.Equal(1, table.cells.Count(c => c.getLayer(core.algorithm.getExtension<Layers_AlgorithmExtension>(PositiveFlyingFeature.AlgorithmExtensionId).rules.layerId) > 0));
+        Assert.DoesNotContain(table.cells, c => c.fruit != null && c.fruit.ID == left);
+
+        start(board(Rows, 10, Reds, ",\"negativeFlying\":[[[4,3],1]]"));
+        int negative = core.algorithm.getExtension<Layers_AlgorithmExtension>(NegativeFlyingFeature.AlgorithmExtensionId).rules.layerId;
+        swipe(3, 1, 3, 0);
+        Cell old = table.getCell2(4, 3);
+        Assert.Equal(0, old.getLayer(negative));
+        Assert.Equal(1, table.cells.Count(c => c.getLayer(negative) > 0));
+        Assert.True(layers(old) > 0 || old.fruit.type == SpiralFeature.FruitTypeId);
     }
 }

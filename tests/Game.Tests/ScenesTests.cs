@@ -27,16 +27,6 @@ public class PopUpB : PopUp
 
 public class ScenesTests : GameTestBase
 {
-    private static T open<T>(string name) where T : GameScene
-    {
-        T opened = null;
-        bool done = false;
-        LoadingTaskExecutor.execute(GameScene.getOpenSceneLoadingTask<T>(name, scene => opened = scene), () => done = true);
-        Assert.True(Engine.RunUntil(() => done, 60));
-        Engine.Run(2);
-        return opened;
-    }
-
     private static T openPopUp<T>(GameScene parent, string name) where T : PopUp
     {
         T opened = null;
@@ -48,7 +38,7 @@ public class ScenesTests : GameTestBase
     [Fact]
     public void ScenesSwitchThroughTheLoadingSceneAndBack()
     {
-        var first = open<SceneA>("SceneA");
+        var first = openScene<SceneA>("SceneA");
         Assert.Same(first, GameScene.activeScene);
         Assert.True(first.isActive);
         Assert.Equal(1, first.fullyVisible);
@@ -60,7 +50,7 @@ public class ScenesTests : GameTestBase
         Assert.IsType<LoadingScene>(GameScene.activeScene);
         Assert.True(first.destroyedByReplace);
 
-        var second = open<SceneB>("SceneB");
+        var second = openScene<SceneB>("SceneB");
 
         Assert.Same(second, GameScene.activeScene);
         Assert.True(first == null);
@@ -71,7 +61,7 @@ public class ScenesTests : GameTestBase
     [Fact]
     public void PopUpsStackAboveTheSceneAndCloseThroughTheOverlay()
     {
-        var scene = open<SceneA>("SceneA");
+        var scene = openScene<SceneA>("SceneA");
         int opened = 0;
         scene.signalOnPopUpOpened.AddListener(() => opened++);
 
@@ -95,7 +85,7 @@ public class ScenesTests : GameTestBase
     [Fact]
     public void APopUpOfTheWrongTypeIsRefused()
     {
-        var scene = open<SceneA>("SceneA");
+        var scene = openScene<SceneA>("SceneA");
 
         PopUpA opened = null;
         PopUp.openPopUp<PopUpA>(scene, "PopUpB", popUp => opened = popUp);
@@ -113,7 +103,7 @@ public class ScenesTests : GameTestBase
     [Fact]
     public void MessagePopUpShowsItsTextAndRunsItsButtonCallback()
     {
-        var scene = open<SceneA>("SceneA");
+        var scene = openScene<SceneA>("SceneA");
         MessagePopUp popUp = null;
         int clicked = 0;
         MessagePopUp.createPopUp(scene, "NoInternetPopUp",
@@ -132,7 +122,7 @@ public class ScenesTests : GameTestBase
     [Fact]
     public void MiniRoutesRunInOrderAndStopWhenAStepDoesNotCallBack()
     {
-        var scene = open<SceneA>("SceneA");
+        var scene = openScene<SceneA>("SceneA");
         var steps = new List<string>();
         bool finished = false;
         MiniRoute step(string name, bool goOn) => (s, args, callback) => { steps.Add(name); if (goOn) callback(); };
