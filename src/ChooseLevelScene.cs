@@ -210,6 +210,7 @@ public class ChooseLevelScene : GameScene
         actionViewer.signalOnTaskFinished.AddListener(onTaskFinished);
         actionViewer.hookOnTaskFinished = TutorialManager.onTaskFinished;
 
+        dialogViewer.worldRenderer = worldRenderer;
         dialogViewer.signalOnDialogStarted.AddListener(onDialogStarted);
         dialogViewer.signalOnDialogFinished.AddListener(onDialogFinished);
         

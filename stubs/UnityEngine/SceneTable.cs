@@ -95,6 +95,8 @@ namespace UnityEngine
             { "DailyBonusPopUp.jackpotList", () => Count("Jackpot", 5) },
             { "Wheel.categoryIcons", () => Count("Category", 8) },
             { "CrystalsPopUp.rows", () => Count("Row", 7) },
+            { "CompleteDayPopUp.possibleBoosterSprites", () => AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
+                .Where(t => t.IsEnum && t.Name == "Booster").SelectMany(Enum.GetNames) },
             // A StateLayout's states: the names of the enums that the editor offers it; a state shows and hides nothing here.
             { "StateLayout.variants", () => AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                 .Where(t => t.IsEnum && t.GetCustomAttributes(false).Any(a => a.GetType().Name == "StateLayoutEnum"))
