@@ -50,6 +50,7 @@ public class WorldTests : GameTestBase
         TaskManager.Instance.init();
         BuilderManager.Instance.init();
         Random.InitState(9); // the heroes' idle walks and the butterflies repeat from run to run
+        WorldHerosController.isTurnedOff = false;
     }
 
     private void done(int taskId, int serverId = 0)
@@ -331,7 +332,9 @@ public class WorldTests : GameTestBase
         var calls = new List<string>();
         viewer.signalOnDialogFinished.AddListener(() => calls.Add("finished"));
 
-        // The tutorial's welcome dialog; its callback starts the next one, whose first phrase turns Alice to the yard.
+        // The tutorial's welcome dialog (idle heroes held as TutorialManager.showDialog does); its callback starts the next
+        // one, whose first phrase turns Alice to the yard.
+        WorldHerosController.isTurnedOff = true;
         viewer.startDialog(WorldHolder.Instance.dialogs.getDialog("welcome-intro"), ok =>
         {
             calls.Add("intro " + ok);
