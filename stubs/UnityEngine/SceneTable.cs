@@ -89,6 +89,10 @@ namespace UnityEngine
             { "OrdersPopUp.activeHeroPossiblePhotos", () => Count("Hero", 10) },
             { "OrdersOnePointer.allHeroesList", () => Count("Hero", 10) },
             { "FarmLevelUpPopUp.levelUpSpritesPlaces", () => Count("Place", 6) },
+            { "AnimalHousePopUp.animalsList", () => Count("Animal", 6) },
+            { "AnimalHousePopUp.animalsBackgroundsList", () => Count("Background", 6) },
+            { "FactoryPopUp.shelves", () => Count("Shelf", 4) },
+            { "FactoryPopUp.boxesPosition", () => Count("Box", 6) },
             { "PurchasePopUp.purchaseIconSprites", () => Count("Icon", 9) },
             { "PurchasePopUp.purchaseStatusAllIcons", () => Count("Status", 2) },
             { "DailyBonusPopUp.prizeIcons", () => Count("Prize", 2) },
@@ -115,7 +119,15 @@ namespace UnityEngine
             { "WorldRenderer.prefabFarmNameLabel", new[] { "UILabel" } },
             { "FieldStartGrowingWidget.scrollView.prefabSingleDraggableIcon", new[] { "FieldStartGrowDraggableIcon" } },
             { "FieldGatherWidget.scrollView.prefabSingleDraggableIcon", new[] { "FieldGatherDraggableIcon" } },
+            { "FactoryPopUp.prefabBox", new[] { "FactoryBoxItem" } },
+            { "FactoryChooseProductPanel.prefabProductInfo", new[] { "FactoryProductIngredients" } },
+            { "FactoryChooseProductPanel.scrollView.prefabSingleDraggableIcon", new[] { "FactoryDraggableIcon" } },
         };
+
+        // Classes that a scene or pop-up holds once: a field of one of them is made before its siblings are filled, and a field of
+        // that class further down points at it.
+        public static readonly HashSet<string> Single = new HashSet<string>
+            { "WorldRenderer", "TasksActionViewer", "MainDialogViewer", "AnimalHouseAnimations", "FactoryBoxAnimations" };
 
         static readonly string[] FruitColors = { "Special", "Green", "Yellow", "Violet", "Orange", "Red", "Blue", "Pink" };
 

@@ -169,12 +169,17 @@ namespace UnityEngine
 
         // The classes being filled: a field of one of them gets no placeholder further down (no endless loops).
         static readonly List<Type> filling = new List<Type>();
+        // What a field further down points at, as in a prefab: the components being filled, and their fields of a class that
+        // a scene holds once (SceneTable.Single).
+        static readonly List<Component> shared = new List<Component>();
 
         internal static void Fill(object target, GameObject owner, int depth, string path = null)
         {
             filling.Add(target.GetType());
+            int mark = shared.Count;
+            if (target is Component self) shared.Add(self);
             try { FillFields(target, owner, depth, path ?? target.GetType().Name); }
-            finally { filling.RemoveAt(filling.Count - 1); }
+            finally { filling.RemoveAt(filling.Count - 1); shared.RemoveRange(mark, shared.Count - mark); }
             foreach (var e in SceneTable.PrefabFields.Where(e => e.Key.StartsWith(target.GetType().Name + ".")))
             {
                 string[] p = e.Key.Split('.');
@@ -187,9 +192,23 @@ namespace UnityEngine
 
         static void FillFields(object target, GameObject owner, int depth, string path)
         {
+            var early = new List<Component>();
+            foreach (var f in SerializedFields.Fields(target.GetType()))
+                if (SceneTable.Single.Contains(f.FieldType.Name) && f.GetValue(target) is null && Shared(f.FieldType) == null
+                    && Blank(f.FieldType, owner, depth, f.Name, null, false) is Component c)
+                {
+                    f.SetValue(target, c);
+                    shared.Add(c);
+                    early.Add(c);
+                }
             foreach (var f in SerializedFields.Fields(target.GetType()))
             {
                 object v = f.GetValue(target);
+                if (v is Component e && early.Contains(e))
+                {
+                    Fill(e, e.gameObject, depth + 1);
+                    continue;
+                }
                 if (SceneTable.Lists.TryGetValue(path + "." + f.Name, out var names) && (v == null || ((IList)v).Count == 0))
                 {
                     f.SetValue(target, Entries(f.FieldType, names(), owner, depth));
@@ -199,7 +218,7 @@ namespace UnityEngine
                 if (v is Object o ? !(o is null) : v != null) continue;
                 // A pointer to a component that the object itself already holds points at it, as in a prefab.
                 object b = typeof(Component).IsAssignableFrom(f.FieldType) && !(owner is null)
-                    ? owner.comps.FirstOrDefault(c => c != target && !(c is Transform) && f.FieldType.IsInstanceOfType(c)) : null;
+                    ? owner.comps.FirstOrDefault(c => c != target && !(c is Transform) && f.FieldType.IsInstanceOfType(c)) ?? Shared(f.FieldType) : null;
                 b = b ?? Blank(f.FieldType, owner, depth, f.Name, path + "." + f.Name);
                 if (b != null) f.SetValue(target, b);
             }
@@ -230,7 +249,10 @@ namespace UnityEngine
             return list;
         }
 
-        static object Blank(Type t, GameObject owner, int depth, string name, string path)
+        static Component Shared(Type t) =>
+            t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour) ? null : shared.LastOrDefault(t.IsInstanceOfType);
+
+        static object Blank(Type t, GameObject owner, int depth, string name, string path, bool fill = true)
         {
             if (t == typeof(string)) return "";
             if (t.IsArray) return Array.CreateInstance(t.GetElementType(), 0);
@@ -243,7 +265,7 @@ namespace UnityEngine
                 if (t == typeof(GameObject)) return g;
                 if (t == typeof(Transform)) return g.transform;
                 Component c = g.AddComponent(t);
-                Fill(c, g, depth + 1);
+                if (fill) Fill(c, g, depth + 1);
                 return c;
             }
             if (typeof(Object).IsAssignableFrom(t)) return t.IsAbstract ? null : Asset(t, name);

@@ -45,6 +45,7 @@ using Sources.World.Map.Buildings.UI.FieldStartGrowing;
 using Sources.World.Map.Heroes.MapObjects;
 using Sources.World.Map.Isometry;
 using Sources.World.Map.Walking;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -96,7 +97,7 @@ public class BuilderTests : GameTestBase
     [Fact]
     public void TheBuildingsOpenTheirPopUps()
     {
-        openScene();
+        openMap();
         BarnRoute.showBarnPopUp(() => { });
         Assert.NotNull(find<BarnPopUp>());
         FactoryRoute.showFactoryPopUp(0, () => { });
@@ -382,6 +383,80 @@ public class BuilderTests : GameTestBase
         Assert.False(AnimalHouseManager.Instance.collectProduct(cowshed, 3, 0));
     }
 
+    // The bakery's pop-up as a player first meets it: its create, speed-up and gather tutorials lead each step.
+    [Fact]
+    public void InTheBakeryPopUpBreadGoesFromABoxToTheShelfAndTheBarnAndABoxIsBought()
+    {
+        openMap();
+        player.builder.barn.addProduct(1, 2);
+        FactoryRoute.showFactoryPopUp(0, () => { });
+        var bakery = find<FactoryPopUp>();
+        Engine.Run(60);
+        Assert.NotNull(FactoryPopUp.hookOnActiveBoxSet);
+
+        var icon = bakery.chooseProductPanel.scrollView.grid.transform.GetChild(0).GetComponentInChildren<FactoryDraggableIcon>();
+        Camera ui = NGUITools.FindCameraForLayer(icon.gameObject.layer);
+        dragTo(icon, new[] { ui.WorldToScreenPoint(bakery.chooseProductPanel.productDropZone.transform.position) });
+        Assert.Equal(0, stock(1));
+        Engine.Run(120);
+        Assert.Equal(4, FactoryManager.Instance.getActiveProductState(0).product.id);
+        Assert.Null(FactoryPopUp.hookOnActiveBoxSet);
+
+        bakery.speedUpButton.onClick();
+        Engine.Run(120);
+        Assert.Equal(4, FactoryManager.Instance.getShelfContent(0, 0).productInside.id);
+        Assert.True(player.crystals < 100);
+
+        bakery.shelves[0].meButton.onClick();
+        Engine.Run(120);
+        Assert.Equal(1, stock(4));
+        Assert.Null(FactoryShelfItem.hookOnMoveToBarn);
+
+        int crystals = player.crystals;
+        bakery.buyBoxButton.buyButton.onClick();
+        Engine.Run(60);
+        Assert.Equal(1, player.builder.getFactory(0).boxUpgrades);
+        Assert.Equal(crystals - 5, player.crystals);
+    }
+
+    // The cowshed's pop-up as a player first meets it: its feed, speed-up and gather tutorials lead each step.
+    [Fact]
+    public void InTheCowshedPopUpAnAnimalIsFedSpedUpAndCollectedAndASlotBought()
+    {
+        openMap();
+        player.builder.barn.addProduct(1, 2);
+        AnimalHouseRoute.showAnimalHousePopUp(0, () => { });
+        var house = find<AnimalHousePopUp>();
+        Engine.Run(60);
+        Assert.NotNull(AnimalHousePopUp.hookOnAnimalStartEating);
+
+        AnimalItem cow = house.animalsList[0];
+        UICamera.Press(house.ingredientIcon.gameObject, house.ingredientIcon.transform.position);
+        UICamera.Drag(Vector2.up * 60, cow.transform.position, cow.gameObject);
+        Engine.Step();
+        Engine.Step();
+        UICamera.Release();
+        Engine.Run(60);
+        Assert.Equal(AnimalHousePieceInfo.State.Producing, AnimalHouseManager.Instance.getAnimalStates(0)[0].state);
+        Assert.Equal(1, stock(1));
+        Assert.Null(AnimalHousePopUp.hookOnAnimalStartEating);
+
+        cow.meButton.onClick();
+        Engine.Run(5);
+        Assert.True(house.speedUpWidget.gameObject.activeSelf);
+        house.speedUpWidget.upgrateButton.onClick();
+        Engine.Run(60);
+        Assert.Equal(1, stock(9));
+        Assert.True(player.crystals < 100);
+        Assert.Null(AnimalSpeedUpPopUp.hookOnSpeedUp);
+
+        int crystals = player.crystals;
+        house.animalsList[2].meButton.onClick();
+        Engine.Run(60);
+        Assert.Equal(AnimalHousePieceInfo.State.Free, AnimalHouseManager.Instance.getAnimalStates(0)[2].state);
+        Assert.Equal(crystals - 10, player.crystals);
+    }
+
     [Fact]
     public void OrdersAreGeneratedRefusedWhenShortAndClosedWhenTheirCancelExpires()
     {
@@ -446,6 +521,12 @@ public class BuilderTests : GameTestBase
     // A finger on the icon: pressed, pulled up out of its scroll, moved over each field in turn (a frame each), then lifted.
     private static void dragOver(Component icon, WorldRenderer map, IEnumerable<FieldBuilding> fields)
     {
+        dragTo(icon, fields.Select(field => map.input._camera.WorldToScreenPoint(field.transform.position)));
+    }
+
+    // A finger on the icon: pressed, pulled up out of its scroll, moved to each screen point in turn (a frame each), then lifted.
+    private static void dragTo(Component icon, IEnumerable<Vector3> points)
+    {
         Camera ui = NGUITools.FindCameraForLayer(icon.gameObject.layer);
         UICamera.Press(icon.gameObject, icon.transform.position);
         UICamera.Drag(Vector2.up * 60, icon.transform.position);
@@ -454,9 +535,9 @@ public class BuilderTests : GameTestBase
         UICamera.Drag(Vector2.up * 60, icon.transform.position);
         Engine.Step();
         float scale = (ui.WorldToScreenPoint(icon.transform.position).y - from) / 60;
-        foreach (var field in fields)
+        foreach (Vector3 point in points)
         {
-            Vector3 delta = map.input._camera.WorldToScreenPoint(field.transform.position) - ui.WorldToScreenPoint(icon.transform.position);
+            Vector3 delta = point - ui.WorldToScreenPoint(icon.transform.position);
             UICamera.Drag(delta / scale, icon.transform.position);
             Engine.Step();
         }

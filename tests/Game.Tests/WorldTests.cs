@@ -86,17 +86,6 @@ public class WorldTests : GameTestBase
         return opened;
     }
 
-    // The scene holds one map and one task viewer pointing at each other; placeholders made a blank one for each field.
-    private static ChooseLevelScene link(ChooseLevelScene scene)
-    {
-        Object.Destroy(scene.worldRenderer.actionViewer.gameObject);
-        Object.Destroy(scene.actionViewer.worldRenderer.gameObject);
-        scene.worldRenderer.actionViewer = scene.actionViewer;
-        scene.actionViewer.worldRenderer = scene.worldRenderer;
-        Engine.Run(1);
-        return scene;
-    }
-
     private static Vector3 screenPoint(WorldRenderer map, string isoId)
     {
         return map.input._camera.WorldToScreenPoint(map.getIsoById(isoId).objectTransform.transform.position + new Vector3(0, 0.05f, 0));
@@ -193,7 +182,7 @@ public class WorldTests : GameTestBase
     {
         done(1);
         done(3, 2);
-        var scene = link(openMap());
+        var scene = openMap();
         var bench = scene.worldRenderer.getIsoById("bench").objectTransform;
         Assert.Equal("bench-iron", scene.worldRenderer.world.stateGroups["loc1-bench"].currentState);
 
@@ -212,7 +201,7 @@ public class WorldTests : GameTestBase
     [Fact]
     public void TheTaskPopUpListsTheDaysTasksAndATaskPaidWithStarsPlaysAndCompletes()
     {
-        var scene = link(openMap());
+        var scene = openMap();
         TaskPopUp.showTasksPopUp(new TaskPopUp.Params(), scene);
         Engine.Run(120);
         var rows = Object.FindObjectsOfType<TaskPopUpOneRow>();
@@ -232,7 +221,7 @@ public class WorldTests : GameTestBase
     public void WithoutStarsATaskDoesNotStartAndTheStarsPopUpOpens()
     {
         player.level.Clear();
-        var scene = link(openMap());
+        var scene = openMap();
         TaskPopUp.showTasksPopUp(new TaskPopUp.Params(), scene);
         Engine.Run(120);
 
@@ -251,7 +240,7 @@ public class WorldTests : GameTestBase
     public void ATimedTaskWaitsForItsTimerAndCoinsSpeedItUp()
     {
         addHeroPrefabs();
-        var scene = link(openMap());
+        var scene = openMap();
         Hero3D alice = scene.worldRenderer.heroesController.getVisibleHero("Alice");
         bool? shown = null;
         TaskManager.Instance.startTaskAnimation(TaskManager.Instance.getTaskById(2), ok => shown = ok);
@@ -280,7 +269,7 @@ public class WorldTests : GameTestBase
             done(id);
         player.finishedDay = 1;
         player.level.AddRange(new[] { 10, 10 });
-        var scene = link(openMap());
+        var scene = openMap();
         bool? finished = null;
         TaskManager.Instance.startTaskAnimation(TaskManager.Instance.getTaskById(22), ok => finished = ok);
         var popUp = find<ChooseDecorPopUp>();
@@ -299,7 +288,7 @@ public class WorldTests : GameTestBase
     [Fact]
     public void AFinishedDayGivesItsGiftAndTheNextDayBegins()
     {
-        var scene = link(openMap());
+        var scene = openMap();
         bool ended = false;
         TasksNewDayRoute.route(scene, () => ended = true);
         Assert.True(ended);
@@ -361,7 +350,7 @@ public class WorldTests : GameTestBase
     public void ABubbleDialogShowsTheHerosPhraseAndEnds()
     {
         addHeroPrefabs();
-        var scene = link(openMap());
+        var scene = openMap();
         Hero3D alice = scene.worldRenderer.heroesController.getVisibleHero("Alice");
         FloatingDialogViewer bubble = scene.actionViewer.floatingDialogViewer;
         bool? ended = null;
@@ -390,7 +379,7 @@ public class WorldTests : GameTestBase
     {
         done(1); // the dog comes with task 1
         addHeroPrefabs();
-        WorldRenderer map = link(openMap()).worldRenderer;
+        WorldRenderer map = openMap().worldRenderer;
         Hero3D alice = map.heroesController.getVisibleHero("Alice");
         Graph graph = map.world.graph;
         bool? arrived = null;

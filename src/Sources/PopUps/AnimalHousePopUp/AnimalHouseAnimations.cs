@@ -35,7 +35,7 @@ namespace Sources.PopUps.AnimalHousePopUp
             if (item != null)
             {
                 var itemInfo = item.getAnimalInfo();
-                if (itemInfo.state == Builder.AnimalHouse.AnimalHousePieceInfo.State.ForSale)
+                if (itemInfo.state == Builder.AnimalHouse.AnimalHousePieceInfo.State.Free)
                 {
                     return true;
                 }
