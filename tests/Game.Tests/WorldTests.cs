@@ -163,6 +163,7 @@ public class WorldTests : GameTestBase
 
         map.input.processClick(screenPoint(map, "field-0"));
         Assert.IsType<FieldBuilding>(map.activeBuilding);
+        Assert.IsType<Sources.World.Map.Buildings.UI.FieldStartGrowing.FieldStartGrowingWidget>(map.activeBuildingUI);
 
         map.input.processClick(map.input._camera.WorldToScreenPoint(new Vector3(-40, -40, 0)));
         Assert.Null(map.activeBuilding);
