@@ -40,33 +40,13 @@ namespace Sources.World.Tasks.Viewer
             }
         }
 
-        // The viewer, map and big dialog of the map scene shown, else the ones set on this viewer.
+        // The viewer of the map scene shown, else the last one made.
         public static TasksActionViewer Instance
         {
             get
             {
                 var scene = GameScene.activeScene as ChooseLevelScene;
                 return scene != null && scene.actionViewer != null ? scene.actionViewer : last;
-            }
-        }
-
-        private WorldRenderer map
-        {
-            get
-            {
-                var scene = GameScene.activeScene as ChooseLevelScene;
-                return scene != null && scene.worldRenderer != null ? scene.worldRenderer : worldRenderer;
-            }
-        }
-
-        private MainDialogViewer dialogViewer
-        {
-            get
-            {
-                var scene = GameScene.activeScene as ChooseLevelScene;
-                MainDialogViewer viewer = scene != null && scene.dialogViewer != null ? scene.dialogViewer : mainDialogViewer;
-                viewer.worldRenderer = map;
-                return viewer;
             }
         }
 
@@ -135,17 +115,16 @@ namespace Sources.World.Tasks.Viewer
 
         private SerGroup getGroup(SerTask task)
         {
-            return task.groupId != null && map.world != null ? map.getStateGroup(task.groupId) : null;
+            return task.groupId != null && worldRenderer.world != null ? worldRenderer.getStateGroup(task.groupId) : null;
         }
 
         private Hero3D getHero(string heroId)
         {
-            return map.heroesController.getVisibleHero(heroId);
+            return worldRenderer.heroesController.getVisibleHero(heroId);
         }
 
         private void runAction(SerTask task, SerTaskAction action, CallbackVoid next)
         {
-            WorldRenderer worldRenderer = map;
             Hero3D hero = getHero(action.heroId);
             SerGroup group = getGroup(task);
             switch (action.type)
@@ -192,7 +171,7 @@ namespace Sources.World.Tasks.Viewer
                     if (dialog == null)
                         next();
                     else
-                        dialogViewer.startDialog(dialog, success => next());
+                        mainDialogViewer.startDialog(dialog, success => next());
                     break;
                 }
                 case TaskActionType.ChangeStateChoose:
