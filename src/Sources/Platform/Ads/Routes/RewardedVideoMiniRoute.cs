@@ -3,6 +3,7 @@
  * RewardedVideoAction and shows the reward in RewardedVideoPopUp; without a video the route ends.
  */
 using Sources.Backend.PendingActions;
+using Sources.Economics.Coins.PendingActions;
 using Sources.PopUps.RewardedVideoPopUp;
 
 namespace Sources.Platform.Ads.Routes
@@ -47,7 +48,7 @@ namespace Sources.Platform.Ads.Routes
 
         public override void updatePlayer(Player player)
         {
-            player.coins += coins;
+            CoinsPendingActionUtils.addCoins(player, coins);
         }
     }
 }
