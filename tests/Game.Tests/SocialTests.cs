@@ -3,6 +3,7 @@ namespace Game.Tests;
 using System.Collections.Generic;
 using System.Linq;
 using Sources.Backend.PendingActions;
+using Sources.Economics.DailyBonus;
 using Sources.Economics.Lives;
 using Sources.Platform.CrossPromo.Routes;
 using Sources.Platform.Analytics;
@@ -11,6 +12,9 @@ using Sources.Platform.Social;
 using Sources.Platform.Social.Requests;
 using Sources.Platform.Social.Routes;
 using Sources.PopUps.MergeProfilesPopUp;
+using Sources.World.Map.Viewer;
+using Sources.World.Tasks;
+using Sources.World.Tasks.Entities;
 using UnityEngine;
 using Xunit;
 
@@ -291,6 +295,36 @@ public class SocialTests : ServerTestBase
 
         PushNotificationsManager.cancelNotification("day1");
         Assert.True(wait(() => !server.getScheduledPushes(me).Contains("day1")));
+    }
+
+    // Issue 17: a lost life, a daily bonus taken and a started task timer each plan their push with the server; full lives and a speed-up cancel theirs.
+    [Fact]
+    public void GameEventsPlanAndCancelTheirPushesWithTheServer()
+    {
+        MireRaNative.Instance.setPushNotificationToken("push-token");
+        Assert.True(signIn());
+        string me = Api.Instance.currentPlayer.playerId;
+        for (int id = 1; id < GameStory.DailyBonus_MinNextLevel; id++)
+            ApiLevel.Instance.setLevelScore(id, 100, 0);
+        LifeManager.relogin(); LifeManager.Instance.init(); DailyBonusManager.relogin(); DailyBonusManager.Instance.init();
+        bool planned(string id) => wait(() => server.getScheduledPushes(me).Contains(id));
+        bool cancelled(string id) => wait(() => !server.getScheduledPushes(me).Contains(id));
+
+        Assert.True(LifeManager.Instance.useLife());
+        Assert.True(planned("lives"));
+        LifeManager.Instance.returnLife();
+        Assert.True(cancelled("lives"));
+
+        DailyBonusManager.Instance.getDailyBonusReward(DailyBonusManager.Instance.getSectorGift(0));
+        Assert.True(planned("dailyBonus"));
+
+        WorldHolder.Instance.loadWorld();
+        TaskManager.Instance.init();
+        SerTask fence = TaskManager.Instance.getTaskById(2);
+        TaskManager.Instance.startTaskAnimation(fence, ok => { });
+        Assert.True(planned("buildingX"));
+        TaskManager.Instance.speedUpTask(fence, TaskManager.Instance.getTaskTimer(fence), ok => { });
+        Assert.True(cancelled("buildingX"));
     }
 
     [Fact]

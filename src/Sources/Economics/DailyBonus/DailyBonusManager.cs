@@ -1,13 +1,14 @@
 /*
  * The daily bonus wheel: the server marks the player's day bonus (isDailyBonus); the wheel's eight
  * sectors hold fixed gifts picked by weight, and the reward is credited by DailyBonusRewardAction,
- * which also uses up the day's bonus. The time of the last use is kept for the reminder push.
+ * which also uses up the day's bonus, and plans the reminder push for the next one.
  */
 using System.Collections.Generic;
 using Sources.Backend.PendingActions;
 using Sources.Economics.Boosters;
 using Sources.Economics.DailyBonus.PendingActions;
 using Sources.Economics.Transactions;
+using Sources.Platform.Pushes;
 using UnityEngine;
 
 namespace Sources.Economics.DailyBonus
@@ -65,6 +66,7 @@ namespace Sources.Economics.DailyBonus
                 return;
             KeyValue.writeLong(STORAGE_USAGE, TimeUtilsMS.Now);
             ApiPendingActions.Instance.addAction(new DailyBonusRewardAction { gift = gift });
+            PushNotificationsManager.scheduleDailyBonusNotification();
         }
     }
 }

@@ -2,9 +2,12 @@
  * The main-game lives. They are kept on this device (no pending action carries them): up to
  * MAX_LIVES, one more every REFILL_TIME while not full. Unlimited lives come from the player
  * (ulives start + duration) and make starting a level free. Each second the quantity and the time
- * to the next life (or to the end of unlimited lives) are signalled.
+ * to the next life (or to the end of unlimited lives) are signalled. Lives below the maximum plan
+ * the full-lives push for the time they are full again; full lives cancel it.
  */
 using Sources.Economics.Transactions;
+using Sources.Managers.PushNotifications;
+using Sources.Platform.Pushes;
 using UnityEngine.Events;
 
 namespace Sources.Economics.Lives
@@ -26,6 +29,7 @@ namespace Sources.Economics.Lives
         private int _lives = MAX_LIVES;
         private long _refillStart;
         private int _lastSent = -1;
+        private long _unlimitedEnd;
 
         public override void init()
         {
@@ -103,12 +107,17 @@ namespace Sources.Economics.Lives
         private void changeLives(int delta)
         {
             refill();
+            int before = _lives;
             _lives = System.Math.Min(MAX_LIVES, System.Math.Max(0, _lives + delta));
             if (_lives >= MAX_LIVES)
                 _refillStart = 0;
             else if (_refillStart == 0)
                 _refillStart = TimeUtilsMS.Now;
             save();
+            if (_lives < MAX_LIVES)
+                PushNotificationsManager.scheduleFullLivesNotification(new PushInfo.PushInfoParams { interval = _refillStart + (MAX_LIVES - _lives) * REFILL_TIME - TimeUtilsMS.Now });
+            else if (before < MAX_LIVES)
+                PushNotificationsManager.cancelNotification(NotificationsInfoHolder.PUSH_ID_FULL_LIVES);
             tick();
         }
 
@@ -136,8 +145,12 @@ namespace Sources.Economics.Lives
             KeyValue.writeLong(STORAGE_REFILL_START, _refillStart);
         }
 
+        // Newly started (or lengthened) unlimited lives plan their push UNLIM_LIVES_REMAIN_PUSH before they end.
         protected override void onPlayerUpdated(Player p)
         {
+            long end = p.unlimitedLifesStartTime + p.unlimitedLifesDuration;
+            if (end != _unlimitedEnd && (_unlimitedEnd = end) - TimeUtilsMS.Now > NotificationsInfoHolder.UNLIM_LIVES_REMAIN_CANCEL)
+                PushNotificationsManager.scheduleUnlimitedLivesNotification(new PushInfo.PushInfoParams { interval = end - TimeUtilsMS.Now - NotificationsInfoHolder.UNLIM_LIVES_REMAIN_PUSH });
             tick();
         }
 

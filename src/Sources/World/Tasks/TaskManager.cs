@@ -1,13 +1,15 @@
 // The story's tasks and days: stars (one a passed level, spent on tasks), the day's active tasks,
 // starting a task (stars paid through ApproveTaskAction, then its animation on the map), timed
-// tasks with their timers and coin speed-up, paid decor, custom task animations and the end of a
-// day with its gift.
+// tasks with their timers (each plans its construction push; a speed-up cancels it) and coin
+// speed-up, paid decor, custom task animations and the end of a day with its gift.
 using System.Collections.Generic;
 using Sources.Backend.PendingActions;
 using Sources.Economics.Boosters;
 using Sources.Economics.Coins.PendingActions;
 using Sources.Economics.Coins.Routes;
 using Sources.Economics.Transactions;
+using Sources.Managers.PushNotifications;
+using Sources.Platform.Pushes;
 using Sources.World.Map.Entities;
 using Sources.World.Map.Viewer;
 using Sources.World.Tasks.Entities;
@@ -205,7 +207,10 @@ namespace Sources.World.Tasks
             approve(task, variants != null ? variants.serverId1 : 0, task.getTimerTime());
             signalStarsChanged.Invoke(getStarsQuantity());
             if (task.getTimerTime() > 0)
+            {
                 runningTimers.Add(task.taskId);
+                PushNotificationsManager.scheduleConstructionNotification(new PushInfo.PushInfoParams { taskId = task.taskId, interval = task.getTimerTime() + NotificationsInfoHolder.WAIT_AFTER_READY_DEFAULT_TIME });
+            }
             runTask(task, false, callback);
         }
 
@@ -245,6 +250,7 @@ namespace Sources.World.Tasks
                 if (coins > 0)
                     ApiPendingActions.Instance.addMultipleActions(new UseCoinsAction { coins = coins });
                 approve(task, done.serverId, 0);
+                PushNotificationsManager.cancelConstructionPushNotification(task.taskId);
                 continueTaskAnimation(task, result => { });
                 callback(true);
             });
