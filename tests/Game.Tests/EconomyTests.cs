@@ -200,6 +200,7 @@ public class EconomyTests : EconomyTestBase
     [Fact]
     public void ANewPlayerGetsTheStarterPackWithItsPopUpEveryThreeHours()
     {
+        player.level.AddRange(new int[GameStory.StarterPack_PopUp_MinNextLevel - LevelManager.Instance.playerNextLevel]);
         Sale sale = SaleManager.Instance.getActiveSale();
 
         Assert.Equal(StarterPackInfo.SaleId, sale.info.getSaleId());
@@ -227,12 +228,8 @@ public class EconomyTests : EconomyTestBase
     }
 
     [Fact]
-    public void NoSaleBelowItsLevelAndAnEndedSaleWaitsItsPause()
+    public void AnEndedSaleWaitsItsPause()
     {
-        player.level.RemoveRange(10, 9);
-        Assert.Null(SaleManager.Instance.getActiveSale());
-
-        player.level.AddRange(new int[9]);
         Assert.NotNull(SaleManager.Instance.getActiveSale());
         KeyValue.writeLong("sale.active.end", TimeUtilsMS.Now - 1);
         SaleManager.relogin();
@@ -281,6 +278,7 @@ public class EconomyTests : EconomyTestBase
     public void GrowUpEventGivesItsGiftAtTheFourthLevelOnce()
     {
         GrowUpEventManager growUp = GrowUpEventManager.Instance;
+        player.level.AddRange(new int[GameStory.GROW_UP_EVENT_MIN_NEXT_LEVEL - LevelManager.Instance.playerNextLevel]);
         Assert.True(growUp.canStartGrowUpEvent());
         growUp.startGrowUpEvent();
         Assert.True(growUp.isGrowUpEventNow());
@@ -345,6 +343,47 @@ public class EconomyTests : EconomyTestBase
         bonus.refillForCoins();
         Assert.Equal(3, bonus.getRemainingLives());
         Assert.Equal(100 + 3 + 7 - 30, player.coins);
+    }
+
+    // Issue 17: each offer (and the starter-booster hint) opens at the next level that GameStory names for it, and not one
+    // level before; the free +5 moves lesson ends after its GameStory level.
+    [Fact]
+    public void EachOfferStartsAtTheLevelGameStoryNames()
+    {
+        var e = new BackendEventData { id = 5, type = BackendEventsTypes.BonusCollection, startDate = TimeUtilsMS.Now - 1000, duration = TimeUtilsMS.daysToMs(2), data = new JSONObject() };
+        BackendEventsManager.Instance.updateActiveEvents(new List<BackendEventData> { e }, TimeUtilsMS.Now, TimeUtilsMS.Now);
+        player.isDailyBonus = true;
+        player.boosters = new List<int>(new[] { 1, 1, 1, 1, 1, 1, 1, 1 });
+        bool starterPackStartsWhenNoSaleRuns()
+        {
+            KeyValue.writeString("sale.active.id", string.Empty); // the general sales, open from ALLOW_SALE_NEXT_LEVEL, would hold the one sale slot
+            SaleManager.relogin();
+            SaleManager.Instance.init();
+            return SaleManager.Instance.isSaleActive(StarterPackInfo.SaleId);
+        }
+        var offers = new (string name, int level, System.Func<bool> open)[]
+        {
+            ("sales", GameStory.ALLOW_SALE_NEXT_LEVEL, SaleManager.Instance.levelIsAppropriate),
+            ("daily bonus", GameStory.DailyBonus_MinNextLevel, DailyBonusManager.Instance.isDailyBonusTime),
+            ("starter pack sticker", GameStory.StarterPack_Sticker_MinNextLevel, starterPackStartsWhenNoSaleRuns),
+            ("send lives", GameStory.SendLives_MinNextLevel, () => Sources.Platform.Social.RequestsManager.Instance.canSendRequest(Sources.Platform.Social.Requests.RequestType.SendLives, "friend")),
+            ("piggy bank", GameStory.PIGGY_EVENT_MIN_NEXT_LEVEL, PiggyEventManager.Instance.canStartPiggyEvent),
+            ("bonus collection", GameStory.BONUS_COLLECTION_EVENT_MIN_LEVEL, BonusCollectionManager.Instance.canStartEvent),
+            ("starter pack pop-up", GameStory.StarterPack_PopUp_MinNextLevel, () => SaleManager.Instance.isTimeToShowPopUp(SaleManager.Instance.getActiveSale())),
+            ("starter booster hint", GameStory.STARTER_BOOSTER_HINT_MIN_LEVEL, BoosterManager.Instance.shouldShowStarterBoosterHint),
+            ("grow-up event", GameStory.GROW_UP_EVENT_MIN_NEXT_LEVEL, GrowUpEventManager.Instance.canStartGrowUpEvent),
+        };
+        foreach (var (name, level, open) in offers)
+        {
+            player.level = new List<int>(new int[level - 2]);
+            Assert.False(open(), name + " before level " + level);
+            player.level.Add(10);
+            Assert.True(open(), name + " at level " + level);
+        }
+        player.level = new List<int>(new int[GameStory.MAX_LEVEL_FOR_PLUS5MOVES_TUTORIAL - 1]);
+        Assert.True(PaymentsManager.Instance.canShowPlus5MovesTutorial());
+        player.level.Add(10);
+        Assert.False(PaymentsManager.Instance.canShowPlus5MovesTutorial());
     }
 
     [Fact]

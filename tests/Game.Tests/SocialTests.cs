@@ -58,6 +58,13 @@ public class SocialTests : ServerTestBase
         return JSONArray.read<RequestInfo>(post("/play/player/", body).getObject("player").getArray("requests"));
     }
 
+    // The signed-in player wins the levels before this one, as a run may.
+    private static void reachLevel(int nextLevel)
+    {
+        for (int id = 1; id < nextLevel; id++)
+            ApiLevel.Instance.setLevelScore(id, 100, 0);
+    }
+
     // The other player becomes a friend through an accepted friend request.
     private static void befriend((string playerId, string token) other)
     {
@@ -255,6 +262,7 @@ public class SocialTests : ServerTestBase
     {
         var other = otherPlayer("asking-device");
         Assert.True(signIn());
+        reachLevel(GameStory.SendLives_MinNextLevel);
         RequestInfo ask = requestFrom(other, RequestType.AskLives);
         RequestInfo unwanted = requestFrom(other, RequestType.FriendRequest);
 
@@ -304,8 +312,7 @@ public class SocialTests : ServerTestBase
         MireRaNative.Instance.setPushNotificationToken("push-token");
         Assert.True(signIn());
         string me = Api.Instance.currentPlayer.playerId;
-        for (int id = 1; id < GameStory.DailyBonus_MinNextLevel; id++)
-            ApiLevel.Instance.setLevelScore(id, 100, 0);
+        reachLevel(GameStory.DailyBonus_MinNextLevel);
         LifeManager.relogin(); LifeManager.Instance.init(); DailyBonusManager.relogin(); DailyBonusManager.Instance.init();
         bool planned(string id) => wait(() => server.getScheduledPushes(me).Contains(id));
         bool cancelled(string id) => wait(() => !server.getScheduledPushes(me).Contains(id));
@@ -494,6 +501,7 @@ public class SocialTests : ServerTestBase
     {
         var other = otherPlayer("friend-device");
         Assert.True(signIn());
+        reachLevel(GameStory.SendLives_MinNextLevel);
         befriend(other);
         loadIcons();
         openScene();

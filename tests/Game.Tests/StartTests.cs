@@ -193,7 +193,7 @@ public class StartTests : GameTestBase
     public void BonusCollectionSceneOpensOneOfItsLevelsAndComesBackAfterIt()
     {
         firstLaunch();
-        for (int id = 1; id < Sources.GameEvents.BonusCollection.BonusCollectionManager.START_LEVEL; id++)
+        for (int id = 1; id < GameStory.BONUS_COLLECTION_EVENT_MIN_LEVEL; id++)
             LevelManager.Instance.setLevelScore(id, 100, 0);
         var data = new Sources.GameEvents.BonusCollection.BonusCollectionEventData { refillPrice = 30, refillDuration = TimeUtilsMS.hoursToMs(1) };
         var e = new Sources.GameEvents.BackendEvents.BackendEventData { id = 5, type = Sources.GameEvents.BackendEvents.BackendEventsTypes.BonusCollection,

@@ -103,11 +103,11 @@ namespace Sources.Economics.Boosters
             return best;
         }
 
-        // After a lost level: the player owns starting boosters but chose none; at most once a day.
+        // After a lost level from GameStory.STARTER_BOOSTER_HINT_MIN_LEVEL: the player owns starting boosters but chose none; at most once a day.
         public bool shouldShowStarterBoosterHint()
         {
             long now = TimeUtilsMS.Now;
-            if (getActiveBoosters().Count > 0 || getBoosterQuantity(getMaxStartingBooster()) <= 0 ||
+            if (LevelManager.Instance.playerNextLevel < GameStory.STARTER_BOOSTER_HINT_MIN_LEVEL || getActiveBoosters().Count > 0 || getBoosterQuantity(getMaxStartingBooster()) <= 0 ||
                 now - KeyValue.readLong(STORAGE_HINT_SHOWN) < HINT_INTERVAL)
                 return false;
             KeyValue.writeLong(STORAGE_HINT_SHOWN, now);

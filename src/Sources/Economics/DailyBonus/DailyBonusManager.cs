@@ -40,7 +40,7 @@ namespace Sources.Economics.DailyBonus
 
         public bool isDailyBonusTime()
         {
-            return player.isDailyBonus;
+            return player.isDailyBonus && LevelManager.Instance.playerNextLevel >= GameStory.DailyBonus_MinNextLevel;
         }
 
         public int getDailyBonusSector()

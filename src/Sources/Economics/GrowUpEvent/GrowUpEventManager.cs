@@ -14,7 +14,6 @@ namespace Sources.Economics.GrowUpEvent
 {
     public class GrowUpEventManager : EconomyManager<GrowUpEventManager>
     {
-        public const int START_LEVEL = 20;
         public static readonly long EVENT_DURATION = TimeUtilsMS.daysToMs(3);
         public static readonly long PAUSE_BETWEEN_EVENTS = TimeUtilsMS.daysToMs(4);
 
@@ -53,7 +52,7 @@ namespace Sources.Economics.GrowUpEvent
 
         public bool canStartGrowUpEvent()
         {
-            return !isGrowUpEventNow() && LevelManager.Instance.playerNextLevel >= START_LEVEL &&
+            return !isGrowUpEventNow() && LevelManager.Instance.playerNextLevel >= GameStory.GROW_UP_EVENT_MIN_NEXT_LEVEL &&
                    (player.growUpEventStart == 0 || TimeUtilsMS.Now >= growUpEventEnd + PAUSE_BETWEEN_EVENTS);
         }
 

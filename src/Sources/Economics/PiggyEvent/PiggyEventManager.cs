@@ -11,7 +11,6 @@ namespace Sources.Economics.PiggyEvent
 {
     public class PiggyEventManager : EconomyManager<PiggyEventManager>
     {
-        public const int START_LEVEL = 20;
         public const int COINS_PER_LEVEL = 50;
         public const int ENOUGH_COINS = 300;
         public const int MAXIMUM_COINS = 900;
@@ -42,7 +41,7 @@ namespace Sources.Economics.PiggyEvent
         public bool canStartPiggyEvent()
         {
             return !isPiggyEventActive() && !hasValidPendingReward() &&
-                   LevelManager.Instance.playerNextLevel >= START_LEVEL &&
+                   LevelManager.Instance.playerNextLevel >= GameStory.PIGGY_EVENT_MIN_NEXT_LEVEL &&
                    (player.piggyStart == 0 || TimeUtilsMS.Now >= piggyEventEnd + PAUSE_BETWEEN_EVENTS);
         }
 

@@ -1,9 +1,10 @@
 /*
  * The sales. The five sale definitions are registered in priority order; at most one sale runs at
  * a time. When none runs, the first whose product exists, whose same-sale pause has passed and
- * whose own start condition holds is started until its fixed end or for its duration. The running
- * sale, each sale's last end and last pop-up time are kept on this device. saleFinished tells that
- * the running sale ended.
+ * whose own start condition holds (and whose sticker level GameStory names is reached) is started
+ * until its fixed end or for its duration; its pop-up waits for its GameStory pop-up level. The
+ * running sale, each sale's last end and last pop-up time are kept on this device. saleFinished
+ * tells that the running sale ended.
  */
 using System;
 using System.Collections.Generic;
@@ -15,13 +16,19 @@ namespace Sources.Economics.Sales
 {
     public class SaleManager : EconomyManager<SaleManager>
     {
-        private const int MIN_LEVEL = 15;
         private static readonly long PAUSE_AFTER_PURCHASE = TimeUtilsMS.hoursToMs(24);
         private static readonly long PAUSE_AFTER_SALE = TimeUtilsMS.hoursToMs(24);
         private const string STORAGE_ACTIVE_ID = "sale.active.id";
         private const string STORAGE_ACTIVE_END = "sale.active.end";
         private const string STORAGE_LAST_END = "sale.lastEnd";
         private const string STORAGE_POPUP = "sale.popUp.";
+
+        // The next levels from which a sale shows its sticker (the map icon: the sale runs) and its own pop-up.
+        private static readonly Dictionary<string, int[]> STICKER_AND_POPUP_LEVELS = new Dictionary<string, int[]>
+        {
+            { StarterPackInfo.SaleId, new[] { GameStory.StarterPack_Sticker_MinNextLevel, GameStory.StarterPack_PopUp_MinNextLevel } },
+            { WeekendSaleInfo.SaleId, new[] { GameStory.WeekendSale_Sticker_MinNextLevel, GameStory.WeekendSale_PopUp_MinNextLevel } }
+        };
 
         public readonly SignalVoid saleFinished = new SignalVoid();
 
@@ -64,7 +71,7 @@ namespace Sources.Economics.Sales
             foreach (ISaleInfo info in _sales)
             {
                 long lastEnd = timeOfTheLastSaleEnd(info.getSaleId());
-                if (info.getProduct() == null || (lastEnd != 0 && now - lastEnd < info.getSameSaleInterval()) || !info.getStartCondition())
+                if (info.getProduct() == null || !levelReached(info, 0) || (lastEnd != 0 && now - lastEnd < info.getSameSaleInterval()) || !info.getStartCondition())
                     continue;
                 long end = info.getFixedEndTime() > 0 ? info.getFixedEndTime() : now + info.getDuration();
                 if (end <= now)
@@ -90,7 +97,12 @@ namespace Sources.Economics.Sales
 
         public bool isTimeToShowPopUp(Sale sale)
         {
-            return TimeUtilsMS.Now - KeyValue.readLong(STORAGE_POPUP + sale.info.getSaleId()) >= sale.info.getPopUpInterval();
+            return levelReached(sale.info, 1) && TimeUtilsMS.Now - KeyValue.readLong(STORAGE_POPUP + sale.info.getSaleId()) >= sale.info.getPopUpInterval();
+        }
+
+        private static bool levelReached(ISaleInfo info, int stickerOrPopUp)
+        {
+            return !STICKER_AND_POPUP_LEVELS.TryGetValue(info.getSaleId(), out int[] levels) || LevelManager.Instance.playerNextLevel >= levels[stickerOrPopUp];
         }
 
         public void commitSaleInfoLastPopUp(Sale sale)
@@ -116,7 +128,7 @@ namespace Sources.Economics.Sales
 
         public bool levelIsAppropriate()
         {
-            return LevelManager.Instance.playerNextLevel >= MIN_LEVEL;
+            return LevelManager.Instance.playerNextLevel >= GameStory.ALLOW_SALE_NEXT_LEVEL;
         }
 
         // 0 when that sale never ended.

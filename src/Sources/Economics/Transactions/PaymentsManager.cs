@@ -263,10 +263,10 @@ namespace Sources.Economics.Transactions
             return !hasMadeRealPayments();
         }
 
-        // The free "+5 moves" lesson is shown once, and never to a player who already bought moves.
+        // The free "+5 moves" lesson is shown once up to GameStory.MAX_LEVEL_FOR_PLUS5MOVES_TUTORIAL, and never to a player who already bought moves.
         public bool canShowPlus5MovesTutorial()
         {
-            return !KeyValue.readBool(STORAGE_PLUS5_TUTORIAL) && !KeyValue.readBool(STORAGE_PLUS5_BOUGHT);
+            return LevelManager.Instance.playerNextLevel <= GameStory.MAX_LEVEL_FOR_PLUS5MOVES_TUTORIAL && !KeyValue.readBool(STORAGE_PLUS5_TUTORIAL) && !KeyValue.readBool(STORAGE_PLUS5_BOUGHT);
         }
 
         public void savePlayerPlus5MovesTutorial()

@@ -19,7 +19,6 @@ namespace Sources.GameEvents.BonusCollection
         public const int BONUS_COLLECTION_GIFTS = 3;
         public static readonly int[] BONUS_GIFTS_LEVELS = { 3, 6, 8 };
         public const int BONUS_LEVELS = 8;
-        public const int START_LEVEL = 20;
         private const int DEFAULT_REFILL_PRICE = 30;
         private static readonly long DEFAULT_REFILL_DURATION = TimeUtilsMS.hoursToMs(1);
         private const string STORAGE_LAST_PASSED = "bonusCollection.lastPassedLevel.";
@@ -51,7 +50,7 @@ namespace Sources.GameEvents.BonusCollection
         public bool canStartEvent()
         {
             BackendEventData e = activeEvent;
-            return e != null && player.bonusCollection.eventId != e.id && LevelManager.Instance.playerNextLevel >= START_LEVEL;
+            return e != null && player.bonusCollection.eventId != e.id && LevelManager.Instance.playerNextLevel >= GameStory.BONUS_COLLECTION_EVENT_MIN_LEVEL;
         }
 
         public void startEvent()

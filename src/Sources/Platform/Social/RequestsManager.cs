@@ -1,7 +1,8 @@
 /*
  * Requests between players (friend request, ask for a life, send a life). Incoming ones arrive in
  * the player's data; accepting acts on the request's type and closes it, cancelling only closes it
- * (a CloseRequestPendingAction). A request of one type goes to one player once in a RequestsHistory interval (4 h).
+ * (a CloseRequestPendingAction). A request of one type goes to one player once in a RequestsHistory interval (4 h);
+ * lives are sent from GameStory.SendLives_MinNextLevel.
  */
 using System.Collections.Generic;
 using Sources.Backend.PendingActions;
@@ -41,7 +42,7 @@ namespace Sources.Platform.Social
 
         public bool canSendRequest(RequestType type, string playerId)
         {
-            return _sent.canSendRequest(type, playerId);
+            return (type != RequestType.SendLives || LevelManager.Instance.playerNextLevel >= GameStory.SendLives_MinNextLevel) && _sent.canSendRequest(type, playerId);
         }
 
         public void sendRequest(RequestType type, string playerId)
