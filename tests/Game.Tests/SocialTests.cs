@@ -310,6 +310,8 @@ public class SocialTests : ServerTestBase
     public void GameEventsPlanAndCancelTheirPushesWithTheServer()
     {
         MireRaNative.Instance.setPushNotificationToken("push-token");
+        // Pushes that earlier tests planned without a token go out with this one before the session exists, so they reach no server.
+        PushNotificationsManager.scheduleConstructionNotification(new Sources.Managers.PushNotifications.PushInfo.PushInfoParams());
         Assert.True(signIn());
         string me = Api.Instance.currentPlayer.playerId;
         reachLevel(GameStory.DailyBonus_MinNextLevel);
