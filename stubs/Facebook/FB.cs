@@ -1,6 +1,8 @@
 // Stand-in for Facebook.Unity (Facebook SDK for Unity), written for this project's callers: a local sign-in.
-// Log-in answers for a local user (FB_STANDIN_USER_ID / FB_STANDIN_USER_NAME); Graph calls and app requests
-// are answered from the in-memory store StandInGraph, which sent requests fill. No network, no key.
+// Log-in answers for a local user (FB_STANDIN_USER_ID / FB_STANDIN_USER_NAME) whose friends a setting gives
+// (FB_STANDIN_FRIENDS: "id:Name,id:Name"); Graph calls and app requests are answered from the in-memory store
+// StandInGraph, which sent requests fill; an app request without recipients is the friend picker, where the
+// user picks those friends (a cancel when there are none). No network, no key.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,10 +53,12 @@ namespace Facebook.Unity
     }
 
     // The in-memory Graph: the local user, friends, invitable friends, sent app requests, feed posts and
-    // logged app events. Tests may read and fill it.
+    // logged app events. Tests may read it.
     public static class StandInGraph
     {
-        public static readonly List<Dictionary<string, object>> Friends = new List<Dictionary<string, object>>();
+        public static List<Dictionary<string, object>> Friends => (Environment.GetEnvironmentVariable("FB_STANDIN_FRIENDS") ?? "")
+            .Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
+            .Select(f => f.Split(':', 2)).Select(f => Person(f[0], f.Length > 1 ? f[1] : f[0])).ToList();
         public static readonly List<Dictionary<string, object>> InvitableFriends = new List<Dictionary<string, object>>();
         public static readonly List<Dictionary<string, object>> Requests = new List<Dictionary<string, object>>();
         public static readonly List<Dictionary<string, object>> Feed = new List<Dictionary<string, object>>();
@@ -207,7 +211,9 @@ namespace Facebook.Unity
         public static void AppRequest(string message, IEnumerable<string> to = null, IEnumerable<object> filters = null, IEnumerable<string> excludeIds = null,
             int? maxRecipients = null, string data = "", string title = "", FacebookDelegate<IAppRequestResult> callback = null)
         {
-            var ids = to?.Except(excludeIds ?? Enumerable.Empty<string>()).Take(maxRecipients ?? int.MaxValue);
+            if (to == null || !to.Any())
+                to = StandInGraph.Friends.Select(f => (string)f["id"]);
+            var ids = to.Except(excludeIds ?? Enumerable.Empty<string>()).Take(maxRecipients ?? int.MaxValue);
             var result = IsLoggedIn ? StandInGraph.send(message, ids, data) : new Result(null, "Not logged in", true);
             callback?.Invoke(result);
         }

@@ -1,6 +1,7 @@
 // Stand-in for the Firebase Unity SDK (Firebase.App, Firebase.Analytics, Firebase.Messaging), written for
 // this project's callers (Launcher.cs, Statistics2_Firebase.cs): the calls are accepted and the analytics
-// events kept in memory. No push service exists here, so the messaging events never fire.
+// events kept in memory. Messaging gives the app its registration token (one a run) as soon as it
+// listens for it, as the SDK does once set up; no push service exists here, so no message ever arrives.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -75,6 +76,11 @@ namespace Firebase.Messaging
     public class TokenReceivedEventArgs : EventArgs
     {
         public string Token { get; }
+
+        internal TokenReceivedEventArgs(string token)
+        {
+            Token = token;
+        }
     }
 
     public class MessageReceivedEventArgs : EventArgs
@@ -84,7 +90,13 @@ namespace Firebase.Messaging
 
     public static class FirebaseMessaging
     {
-        public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
+        static readonly string token = Guid.NewGuid().ToString("N");
+
+        public static event EventHandler<TokenReceivedEventArgs> TokenReceived
+        {
+            add => value?.Invoke(null, new TokenReceivedEventArgs(token));
+            remove { }
+        }
         public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
     }
 }

@@ -1,18 +1,22 @@
 // Stand-in for the game's server (not rebuilt here), written for this project's client (src/Api*.cs).
 // HTTP on 127.0.0.1: players kept in memory by device id (and social id), with the pending actions
 // they send applied through the game's own PendingAction classes; sessions, friends, requests,
-// payments, planned pushes, one daily bonus a day and the cross-promotion list that the host is given.
-// A wrong device token, a wrong session token, an unknown payment or transaction are refused ("success": false).
+// payments, planned pushes, one daily bonus a day, and the events and cross-promotion list of its data file
+// (server-data.json beside it, read at start). A wrong device token, a wrong session token, an unknown payment
+// and every store receipt (no store's signature can be verified here) are refused ("success": false).
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.Json.Nodes;
 using System.Threading;
 using Sources.Backend.PendingActions;
 using Sources.Economics.Transactions;
 using Sources.Economics.Transactions.PendingActions;
+using Sources.GameEvents.BackendEvents;
 using Sources.Platform.Social.Requests;
 
 namespace GameServer
@@ -22,6 +26,8 @@ namespace GameServer
         // The client's device-token salt (ApiLoading.DeviceIdKey): the token is hash64(deviceId + salt).
         private const string DeviceIdKey = "DEVICE_ID_KEY_PLACEHOLDER";
         private const int RandomFriends = 10;
+        private static readonly HashSet<string> PlayRoutes = new HashSet<string> { "/play/player/", "/play/reset-progress/", "/play/friends2/",
+            "/play/request/send/", "/play/request/friend/add/", "/play/request/friend/delete/", "/play/eco/check_transaction/", "/play/eco/accept_payment/" };
 
         private class Account
         {
@@ -51,8 +57,13 @@ namespace GameServer
 
         public int Port { get; private set; }
 
-        // The cross-promotion list sent with each sign-in ({"zones": {zone: [game ids]}, "games": {id: game}}), none if null.
-        public JSONObject promo;
+        // From the data file: the cross-promotion list sent with each sign-in ({"zones": {zone: [game ids]}, "games": {id: game}}),
+        // its images' paths made this server's addresses, and the timed events ({id, type, startDate, duration, data}).
+        private JSONObject _promo;
+        private List<BackendEventData> _events = new List<BackendEventData>();
+
+        // The store's receipt check: none can be had here, so every receipt is refused; only tests give one.
+        public Func<string, string, bool> receiptCheck;
 
         // port 0 takes a free one.
         public void Start(int port)
@@ -68,12 +79,25 @@ namespace GameServer
             UnityEngine.TextAsset asset = UnityEngine.Resources.Load<UnityEngine.TextAsset>("pricelist");
             _pricelistJson = asset != null ? new JSONObject(asset.text) : new JSONObject();
             _pricelist = JSONObject.read<PurchasesFromBackend>(_pricelistJson);
+            readData(Path.Combine(AppContext.BaseDirectory, "server-data.json"));
             _listener = new HttpListener();
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             _listener.Prefixes.Add("http://localhost:" + port + "/");
             _listener.Start();
             _thread = new Thread(serve) { IsBackground = true, Name = "GameServer" };
             _thread.Start();
+        }
+
+        private void readData(string path)
+        {
+            JsonNode data = File.Exists(path) ? JsonNode.Parse(File.ReadAllText(path)) : new JsonObject();
+            if (data["promo"]?["games"] is JsonObject games)
+                foreach (var game in games)
+                    foreach (string key in new[] { "image", "bigImage" })
+                        if (game.Value[key]?.GetValue<string>() is string image && image.StartsWith("/"))
+                            game.Value[key] = "http://127.0.0.1:" + Port + image;
+            _promo = data["promo"] != null ? new JSONObject(data["promo"].ToJsonString()) : null;
+            _events = data["events"] != null ? JSONArray.read<BackendEventData>(new JSONArray(data["events"].ToJsonString())) : _events;
         }
 
         public void Stop()
@@ -239,9 +263,9 @@ namespace GameServer
             data.set("token", token);
             data.set("a_token", acc.aToken);
             data.set("pricelist", _pricelistJson);
-            data.set("backendEvents", new JSONArray());
-            if (promo != null)
-                data.set("promo", promo);
+            data.set("backendEvents", JSONArray.toArray(_events.Where(e => BackendEventData.getEndTime(e) > TimeUtilsMS.Now).ToList()));
+            if (_promo != null)
+                data.set("promo", _promo);
             reply.set("data", data);
             reply.set("player", playerJson(acc));
             return reply;
@@ -331,6 +355,10 @@ namespace GameServer
             string token = req.getString("token");
             if (token == null || !_sessions.TryGetValue(token, out string owner) || owner != playerId)
                 return result(false, "wrong token");
+            const string prefix = "/play/eco/product/", suffix = "/payment_id/";
+            bool product = path.StartsWith(prefix) && path.EndsWith(suffix) && path.Length > prefix.Length + suffix.Length;
+            if (!product && !PlayRoutes.Contains(path))
+                return result(false, "unknown route");
             Account acc = _byId[playerId];
             JSONObject data = req.getObject("data") ?? new JSONObject();
             JSONObject reply = result(true);
@@ -372,9 +400,6 @@ namespace GameServer
                     ok = acceptPayment(acc, data.getString("paymentId"));
                     break;
                 default:
-                    const string prefix = "/play/eco/product/", suffix = "/payment_id/";
-                    if (!path.StartsWith(prefix) || !path.EndsWith(suffix) || path.Length <= prefix.Length + suffix.Length)
-                        return result(false, "unknown route");
                     outData = paymentId(acc, path.Substring(prefix.Length, path.Length - prefix.Length - suffix.Length));
                     ok = outData != null;
                     withPlayer = false;
@@ -462,15 +487,20 @@ namespace GameServer
             return obj;
         }
 
-        // A store receipt as the client forms it ("google2::signature::json" or "amazon::receipt")
-        // for a payment id of this player; one receipt pays once.
+        // A store receipt as the client forms it ("google2::signature::json" or "amazon::receipt") for a payment id
+        // of this player: refused unless the receipt check passes it; one receipt pays once.
         private JSONObject checkTransaction(Account acc, string paymentId, string transactionId)
         {
             JSONObject obj = new JSONObject();
-            bool receipt = transactionId != null && (transactionId.StartsWith("google2::") || transactionId.StartsWith("amazon::"));
-            if (paymentId == null || !_payments.TryGetValue(paymentId, out Payment pay) || pay.playerId != acc.player.playerId || !receipt)
+            if (paymentId == null || !_payments.TryGetValue(paymentId, out Payment pay) || pay.playerId != acc.player.playerId || transactionId == null)
             {
                 obj.set("success", false);
+                return obj;
+            }
+            if (receiptCheck == null || !receiptCheck(pay.productId, transactionId))
+            {
+                obj.set("success", false);
+                obj.set("error", "the store's signature cannot be verified");
                 return obj;
             }
             if (pay.transactionId != null || _transactions.Contains(transactionId))

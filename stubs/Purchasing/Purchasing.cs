@@ -1,12 +1,11 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), written for this project's callers (PaymentProvider.cs,
 // MireRaNative.cs, IsPackageInstalled.cs, Statistics2.cs): a billing stand-in with no store behind it.
-// It initializes at once and lists the configured products; every purchase ends unpaid in OnPurchaseFailed.
-// Only tests may set StandInBilling.PayForTests, which makes purchases pay with a receipt.
+// It initializes at once and lists the configured products; every purchase ends unpaid in OnPurchaseFailed,
+// unless test code gives StandInBilling.ReceiptFromTests, the store that answers a purchase with its receipt.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.Encodings.Web;
 using System.Text.Json;
 
 namespace UnityEngine.Purchasing
@@ -19,8 +18,9 @@ namespace UnityEngine.Purchasing
 
     public static class StandInBilling
     {
-        // Off by default; set only from test code. When on, purchases pay and reach ProcessPurchase.
-        public static bool PayForTests;
+        // Empty here: no store pays. Only test code fills it: given the product and the payload, the store's receipt
+        // ({"Store", "TransactionID", "Payload"}) of a paid purchase, which then reaches ProcessPurchase.
+        public static Func<Product, string, string> ReceiptFromTests;
         // Purchases handed to ProcessPurchase that answered Pending and are not confirmed yet.
         public static readonly List<Product> Pending = new List<Product>();
     }
@@ -154,7 +154,6 @@ namespace UnityEngine.Purchasing
     {
         class Controller : IStoreController, IExtensionProvider
         {
-            static readonly JsonSerializerOptions json = new JsonSerializerOptions { Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
             readonly IStoreListener listener;
             public ProductCollection products { get; }
 
@@ -166,21 +165,14 @@ namespace UnityEngine.Purchasing
 
             public void InitiatePurchase(Product product, string payload)
             {
-                if (!StandInBilling.PayForTests)
+                string receipt = StandInBilling.ReceiptFromTests?.Invoke(product, payload);
+                if (receipt == null)
                 {
                     listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
                     return;
                 }
-                product.transactionID = Guid.NewGuid().ToString("N");
-                string order = JsonSerializer.Serialize(new Dictionary<string, string>
-                {
-                    { "orderId", product.transactionID }, { "productId", product.definition.storeSpecificId }, { "developerPayload", payload }
-                }, json);
-                string signed = JsonSerializer.Serialize(new Dictionary<string, string> { { "json", order }, { "signature", "" } }, json);
-                product.receipt = JsonSerializer.Serialize(new Dictionary<string, string>
-                {
-                    { "Store", "StandIn" }, { "TransactionID", product.transactionID }, { "Payload", signed }
-                }, json);
+                product.receipt = receipt;
+                product.transactionID = JsonDocument.Parse(receipt).RootElement.GetProperty("TransactionID").GetString();
                 if (listener.ProcessPurchase(new PurchaseEventArgs(product)) == PurchaseProcessingResult.Pending)
                     StandInBilling.Pending.Add(product);
             }

@@ -8,6 +8,9 @@ using System.Reflection;
 using System.Threading;
 using GameServer;
 using Sources.Backend.PendingActions;
+using Sources.GameEvents.BonusCollection;
+using Sources.GameEvents.BonusCollection.Routes;
+using Sources.scenes;
 using UnityEngine;
 using Xunit;
 
@@ -119,6 +122,36 @@ public class BackendTests : ServerTestBase
         Assert.Equal("Ann", serverPlayer(server).nickname);
         ApiPendingActions.Instance.init();
         Assert.Empty(ApiPendingActions.Instance.takePendingActions());
+    }
+
+    [Fact]
+    public void TheBonusEventOfTheServersDataIsOfferedOnTheMapAndItsSceneOpens()
+    {
+        Assert.True(signIn());
+        for (int id = 1; id < BonusCollectionManager.START_LEVEL; id++)
+            LevelManager.Instance.setLevelScore(id, 100, 0);
+        bool done = false;
+        LoadingTaskExecutor.execute(LoadGame.getPrefabLoadingTask(), () => { });
+        LoadingTaskExecutor.execute(Sources.World.Map.Viewer.WorldHolder.Instance.getLoadingTask(), () => done = true);
+        Assert.True(Engine.RunUntil(() => done, 300));
+        Sources.World.Tasks.TaskManager.Instance.init();
+        Sources.Builder.BuilderManager.Instance.init();
+        ChooseLevelScene map = null;
+        LoadingTaskExecutor.execute(ChooseLevelScene.getLoadingTask(new ChooseLevelScene.Params { customRoute = s => { } }, s => map = s), () => { });
+        Assert.True(Engine.RunUntil(() => map != null, 300));
+
+        BonusEventStartRoute.miniRoute(map, new MiniRouteParams(), () => { });
+        BonusLevelInfoPopUp popUp = null;
+        for (int i = 0; i < 100 && (popUp = UnityEngine.Object.FindObjectOfType<BonusLevelInfoPopUp>()) == null; i++)
+        {
+            map.dialogViewer.buttonSkip.signalOnClick.Invoke(); // the event's intro dialog
+            Engine.Run(30);
+        }
+        popUp.playButton.signalOnClick.Invoke();
+
+        Assert.True(Engine.RunUntil(() => GameScene.activeScene is BonusCollectionScene && GameScene.activeScene.isActive, 3000));
+        requestFriends();
+        Assert.Equal(1, serverPlayer(server).bonusCollection.eventId);
     }
 
     [Fact]

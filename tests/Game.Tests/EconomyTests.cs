@@ -17,6 +17,8 @@ using Sources.Economics.Transactions;
 using Sources.Economics.Transactions.Routes;
 using Sources.GameEvents.BackendEvents;
 using Sources.GameEvents.BonusCollection;
+using Sources.Platform.Ads;
+using Sources.Platform.Ads.Routes;
 using Sources.PopUps.BuyBoosterPopUp;
 using Sources.PopUps.CoinsPacksPopUp;
 using Sources.PopUps.LivesPopUp;
@@ -143,6 +145,44 @@ public class EconomyTests : EconomyTestBase
         Assert.True(started);
         Assert.Equal(LifeManager.MAX_LIVES - 1, LifeManager.Instance.lifeQuantity);
         Assert.Equal(100 - ProductId_Inner.RefillLivesFull.coinsPrice, player.coins);
+    }
+
+    // The video plays for its length on the frame loop, then the route goes on.
+    [Fact]
+    public void WithoutLivesTheLivesPopUpsVideoGivesALifeAndTheLevelStarts()
+    {
+        RewardedAds.Instance.init(GameConfig.IronSourceId);
+        GameScene scene = openScene();
+        for (int i = 0; i < LifeManager.MAX_LIVES; i++)
+            LifeManager.Instance.useLife();
+        bool? started = null;
+        scene.livesRoute.startUseLifeRoute(ok => started = ok);
+
+        find<LivesPopUp>().rewardButton.onClick();
+        Engine.Run(60);
+        Assert.Null(started);
+        Assert.True(Engine.RunUntil(() => started != null, 1200));
+
+        Assert.True(started);
+        Assert.Equal(0, LifeManager.Instance.lifeQuantity); // the life the video gave starts the level
+        Assert.Equal(100, player.coins);
+    }
+
+    [Fact]
+    public void AWatchedVideoGivesCoinsAndShowsThem()
+    {
+        RewardedAds.Instance.init(GameConfig.IronSourceId);
+        GameScene scene = openScene();
+        bool ended = false;
+        RewardedVideoMiniRoute.startRewardedVideoRoute(scene, () => ended = true);
+        Sources.PopUps.RewardedVideoPopUp.RewardedVideoPopUp popUp = null;
+        Assert.True(Engine.RunUntil(() => (popUp = Object.FindObjectOfType<Sources.PopUps.RewardedVideoPopUp.RewardedVideoPopUp>()) != null, 1200));
+
+        Assert.Equal(100 + RewardedVideoMiniRoute.RewardCoins, player.coins);
+        Assert.Equal("+" + RewardedVideoMiniRoute.RewardCoins, popUp.coinsLabel.text);
+        Engine.Run(30);
+        popUp.buttonCollect.signalOnClick.Invoke();
+        Assert.True(Engine.RunUntil(() => ended, 120));
     }
 
     [Fact]
@@ -379,16 +419,18 @@ public class EconomyPaymentTests : ServerTestBase
         return paid;
     }
 
-    private bool? buyPaid(string productId, System.Action onTheWay = null)
+    // The store pays (TestStore); the server checks the receipt with the store's key unless told not to.
+    private bool? buyPaid(string productId, System.Action onTheWay = null, bool serverChecks = true)
     {
-        UnityEngine.Purchasing.StandInBilling.PayForTests = true;
+        UnityEngine.Purchasing.StandInBilling.ReceiptFromTests = TestStore.receipt;
+        server.receiptCheck = serverChecks ? TestStore.check : null;
         try
         {
             return buy(productId, onTheWay);
         }
         finally
         {
-            UnityEngine.Purchasing.StandInBilling.PayForTests = false;
+            UnityEngine.Purchasing.StandInBilling.ReceiptFromTests = null;
         }
     }
 
@@ -411,6 +453,20 @@ public class EconomyPaymentTests : ServerTestBase
     }
 
     [Fact]
+    public void AReceiptTheServerCannotVerifyIsRefusedAndTheFailedPurchaseIsShown()
+    {
+        PurchasePopUp popUp = null;
+        Assert.False(buyPaid(ProductId.InApp_Coins5, () =>
+        {
+            Assert.True(wait(() => (popUp = Object.FindObjectOfType<PurchasePopUp>()) != null));
+            Assert.Equal("Purchase failed!", popUp.purchaseStatusLabel.text);
+            popUp.continueButton.onClick();
+        }, false));
+        Assert.Empty(serverPlayer(server).paymentHistory);
+        Assert.Equal(coinsBefore, serverPlayer(server).coins);
+    }
+
+    [Fact]
     public void APaidCoinsPackShowsItsResultWindowWhoseCoinsFlyIntoTheCounter()
     {
         PurchasePopUp popUp = null;
@@ -423,5 +479,40 @@ public class EconomyPaymentTests : ServerTestBase
         Assert.True(popUp == null);
         Assert.Equal(coinsBefore + 55, Api.Instance.currentPlayer.coins);
         Assert.Equal(coinsBefore + 55, serverPlayer(server).coins);
+    }
+}
+
+// The store's side of a paid purchase, in test code only: it signs each order it takes with its own key
+// (SHA1 with RSA, as a store signs), and its check passes only a receipt of that key for that product.
+internal static class TestStore
+{
+    private static readonly System.Security.Cryptography.RSA key = System.Security.Cryptography.RSA.Create(2048);
+
+    internal static string receipt(UnityEngine.Purchasing.Product product, string payload)
+    {
+        string id = System.Guid.NewGuid().ToString("N");
+        var order = new JSONObject();
+        order.set("orderId", id);
+        order.set("productId", product.definition.storeSpecificId);
+        order.set("developerPayload", payload);
+        byte[] signature = key.SignData(System.Text.Encoding.UTF8.GetBytes(order.ToString()), System.Security.Cryptography.HashAlgorithmName.SHA1,
+            System.Security.Cryptography.RSASignaturePadding.Pkcs1);
+        var signed = new JSONObject();
+        signed.set("json", order.ToString());
+        signed.set("signature", System.Convert.ToBase64String(signature));
+        var receipt = new JSONObject();
+        receipt.set("Store", "GooglePlay");
+        receipt.set("TransactionID", id);
+        receipt.set("Payload", signed.ToString());
+        return receipt.ToString();
+    }
+
+    // The transaction as the client sends it: "google2::signature::json".
+    internal static bool check(string productId, string transactionId)
+    {
+        string[] parts = transactionId.Split("::", 3);
+        return parts.Length == 3 && parts[0] == "google2" && new JSONObject(parts[2]).getString("productId") == productId
+            && key.VerifyData(System.Text.Encoding.UTF8.GetBytes(parts[2]), System.Convert.FromBase64String(parts[1]),
+                System.Security.Cryptography.HashAlgorithmName.SHA1, System.Security.Cryptography.RSASignaturePadding.Pkcs1);
     }
 }

@@ -61,24 +61,6 @@ public class SocialTests : ServerTestBase
         Assert.True(wait(() => FriendsManager.Instance.gameFriends.Exists(p => p.playerId == other.playerId)));
     }
 
-    // The server promotes these games (by custom id) in its pop-up zone; their images are asked of the server itself.
-    private void setPromo(params string[] customIds)
-    {
-        var games = new JSONObject();
-        var ids = new List<object>();
-        foreach (string id in customIds)
-        {
-            string image = GameConfig.ApiUrl + "/promo/" + id + ".png";
-            games.set(id, new JSONObject(@"{""title"":""" + id + @""",""description"":""d"",""image"":""" + image + @""",""bigImage"":""" + image
-                + @""",""customId"":""" + id + @""",""package"":{""androidPackage"":""com.example." + id + @"""}}"));
-            ids.Add(id);
-        }
-        server.promo = new JSONObject();
-        server.promo.set("zones", new JSONObject());
-        server.promo.getObject("zones").set("popup", new JSONArray(ids));
-        server.promo.set("games", games);
-    }
-
     private static SocialTestScene openScene()
     {
         SocialTestScene scene = null;
@@ -209,6 +191,30 @@ public class SocialTests : ServerTestBase
         Assert.Null(Object.FindObjectOfType<MessagePopUp>());
     }
 
+    // The invite dialog is the friend picker, where the local user picks their Facebook friends (FB_STANDIN_FRIENDS).
+    [Fact]
+    public void AnInviteGoesToTheLocalUsersFriendsAndIsMarkedAndWithoutFriendsItIsCancelled()
+    {
+        Assert.True(signIn());
+        var scene = openScene();
+        Assert.True(facebookLogIn(scene));
+        InviteFriends.showNativeInviteFriends();
+        Assert.False(InviteFriendsPopUp.isInvited());
+
+        System.Environment.SetEnvironmentVariable("FB_STANDIN_FRIENDS", "2001:Ann Lee,2002:Bob Stone");
+        try
+        {
+            InviteFriends.showNativeInviteFriends();
+        }
+        finally
+        {
+            System.Environment.SetEnvironmentVariable("FB_STANDIN_FRIENDS", null);
+        }
+
+        Assert.True(InviteFriendsPopUp.isInvited());
+        Assert.Equal(new[] { "2001", "2002" }, Facebook.Unity.StandInGraph.Requests.TakeLast(2).Select(r => ((Dictionary<string, object>)r["to"])["id"]));
+    }
+
     [Fact]
     public void TermsOfServiceAreAskedUntilAcceptedOnce()
     {
@@ -282,7 +288,7 @@ public class SocialTests : ServerTestBase
     public void LaunchRemindersArePlannedWithTheServerAndDay1IsCancelled()
     {
         Assert.True(signIn());
-        MireRaNative.Instance.setPushNotificationToken("push-token");
+        typeof(Launcher).GetMethod("initPushNotifications", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
         string me = Api.Instance.currentPlayer.playerId;
 
         PushNotificationsManager.scheduleNotificationsOnAppLaunch();
@@ -336,9 +342,8 @@ public class SocialTests : ServerTestBase
     }
 
     [Fact]
-    public void CrossPromoPopUpListsTheGamesTheServerPromotes()
+    public void CrossPromoPopUpListsTheGamesOfTheServersDataFile()
     {
-        setPromo("farm-two", "zoo-rescue");
         Assert.True(signIn());
         var scene = openScene();
         bool ended = false;
@@ -346,6 +351,7 @@ public class SocialTests : ServerTestBase
         CrossPromoRoute.showPromo(scene, () => ended = true);
 
         var popUp = popUp<CrossPromoPopUp>();
+        Assert.Equal(new[] { "farm-two", "zoo-rescue" }, Api.Instance.promoGames.getAllPromos().Select(g => g.customId));
         Assert.Equal(2, popUp.itemList.GetComponentsInChildren<CrossPromoViewer>().Length);
         Assert.False(ended);
         popUp.popUpBackground.signalOnClose.Invoke();
@@ -355,7 +361,6 @@ public class SocialTests : ServerTestBase
     [Fact]
     public void ZooPromoOpensFromLevel26OnceAndSavesWhenItWasShown()
     {
-        setPromo("zoo-rescue");
         Assert.True(signIn());
         var scene = openScene();
         Api.Instance.currentPlayer.level = new List<int>(new int[24]);

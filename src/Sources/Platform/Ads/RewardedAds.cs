@@ -1,9 +1,7 @@
 /*
- * Rewarded video ads. No ad network is built in here, so a video is never available: showVideo
- * answers false at once.
+ * Rewarded videos through the ad network (IronSource), set up with the game's app key: showVideo answers
+ * whether the player watched a video to its end, and false at once when none is available.
  */
-using UnityEngine;
-
 namespace Sources.Platform.Ads
 {
     public class RewardedAds
@@ -14,14 +12,37 @@ namespace Sources.Platform.Ads
             get { return _instance ??= new RewardedAds(); }
         }
 
+        private CallbackSuccess _callback;
+        private bool _rewarded;
+
+        private RewardedAds()
+        {
+            IronSourceEvents.onRewardedVideoAdRewardedEvent += placement => _rewarded = true;
+            IronSourceEvents.onRewardedVideoAdClosedEvent += onVideoClosed;
+        }
+
         public void init(string appKey)
         {
-            Debug.Log("[RewardedAds] init: no ad network, videos unavailable");
+            IronSource.Agent.init(appKey, IronSourceAdUnits.REWARDED_VIDEO);
         }
 
         public void showVideo(CallbackSuccess callback)
         {
-            callback(false);
+            if (!IronSource.Agent.isRewardedVideoAvailable())
+            {
+                callback(false);
+                return;
+            }
+            _callback = callback;
+            _rewarded = false;
+            IronSource.Agent.showRewardedVideo();
+        }
+
+        private void onVideoClosed()
+        {
+            CallbackSuccess callback = _callback;
+            _callback = null;
+            callback?.Invoke(_rewarded);
         }
     }
 }
