@@ -116,7 +116,6 @@ namespace UnityEngine
             set { mats = value?.ToArray(); }
         }
         public Material material { get { return materials.FirstOrDefault(); } set { materials = new[] { value }; } }
-        public Material sharedMaterial { get { return material; } set { material = value; } }
     }
 
     public class SpriteRenderer : Renderer

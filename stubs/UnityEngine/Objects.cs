@@ -90,7 +90,6 @@ namespace UnityEngine
 
         public static void Destroy(Object obj) { if (!(obj is null) && !obj.destroyed) Engine.QueueDestroy(obj, 0); }
         public static void Destroy(Object obj, float t) { if (!(obj is null) && !obj.destroyed) Engine.QueueDestroy(obj, t); }
-        public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject go = target as GameObject ?? (target as Component)?.gameObject;
@@ -291,7 +290,6 @@ namespace UnityEngine
         {
             foreach (Coroutine c in Engine.coroutines.ToArray()) if (c.owner == this) c.Stop();
         }
-        public static void print(object message) => Debug.Log(message);
     }
 
     public class ScriptableObject : Object

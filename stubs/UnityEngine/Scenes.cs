@@ -25,7 +25,6 @@ namespace UnityEngine.SceneManagement
             int x = h;
             return Engine.objects.Where(g => !g.destroyed && g.transform.parent is null && g.sceneHandle == x).ToArray();
         }
-        public int rootCount => GetRootGameObjects().Length;
         public static bool operator ==(Scene a, Scene b) => a.h == b.h;
         public static bool operator !=(Scene a, Scene b) => a.h != b.h;
         public bool Equals(Scene o) => h == o.h;
@@ -64,18 +63,8 @@ namespace UnityEngine.SceneManagement
         internal static Data Get(int h) => scenes.FirstOrDefault(d => d.handle == h);
         static IEnumerable<Data> Loaded => scenes.Where(d => d.handle != DontDestroyHandle);
 
-        public static int sceneCount => Loaded.Count();
-        public static Scene GetSceneAt(int index) => new Scene(Loaded.ElementAt(index).handle);
-        public static Scene GetActiveScene() => new Scene(ActiveHandle);
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded || scene.handle == DontDestroyHandle) return false;
-            ActiveHandle = scene.handle;
-            return true;
-        }
         public static Scene GetSceneByName(string name) => new Scene(Loaded.FirstOrDefault(d => d.name == name)?.handle ?? 0);
 
-        public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Build(sceneName, mode);
         public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) =>
             new SceneLoad { name = sceneName, mode = mode };
 
