@@ -128,7 +128,7 @@ public class BackendTests : ServerTestBase
     public void TheBonusEventOfTheServersDataIsOfferedOnTheMapAndItsSceneOpens()
     {
         Assert.True(signIn());
-        for (int id = 1; id < BonusCollectionManager.START_LEVEL; id++)
+        for (int id = 1; id < GameStory.BONUS_COLLECTION_EVENT_MIN_LEVEL; id++)
             LevelManager.Instance.setLevelScore(id, 100, 0);
         bool done = false;
         LoadingTaskExecutor.execute(LoadGame.getPrefabLoadingTask(), () => { });

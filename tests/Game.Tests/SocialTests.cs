@@ -296,11 +296,17 @@ public class SocialTests : ServerTestBase
         Assert.Null(FriendsManager.Instance.getRandomFriend());
     }
 
+    // The Launcher's push set-up, which the messaging stand-in answers with the device's token.
+    static void launcherInitPushNotifications()
+    {
+        typeof(Launcher).GetMethod("initPushNotifications", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+    }
+
     [Fact]
     public void LaunchRemindersArePlannedWithTheServerAndDay1IsCancelled()
     {
         Assert.True(signIn());
-        typeof(Launcher).GetMethod("initPushNotifications", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, null);
+        launcherInitPushNotifications();
         string me = Api.Instance.currentPlayer.playerId;
 
         PushNotificationsManager.scheduleNotificationsOnAppLaunch();
@@ -315,7 +321,7 @@ public class SocialTests : ServerTestBase
     [Fact]
     public void GameEventsPlanAndCancelTheirPushesWithTheServer()
     {
-        MireRaNative.Instance.setPushNotificationToken("push-token");
+        launcherInitPushNotifications();
         // Pushes that earlier tests planned without a token go out with this one before the session exists, so they reach no server.
         PushNotificationsManager.scheduleConstructionNotification(new Sources.Managers.PushNotifications.PushInfo.PushInfoParams());
         Assert.True(signIn());
