@@ -297,34 +297,6 @@ public class BuilderTests : GameTestBase
     }
 
     [Fact]
-    public void TheFactoryMakesAProductFromBoxToShelfToBarn()
-    {
-        Assert.Equal(-1, FactoryManager.Instance.addProductToBox(0, product(4)));
-        player.builder.barn.addProduct(1, 4);
-        Assert.Equal(0, FactoryManager.Instance.addProductToBox(0, product(4)));
-        Assert.Equal(2, stock(1));
-        Assert.True(FactoryManager.Instance.moveBoxFromQueueToActive(0));
-        var active = FactoryManager.Instance.getActiveProductState(0);
-        Assert.Equal(4, active.product.id);
-        Assert.False(active.isFinished);
-
-        Assert.False(FactoryManager.Instance.moveToShelf(0, 0, 0));
-        Assert.True(FactoryManager.Instance.moveToShelf(0, 0, active.speedUpPrice));
-        Assert.Equal(100 - active.speedUpPrice, player.crystals);
-        Assert.Equal(4, FactoryManager.Instance.getShelfContent(0, 0).productInside.id);
-
-        FactoryManager.Instance.moveToBarnFromShelf(0, 0);
-        Assert.Equal(1, stock(4));
-        Assert.Equal(4, player.experience);
-        Assert.Null(FactoryManager.Instance.getShelfContent(0, 0).productInside);
-
-        Assert.Equal(5, FactoryManager.Instance.getExtensionPrice(0, FactoryExtensionType.ExtendBoxes).purchasePrice);
-        FactoryManager.Instance.buyExtension(0, FactoryExtensionType.ExtendBoxes);
-        Assert.Equal(1, player.builder.getFactory(0).boxUpgrades);
-        Assert.Equal(3, FactoryManager.Instance.getFactoryBoxes(0, 6).FindAll(b => b.isAvailable).Count);
-    }
-
-    [Fact]
     public void TheFactoryReplaysProductsFinishedWhileTheGameWasClosed()
     {
         player.builder.barn.addProduct(1, 4);
@@ -352,42 +324,12 @@ public class BuilderTests : GameTestBase
         Assert.Equal(100, player.crystals);
     }
 
-    [Fact]
-    public void AnAnimalIsFedCollectedSpedUpAndASlotBought()
-    {
-        AnimalHouseInfo cowshed = AnimalHouseManager.Instance.getAnimalHouseInfo(0);
-        Assert.True(AnimalHouseManager.Instance.isBuildingUnlocked(0));
-        AnimalHouseManager.Instance.startProducing(0, 0);
-        Assert.Equal(AnimalHousePieceInfo.State.Free, AnimalHouseManager.Instance.getAnimalStates(0)[0].state);
-
-        player.builder.barn.addProduct(1, 2);
-        AnimalHouseManager.Instance.startProducing(0, 0);
-        AnimalHouseManager.Instance.startProducing(0, 1);
-        Assert.Equal(0, stock(1));
-        var states = AnimalHouseManager.Instance.getAnimalStates(0);
-        Assert.Equal(AnimalHousePieceInfo.State.Producing, states[0].state);
-        Assert.Equal(AnimalHousePieceInfo.State.ForSale, states[2].state);
-
-        Assert.True(AnimalHouseManager.Instance.collectProduct(cowshed, 0, 2));
-        Assert.Equal(98, player.crystals);
-        player.builder.getAnimalHouse(0).setAnimalTime(1, TimeUtilsMS.Now - cowshed.productionTime);
-        Assert.Equal(AnimalHousePieceInfo.State.FinishedProducing, AnimalHouseManager.Instance.getAnimalStates(0)[1].state);
-        Assert.True(AnimalHouseManager.Instance.collectProduct(cowshed, 1, 5));
-        Assert.Equal(98, player.crystals);
-        Assert.Equal(2, stock(9));
-        Assert.Equal(6, player.experience);
-
-        AnimalHouseManager.Instance.buyExtension(cowshed);
-        Assert.Equal(88, player.crystals);
-        Assert.Equal(AnimalHousePieceInfo.State.Free, AnimalHouseManager.Instance.getAnimalStates(0)[2].state);
-        Assert.False(AnimalHouseManager.Instance.collectProduct(cowshed, 3, 0));
-    }
-
     // The bakery's pop-up as a player first meets it: its create, speed-up and gather tutorials lead each step.
     [Fact]
     public void InTheBakeryPopUpBreadGoesFromABoxToTheShelfAndTheBarnAndABoxIsBought()
     {
         openMap();
+        Assert.Equal(-1, FactoryManager.Instance.addProductToBox(0, product(4))); // no flour
         player.builder.barn.addProduct(1, 2);
         FactoryRoute.showFactoryPopUp(0, () => { });
         var bakery = find<FactoryPopUp>();
@@ -401,6 +343,7 @@ public class BuilderTests : GameTestBase
         Engine.Run(120);
         Assert.Equal(4, FactoryManager.Instance.getActiveProductState(0).product.id);
         Assert.Null(FactoryPopUp.hookOnActiveBoxSet);
+        Assert.False(FactoryManager.Instance.moveToShelf(0, 0, 0));
 
         bakery.speedUpButton.onClick();
         Engine.Run(120);
@@ -410,12 +353,14 @@ public class BuilderTests : GameTestBase
         bakery.shelves[0].meButton.onClick();
         Engine.Run(120);
         Assert.Equal(1, stock(4));
+        Assert.Equal(4, player.experience);
         Assert.Null(FactoryShelfItem.hookOnMoveToBarn);
 
         int crystals = player.crystals;
         bakery.buyBoxButton.buyButton.onClick();
         Engine.Run(60);
         Assert.Equal(1, player.builder.getFactory(0).boxUpgrades);
+        Assert.Equal(3, FactoryManager.Instance.getFactoryBoxes(0, 6).FindAll(b => b.isAvailable).Count);
         Assert.Equal(crystals - 5, player.crystals);
     }
 
@@ -424,6 +369,8 @@ public class BuilderTests : GameTestBase
     public void InTheCowshedPopUpAnAnimalIsFedSpedUpAndCollectedAndASlotBought()
     {
         openMap();
+        AnimalHouseManager.Instance.startProducing(0, 0); // no food
+        Assert.Equal(AnimalHousePieceInfo.State.Free, AnimalHouseManager.Instance.getAnimalStates(0)[0].state);
         player.builder.barn.addProduct(1, 2);
         AnimalHouseRoute.showAnimalHousePopUp(0, () => { });
         var house = find<AnimalHousePopUp>();
@@ -450,11 +397,22 @@ public class BuilderTests : GameTestBase
         Assert.True(player.crystals < 100);
         Assert.Null(AnimalSpeedUpPopUp.hookOnSpeedUp);
 
+        // A finished animal is collected for nothing.
+        AnimalHouseInfo cowshed = AnimalHouseManager.Instance.getAnimalHouseInfo(0);
+        AnimalHouseManager.Instance.startProducing(0, 1);
+        player.builder.getAnimalHouse(0).setAnimalTime(1, TimeUtilsMS.Now - cowshed.productionTime);
+        int crystalsBefore = player.crystals;
+        Assert.True(AnimalHouseManager.Instance.collectProduct(cowshed, 1, 5));
+        Assert.Equal(crystalsBefore, player.crystals);
+        Assert.Equal(2, stock(9));
+        Assert.Equal(6, player.experience);
+
         int crystals = player.crystals;
         house.animalsList[2].meButton.onClick();
         Engine.Run(60);
         Assert.Equal(AnimalHousePieceInfo.State.Free, AnimalHouseManager.Instance.getAnimalStates(0)[2].state);
         Assert.Equal(crystals - 10, player.crystals);
+        Assert.False(AnimalHouseManager.Instance.collectProduct(cowshed, 3, 0));
     }
 
     [Fact]

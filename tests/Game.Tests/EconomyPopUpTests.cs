@@ -126,13 +126,16 @@ public class EconomyPopUpTests : EconomyTestBase
     }
 
     [Fact]
-    public void TheMapsSaleIconOpensTheSalePopUpAndGoesWhenTheSaleEnds()
+    public void TheMapsSaleIconOpensTheSalePopUpAnOfflineBuyCreditsNothingAndTheIconGoesWhenTheSaleEnds()
     {
         ChooseLevelScene map = openMap();
         Assert.NotNull(map.saleIcon);
 
         map.saleIcon.GetComponent<GGButton>().onClick();
-        close(find<SaleWithBoostersPopUp>());
+        find<SaleWithBoostersPopUp>().commonPriceButton.signalOnClick.Invoke();
+        close(find<MessagePopUp>()); // offline: the payment route reports no internet
+        Assert.Null(find<SaleWithBoostersPopUp>());
+        Assert.Equal(100, player.coins);
 
         SaleManager.Instance.getActiveSale().endTime = TimeUtilsMS.Now; // its hours pass
         Assert.Null(SaleManager.Instance.getActiveSale());

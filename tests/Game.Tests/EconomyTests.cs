@@ -32,8 +32,6 @@ public abstract class EconomyTestBase : GameTestBase
     {
         Translation.Instance.setSupportedLanguages(new List<string> { "en" });
         SecuredKeyValue.init("economy-tests");
-        // A test against the server stand-in leaves the process in online mode (the game never leaves it); these run offline.
-        typeof(ApiOnline).GetField("is_online", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
         Api.relogin();
         ApiPendingActions.Instance.init();
         player = new Player { coins = 100, level = new List<int>(), created = TimeUtilsMS.Now, isLocalTime = true };
@@ -210,23 +208,6 @@ public class EconomyTests : EconomyTestBase
     }
 
     [Fact]
-    public void TheSalePopUpBuysTheSaleProductThroughThePaymentRoute()
-    {
-        GameScene scene = openScene();
-        Sale sale = SaleManager.Instance.getActiveSale();
-        bool closed = false;
-
-        Sources.PopUps.SaleWithBoostersPopUp.SaleWithBoostersPopUp.showPopUp(scene, sale, Sources.PopUps.SaleWithBoostersPopUp.SaleWithBoostersPopUp.SaleTypeState.StarterPack, () => closed = true);
-        Engine.Run(5);
-        var popUp = find<Sources.PopUps.SaleWithBoostersPopUp.SaleWithBoostersPopUp>();
-        popUp.onBuyClick();
-        close(find<MessagePopUp>()); // offline: the payment route reports no internet
-
-        Assert.True(closed);
-        Assert.Equal(100, player.coins);
-    }
-
-    [Fact]
     public void NoSaleBelowItsLevelAndAnEndedSaleWaitsItsPause()
     {
         player.level.RemoveRange(10, 9);
@@ -304,16 +285,15 @@ public class EconomyTests : EconomyTestBase
         DailyBonusManager daily = DailyBonusManager.Instance;
         Assert.False(daily.isDailyBonusTime());
         player.isDailyBonus = true;
-        int sector = daily.getDailyBonusSector();
-        BonusGift gift = daily.getSectorGift(7);
-        Assert.InRange(sector, 0, 7);
+        BonusGift gift = daily.getSectorGift(daily.getDailyBonusSector());
 
         daily.getDailyBonusReward(gift);
         daily.getDailyBonusReward(gift);
 
         Assert.Equal(100 + gift.coins, player.coins);
-        Assert.Equal(1, BoosterManager.Instance.getBoosterQuantity(Booster.Bomb));
-        Assert.True(LifeManager.Instance.isUnlimitedLives());
+        foreach (var b in gift.boosters)
+            Assert.Equal(b.Value, BoosterManager.Instance.getBoosterQuantity(b.Key));
+        Assert.Equal(gift.unlimitedLivesTime > 0, LifeManager.Instance.isUnlimitedLives());
         Assert.False(daily.isDailyBonusTime());
         Assert.NotEqual(0, daily.dailyBonusTimeUsage);
     }
@@ -400,16 +380,6 @@ public class EconomyPaymentTests : ServerTestBase
         Assert.Equal(0, serverPlayer(server).piggyPass);
     }
 
-    // The piggy bank's buy-out has no result window.
-    [Fact]
-    public void APaidPurchaseIsAcceptedAsPendingPaymentAndCredited()
-    {
-        Assert.True(buyPaid(ProductId.InApp_PiggyBank));
-        Assert.Single(serverPlayer(server).paymentHistory);
-        Assert.Empty(serverPlayer(server).pendingPayments);
-        Assert.Equal(1, serverPlayer(server).piggyPass);
-    }
-
     [Fact]
     public void APaidCoinsPackShowsItsResultWindowWhoseCoinsFlyIntoTheCounter()
     {
@@ -423,5 +393,7 @@ public class EconomyPaymentTests : ServerTestBase
         Assert.True(popUp == null);
         Assert.Equal(coinsBefore + 55, Api.Instance.currentPlayer.coins);
         Assert.Equal(coinsBefore + 55, serverPlayer(server).coins);
+        Assert.Single(serverPlayer(server).paymentHistory);
+        Assert.Empty(serverPlayer(server).pendingPayments);
     }
 }

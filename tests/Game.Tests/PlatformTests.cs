@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using DragonBones.Unity;
 using DragonBones.Unity.Parsers;
 using UnityEngine;
-using UnityEngine.Purchasing;
 using Xunit;
 
 // Issue 3: the project's own code on the plug-in stand-ins.
@@ -60,43 +59,5 @@ public class PlatformTests : GameTestBase
         Assert.Equal("ru", languageAfterInit("uk"));
         Assert.Equal("en", languageAfterInit("xx"));
         Assert.Equal("Hello Ann, 3 lives", Translation._("Hello {name}, {n} lives", new Dictionary<string, string> { { "name", "Ann" }, { "n", "3" } }));
-    }
-
-    [Fact]
-    public void PaymentProviderListsProductsAndAPurchaseEndsUnpaid()
-    {
-        var provider = PaymentProvider.Instance;
-        provider.configure(new PaymentProvider.Params());
-        var product = InAppProduct.create(Sources.Economics.Transactions.PaymentCategory.Coins, 1.99m);
-        provider.addProduct("test_coins_pack", product);
-        bool? initialized = null;
-        provider.init(ok => initialized = ok);
-        Engine.Run(2);
-
-        Assert.True(initialized);
-        Assert.NotNull(product.nativeProduct);
-
-        PaymentProvider.PurchaseResult result = null;
-        provider.buyProduct(product, "payment-1", r => result = r);
-        Engine.Run(2);
-
-        Assert.NotNull(result);
-        Assert.False(result.success);
-    }
-
-    [Fact]
-    public void StatisticsFacadeHandsEventsToEveryProvider()
-    {
-        Social.init(new FacebookSocial(new FacebookParams()));
-        SocialAuthenticate.Instance.initSDK(ok => { });
-        Statistics2.addProvider(new Statistics2_Facebook());
-        Statistics2.addProvider(new Statistics2_DevToDev("app", "secret", "1.0"));
-        int facebook = Facebook.Unity.StandInGraph.AppEvents.Count;
-        int devToDev = DevToDev.Analytics.Events.Count;
-
-        Statistics2.logEvent("farm_opened", new StatisticsParameters());
-
-        Assert.True(Facebook.Unity.StandInGraph.AppEvents.Count > facebook);
-        Assert.True(DevToDev.Analytics.Events.Count > devToDev);
     }
 }

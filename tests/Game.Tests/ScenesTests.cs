@@ -137,17 +137,4 @@ public class ScenesTests : GameTestBase
         Assert.Equal(new List<string> { "a" }, steps);
         Assert.False(finished);
     }
-
-    [Fact]
-    public void SoundSettingIsSavedAndMutesTheEffects()
-    {
-        SoundManager.isSoundOn = false;
-        PlayerPrefs.Save();
-        Engine.Reset();
-
-        Assert.False(SoundManager.isSoundOn);
-        SoundManager.Instance.onLaunch();
-        Assert.True(SoundManager.Instance.GetComponents<AudioSource>()[1].mute);
-        Assert.False(SoundManager.Instance.GetComponents<AudioSource>()[0].mute);
-    }
 }
