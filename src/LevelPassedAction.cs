@@ -1,29 +1,6 @@
 // A level won: its score (capped coins) and piggy-bank coins, applied to the player's level list.
 using Sources.Backend.PendingActions;
 
-public class ScoreData : JSONSupport
-{
-    public int level;
-    public int score;
-    public int piggyCoins;
-
-    public override JSONObject toJSON()
-    {
-        JSONObject obj = new JSONObject();
-        obj.set("level", level);
-        obj.set("score", score);
-        obj.set("piggyCoins", piggyCoins);
-        return obj;
-    }
-
-    public override void fromJSON(JSONObject obj)
-    {
-        level = obj.getInt("level");
-        score = obj.getInt("score");
-        piggyCoins = obj.getInt("piggyCoins");
-    }
-}
-
 public class LevelPassedAction : PendingAction
 {
     public ScoreData scoreData = new ScoreData();

@@ -1,9 +1,8 @@
-// The factory pop-up, its shelves and the ingredients hint: the queue of boxes (with the box for
-// sale), the active product with its time and speed-up price, the shelves (with the shelf for
-// sale), and the factory tutorials (create, speed up, gather) in their order.
+// The factory pop-up: the queue of boxes (with the box for sale), the active product with its time
+// and speed-up price, the shelves (with the shelf for sale), and the factory tutorials (create,
+// speed up, gather) in their order.
 using System;
 using System.Collections.Generic;
-using Sources.Builder.Barn;
 using Sources.Builder.Entities;
 using Sources.Builder.Factory;
 using Sources.Builder.Tutorials;
@@ -261,90 +260,6 @@ namespace Sources.PopUps.FactoryPopUp
                 popup.init(args);
                 callback(popup);
             });
-        }
-    }
-
-    public class FactoryShelfItem : MonoBehaviour
-    {
-        public static CallbackVoid hookOnMoveToBarn;
-
-        public GGButton meButton;
-        public UI2DSprite productSprite;
-        public FactoryBuyBoxButton buyButton;
-        public GameObject lockedView;
-
-        private int shelfId;
-        private FactoryPopUp parent;
-        private FactoryPieceInfo info;
-
-        public void init(int id, FactoryPopUp popup)
-        {
-            shelfId = id;
-            parent = popup;
-            meButton.signalOnClick.AddListener(onClick);
-            buyButton.signalBuyBoxClick.AddListener(popup.boxAnimations.startBuyShelf);
-        }
-
-        public void refreshRow(FactoryPieceInfo newInfo)
-        {
-            info = newInfo;
-            lockedView.SetActive(!info.isAvailable && !info.isForSale);
-            buyButton.gameObject.SetActive(info.isForSale);
-            if (info.isForSale)
-                buyButton.refreshBox(info);
-            meButton.gameObject.SetActive(info.isAvailable);
-            productSprite.gameObject.SetActive(info.productInside != null);
-            if (info.productInside != null)
-                productSprite.sprite2D = BarnProduct.getIcon(info.productInside);
-        }
-
-        private void onClick()
-        {
-            if (info == null || info.productInside == null)
-                return;
-            if (hookOnMoveToBarn != null)
-                hookOnMoveToBarn();
-            parent.boxAnimations.startMoveToBarn(shelfId);
-        }
-    }
-
-    public class FactoryProductIngredients : MonoBehaviour
-    {
-        public UILabel titleLabel;
-        public UILabel timeLabel;
-        public List<UI2DSprite> ingredientIcons = new List<UI2DSprite>();
-        public List<UILabel> ingredientLabels = new List<UILabel>();
-        public Vector2 positionOverIcon;
-
-        [NonSerialized] public Transform followNode;
-
-        // Each ingredient shows what the barn holds against what one product needs.
-        public void setProduct(BarnProductUnlockState unlockState)
-        {
-            BarnProduct product = unlockState.product;
-            titleLabel.text = product.title;
-            timeLabel.text = TimeFormatMS.formatTime(product.productionTime);
-            for (int i = 0; i < ingredientIcons.Count && i < ingredientLabels.Count; i++)
-            {
-                bool shown = product.ingredients != null && i < product.ingredients.Count;
-                ingredientIcons[i].gameObject.SetActive(shown);
-                ingredientLabels[i].gameObject.SetActive(shown);
-                if (!shown)
-                    continue;
-                ProductQuantity ingredient = product.ingredients[i];
-                ingredientIcons[i].sprite2D = BarnProduct.getIcon(ingredient.productId);
-                ingredientLabels[i].text = BarnManager.Instance.getProductQuantity(ingredient.productId) + "/" + ingredient.quantity;
-            }
-            Update();
-        }
-
-        private void Update()
-        {
-            if (followNode != null)
-            {
-                Vector3 local = transform.parent.InverseTransformPoint(followNode.position);
-                transform.localPosition = new Vector3(local.x + positionOverIcon.x, local.y + positionOverIcon.y, 0);
-            }
         }
     }
 }

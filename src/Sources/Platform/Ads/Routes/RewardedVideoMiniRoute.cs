@@ -3,7 +3,6 @@
  * RewardedVideoAction and shows the reward in RewardedVideoPopUp; without a video the route ends.
  */
 using Sources.Backend.PendingActions;
-using Sources.Economics.Coins.PendingActions;
 using Sources.PopUps.RewardedVideoPopUp;
 
 namespace Sources.Platform.Ads.Routes
@@ -25,30 +24,6 @@ namespace Sources.Platform.Ads.Routes
                 RewardedVideoPopUp.createPopUp(scene, new RewardedVideoPopUp.Params { coinsReward = RewardCoins },
                     popup => popup.signalOnClose.AddListener(() => callback()));
             });
-        }
-    }
-
-    public class RewardedVideoAction : PendingAction
-    {
-        public int coins;
-
-        public RewardedVideoAction() : base(PendingActionType.RewardedVideo) { }
-
-        protected override JSONObject getActionParams()
-        {
-            JSONObject obj = new JSONObject();
-            obj.set("coins", coins);
-            return obj;
-        }
-
-        protected override void readActionParams(JSONObject obj)
-        {
-            coins = obj.getInt("coins");
-        }
-
-        public override void updatePlayer(Player player)
-        {
-            CoinsPendingActionUtils.addCoins(player, coins);
         }
     }
 }

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+namespace Sources.World.Map.Viewer.UI
+{
+    public class EditingArrow : MonoBehaviour
+    {
+    }
+}
