@@ -332,7 +332,14 @@ namespace UnityEngine
         internal static void CopyFields(object from, object to, Dictionary<Object, Object> map, int depth = 0)
         {
             (from as ISerializationCallbackReceiver)?.OnBeforeSerialize();
-            foreach (FieldInfo f in Fields(from.GetType())) f.SetValue(to, CopyValue(f.GetValue(from), map, depth));
+            // A value of a class that is not serialized (signals, dictionaries...) is not copied: the copy keeps its own.
+            foreach (FieldInfo f in Fields(from.GetType()))
+            {
+                object v = f.GetValue(from);
+                Type t = v?.GetType() ?? f.FieldType;
+                if (t.IsValueType || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || t.IsArray || IsList(t) || IsPlainSerializable(t))
+                    f.SetValue(to, CopyValue(v, map, depth));
+            }
             if (to is ISerializationCallbackReceiver r) r.OnAfterDeserialize();
         }
 

@@ -32,7 +32,8 @@ namespace UnityEngine
             { "TransactionProcessingPopUp", "MessagePopUp" },
         };
 
-        // Prefab path in Resources -> classes of the components on its root object.
+        // Prefab path in Resources (or name in an inspector list) -> the components on its root object: "Class", or
+        // "Class field.field=value ..." for an entry whose fields the inspector set.
         public static readonly Dictionary<string, string[]> Prefabs = new Dictionary<string, string[]>
         {
             { "LoadPrefabsBeforeGame", new[] { "GlobalIconStorage", "MapConfig", "MapConfig_Heroes", "MDialogHerosHolder" } },
@@ -42,7 +43,17 @@ namespace UnityEngine
             { "SpecialSale", new[] { "SaleIcon", "SaleButton", "GGButton" } },
             { "WeekendSale", new[] { "SaleIcon", "SaleButton", "GGButton" } },
             { "HalloweenSale", new[] { "SaleIcon", "SaleButton", "GGButton" } },
+            // The map's heroes (MapConfig_Heroes.heroes) and the dialogs' portraits (MDialogHerosHolder.heroesMap).
+            { "Alice", new[] { "AliceHero3D walkContorller.heroTrack=MainHero" } },
+            { "Dog", new[] { "DogHero3D" } },
+            { "Butterfly", new[] { "ButterflyController" } },
+            { "OrdersCar", new[] { "OrdersCarHero3D walkContorller.heroTrack=OrdersCar" } },
+            { "alice", new[] { "MDialogHero heroName=Alice mapHeroID=Alice" } },
+            { "granny", new[] { "MDialogHero heroName=Granny mapHeroID=Granny" } },
+            { "grandpa", new[] { "MDialogHero heroName=Grandpa mapHeroID=Grandpa" } },
         };
+
+        static readonly string[] Heroes = { "Alice", "Dog", "Butterfly", "OrdersCar" }, Portraits = { "alice", "granny", "grandpa" };
 
         // The match-3 features' prefabs, by feature name -> the class of its component.
         static readonly Dictionary<string, string> features = new Dictionary<string, string>
@@ -61,14 +72,19 @@ namespace UnityEngine
                 foreach (string n in f.Value.Split(' ')) Prefabs[n] = new[] { f.Key };
         }
 
-        // Inspector-filled lists of the prefabs, "Class.field[.field]" -> the names of their entries: an entry's string field
-        // holds the name, an int field its index, an enum field the value of that name,
-        // a GameObject field the prefab of that name (Prefabs).
+        // Inspector-filled lists of the prefabs, "Class.field[.field]" -> the names of their entries: a string entry or an entry's
+        // string field holds the name, an int field its index, an enum field the value of that name,
+        // a GameObject entry or field the prefab of that name (Prefabs).
         public static readonly Dictionary<string, Func<IEnumerable<string>>> Lists = new Dictionary<string, Func<IEnumerable<string>>>
         {
             { "GlobalIconStorage.extensions.prefabs", () => new[] { "CoreShuffleMatch3", "StandartCombinations", "TimerFruit" }
                 .Concat(features.Values.SelectMany(v => v.Split(' '))) },
             { "GlobalIconStorage.saleButtons.prefabs", () => new[] { "SpecialSale", "WeekendSale", "HalloweenSale" } },
+            { "MapConfig_Heroes.heroes.keys", () => Heroes },
+            { "MapConfig_Heroes.heroes.values", () => Heroes },
+            { "MDialogHerosHolder.heroesMap.dictionary.keys", () => Portraits },
+            { "MDialogHerosHolder.heroesMap.dictionary.values", () => Portraits },
+            { "ButterflyController._materials", () => Count("Butterfly", 3) },
             { "FruitSprites.fruitSprites", () => FruitColors },
             { "FruitSprites.ColorFruits", () => FruitColors },
             { "FruitSprites.Sound_Pop", () => Count("Pop", 9) },
@@ -105,12 +121,15 @@ namespace UnityEngine
             { "StateLayout.variants", () => AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                 .Where(t => t.IsEnum && t.GetCustomAttributes(false).Any(a => a.GetType().Name == "StateLayoutEnum"))
                 .SelectMany(Enum.GetNames).Distinct() },
+            { "RightPanel.settingsSprites", () => Count("Settings", 2) },
+            { "RightPanel.promoSprites", () => Count("Promo", 2) },
         };
 
         // Prefab GameObject fields, "Class.field[.field]" -> the classes of the prefab's root components (a nested key names a
-        // field of a field).
+        // field of a field); the key is the path of its lists (Lists).
         public static readonly Dictionary<string, string[]> PrefabFields = new Dictionary<string, string[]>
         {
+            { "MDialogHerosHolder.heroesMap", new[] { "PrefabDictionaryBuilder_GameObject" } },
             { "WorldRenderer.prefabFieldStartGrowing", new[] { "FieldStartGrowingWidget" } },
             { "WorldRenderer.prefabFieldGather", new[] { "FieldGatherWidget" } },
             { "WorldRenderer.prefabFieldSpeedUp", new[] { "FieldSpeedUpWidget" } },
@@ -124,10 +143,19 @@ namespace UnityEngine
             { "FactoryChooseProductPanel.scrollView.prefabSingleDraggableIcon", new[] { "FactoryDraggableIcon" } },
         };
 
-        // Classes that a scene or pop-up holds once: a field of one of them is made before its siblings are filled, and a field of
-        // that class further down points at it.
+        // Classes that a scene or pop-up holds once: a field of one of them is made and filled before its siblings, and a field
+        // of that class (or of a class it derives from) further on in the scene points at it.
         public static readonly HashSet<string> Single = new HashSet<string>
-            { "WorldRenderer", "TasksActionViewer", "MainDialogViewer", "AnimalHouseAnimations", "FactoryBoxAnimations" };
+            { "WorldRenderer", "TasksActionViewer", "MainDialogViewer", "AnimalHouseAnimations", "FactoryBoxAnimations", "ScorePanel", "ScoreAims" };
+
+        // Components that a class's object holds below it with no field naming them, "Class" -> its children's entries (as in Prefabs).
+        public static readonly Dictionary<string, Func<IEnumerable<string>>> Children = new Dictionary<string, Func<IEnumerable<string>>>
+        {
+            { "RightSettingsPanel", () => new[] { "SettingsButton mode=Music", "SettingsButton mode=Sound" } },
+            // One button per language; the pop-up's own field holds the English one.
+            { "LanguageSettingPopUp", () => Enum.GetNames(FindType("OneLanguageButton").GetNestedType("Language"))
+                .Where(n => n != "en").Select(n => "OneLanguageButton languageToSet=" + n) },
+        };
 
         static readonly string[] FruitColors = { "Special", "Green", "Yellow", "Violet", "Orange", "Red", "Blue", "Pink" };
 

@@ -134,23 +134,37 @@ namespace UnityEngine
     {
         const int MaxDepth = 8;
 
-        internal static GameObject Build(string name, IEnumerable<string> classes, bool asset)
+        internal static GameObject Build(string name, IEnumerable<string> classes, bool asset, string path = null)
         {
             Engine.suspend++;
             bool was = GameObject.creatingAsset;
             GameObject.creatingAsset = asset;
+            int mark = shared.Count;
             try
             {
                 var g = new GameObject(name) { placeholder = true };
-                foreach (string cls in classes)
-                {
-                    Type t = SceneTable.FindType(cls);
-                    if (t == null) Debug.LogWarning("[stand-in] no component class " + cls + " for " + name);
-                    else Fill(g.AddComponent(t), g, 0);
-                }
+                foreach (string cls in classes) Add(g, cls, 0, path);
                 return g;
             }
-            finally { GameObject.creatingAsset = was; Engine.suspend--; }
+            finally { GameObject.creatingAsset = was; Engine.suspend--; shared.RemoveRange(mark, shared.Count - mark); }
+        }
+
+        // Adds and fills the component that a table entry names ("Class field.field=value ..."), then sets the values given.
+        static void Add(GameObject g, string entry, int depth, string path)
+        {
+            string[] w = entry.Split(' ');
+            Type t = SceneTable.FindType(w[0]);
+            if (t == null) { Debug.LogWarning("[stand-in] no component class " + w[0] + " for " + g.name); return; }
+            Component c = g.AddComponent(t);
+            Fill(c, g, depth, path);
+            foreach (string[] a in w.Skip(1).Select(x => x.Split('=')))
+            {
+                object o = c;
+                string[] p = a[0].Split('.');
+                for (int i = 0; i < p.Length - 1; i++) o = SerializedFields.Fields(o.GetType()).First(f => f.Name == p[i]).GetValue(o);
+                var field = SerializedFields.Fields(o.GetType()).First(f => f.Name == p[p.Length - 1]);
+                field.SetValue(o, field.FieldType.IsEnum ? Enum.Parse(field.FieldType, a[1]) : Convert.ChangeType(a[1], field.FieldType));
+            }
         }
 
         internal static Component AddMissing(GameObject go, Type type)
@@ -161,16 +175,17 @@ namespace UnityEngine
             Engine.suspend++;
             bool was = GameObject.creatingAsset;
             GameObject.creatingAsset = go.asset;
+            int mark = shared.Count;
             try { c = go.AddComponent(type); Fill(c, go, go.depth); }
-            finally { GameObject.creatingAsset = was; Engine.suspend--; }
+            finally { GameObject.creatingAsset = was; Engine.suspend--; shared.RemoveRange(mark, shared.Count - mark); }
             GameObject.Refresh(go, true);
             return c;
         }
 
         // The classes being filled: a field of one of them gets no placeholder further down (no endless loops).
         static readonly List<Type> filling = new List<Type>();
-        // What a field further down points at, as in a prefab: the components being filled, and their fields of a class that
-        // a scene holds once (SceneTable.Single).
+        // What a field further down points at, as in a prefab: the components being filled, and the components of a class that
+        // a scene holds once (SceneTable.Single), for the rest of the scene or prefab being built.
         static readonly List<Component> shared = new List<Component>();
 
         internal static void Fill(object target, GameObject owner, int depth, string path = null)
@@ -179,14 +194,25 @@ namespace UnityEngine
             int mark = shared.Count;
             if (target is Component self) shared.Add(self);
             try { FillFields(target, owner, depth, path ?? target.GetType().Name); }
-            finally { filling.RemoveAt(filling.Count - 1); shared.RemoveRange(mark, shared.Count - mark); }
+            finally
+            {
+                filling.RemoveAt(filling.Count - 1);
+                for (int i = shared.Count - 1; i >= mark; i--) if (!SceneTable.Single.Contains(shared[i].GetType().Name)) shared.RemoveAt(i);
+            }
             foreach (var e in SceneTable.PrefabFields.Where(e => e.Key.StartsWith(target.GetType().Name + ".")))
             {
                 string[] p = e.Key.Split('.');
                 object o = target;
                 for (int i = 1; i < p.Length - 1 && o != null; i++) o = o.GetType().GetField(p[i])?.GetValue(o);
-                o?.GetType().GetField(p[p.Length - 1])?.SetValue(o, Build(p[p.Length - 1], e.Value, true));
+                o?.GetType().GetField(p[p.Length - 1])?.SetValue(o, Build(p[p.Length - 1], e.Value, true, e.Key));
             }
+            if (target is Component t && SceneTable.Children.TryGetValue(t.GetType().Name, out var children))
+                foreach (string child in children())
+                {
+                    var g = new GameObject(child.Split(' ')[0]) { placeholder = true, depth = depth + 1, layer = owner.layer };
+                    g.transform.SetParent(owner.transform, false);
+                    Add(g, child, depth + 1, null);
+                }
             (target as ISerializationCallbackReceiver)?.OnAfterDeserialize();
         }
 
@@ -201,14 +227,11 @@ namespace UnityEngine
                     shared.Add(c);
                     early.Add(c);
                 }
+            foreach (Component e in early) Fill(e, e.gameObject, depth + 1);
             foreach (var f in SerializedFields.Fields(target.GetType()))
             {
                 object v = f.GetValue(target);
-                if (v is Component e && early.Contains(e))
-                {
-                    Fill(e, e.gameObject, depth + 1);
-                    continue;
-                }
+                if (v is Component e && early.Contains(e)) continue;
                 if (SceneTable.Lists.TryGetValue(path + "." + f.Name, out var names) && (v == null || ((IList)v).Count == 0))
                 {
                     f.SetValue(target, Entries(f.FieldType, names(), owner, depth));
@@ -224,13 +247,19 @@ namespace UnityEngine
             }
         }
 
-        // A list as the inspector filled it: one entry per name, its string field the name, its GameObject field that prefab.
+        // A list as the inspector filled it: one entry per name, its string field the name, its GameObject field that prefab
+        // (a string or GameObject entry likewise).
         static IList Entries(Type listType, IEnumerable<string> names, GameObject owner, int depth)
         {
-            var list = (IList)Activator.CreateInstance(listType);
-            Type e = listType.GetGenericArguments()[0];
+            Type e = listType.IsArray ? listType.GetElementType() : listType.GetGenericArguments()[0];
+            var list = (IList)Activator.CreateInstance(typeof(List<>).MakeGenericType(e));
             foreach (string n in names)
             {
+                if (e == typeof(string) || e == typeof(GameObject) && SceneTable.Prefabs.ContainsKey(n))
+                {
+                    list.Add(e == typeof(string) ? n : Build(n, SceneTable.Prefabs[n], true));
+                    continue;
+                }
                 if (typeof(Object).IsAssignableFrom(e))
                 {
                     list.Add(Blank(e, owner, depth, n, null));
@@ -246,7 +275,10 @@ namespace UnityEngine
                 Fill(entry, owner, depth + 1);
                 list.Add(entry);
             }
-            return list;
+            if (!listType.IsArray) return list;
+            Array a = Array.CreateInstance(e, list.Count);
+            list.CopyTo(a, 0);
+            return a;
         }
 
         static Component Shared(Type t) =>
@@ -284,6 +316,7 @@ namespace UnityEngine
             if (t == typeof(Sprite)) o = Sprite.Create(new Texture2D(2, 2), new Rect(0, 0, 2, 2), new Vector2(0.5f, 0.5f));
             else if (t == typeof(Texture) || t == typeof(Texture2D)) o = new Texture2D(2, 2);
             else if (t == typeof(TextAsset)) o = new TextAsset("");
+            else if (t == typeof(Material)) o = new Material(Shader.Find("Standard"));
             else if (typeof(ScriptableObject).IsAssignableFrom(t)) { o = ScriptableObject.CreateInstance(t); Fill(o, null, 1); }
             else if (t.GetConstructor(Type.EmptyTypes) != null) o = (Object)Activator.CreateInstance(t);
             else return null;

@@ -134,45 +134,18 @@ public class BuilderTests : GameTestBase
         Assert.False(reached);
     }
 
-    // The map config that the game's first prefab holds, with empty sprite dictionaries and only the orders car among the heroes.
-    private static void createMapConfig()
+    // The prefabs that the game loads before its first scene (the map configs among them).
+    private static void loadPrefabs()
     {
-        var holder = new GameObject("MapConfig");
-        holder.SetActive(false);
-        var heroes = holder.AddComponent<MapConfig_Heroes>();
-        heroes.heroes = new PrefabDictionaryGameObject();
-        heroes.objectsPrefab = new PrefabDictionaryGameObject();
-        var car = new GameObject("OrdersCar");
-        car.transform.SetParent(holder.transform);
-        var walk = car.AddComponent<WalkController>();
-        walk.isoTr = car.AddComponent<IsoTransform>();
-        walk.animator = car.AddComponent<Animator>();
-        car.AddComponent<OrdersCarHero3D>().walkContorller = walk;
-        heroes.heroes.dictionary["OrdersCar"] = car;
-        var config = holder.AddComponent<MapConfig>();
-        foreach (var field in typeof(MapConfig).GetFields())
-        {
-            object viewer = field.GetValue(config);
-            if (viewer == null || !field.FieldType.BaseType.IsGenericType)
-                continue;
-            var types = field.FieldType.BaseType.GetGenericArguments();
-            var builder = new GameObject(field.Name).AddComponent(types[0]);
-            types[0].GetField("dictionary").SetValue(builder, System.Activator.CreateInstance(types[1]));
-            field.FieldType.GetField("prefab").SetValue(viewer, builder.gameObject);
-        }
-        var builderConfig = new GameObject("BuilderConfig").AddComponent<BuilderConfig>();
-        builderConfig.barnProducts = builderConfig.gameObject.AddComponent<BarnProductConfig>();
-        builderConfig.barnProducts.nodes = new List<BarnProductConfig.Node>();
-        builderConfig.fieldConfig = builderConfig.gameObject.AddComponent<FieldConfig>();
-        typeof(MapConfig).GetField("builderConfigGameObject", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(config, builderConfig.gameObject);
-        MapConfig.Instance = null;
-        holder.SetActive(true);
+        bool loaded = false;
+        LoadingTaskExecutor.execute(LoadGame.getPrefabLoadingTask(), () => loaded = true);
+        Assert.True(Engine.RunUntil(() => loaded, 300));
     }
 
     // The farm map (ChooseLevelScene) as the game opens it, with the world and tasks loaded.
     private static WorldRenderer openMap()
     {
-        createMapConfig();
+        loadPrefabs();
         WorldHolder.Instance.loadWorld();
         TaskManager.Instance.init();
         bool opened = false;
@@ -483,7 +456,7 @@ public class BuilderTests : GameTestBase
     [Fact]
     public void OnTheBoardACancelledOrderIsSpedUpAndANewOneTakesItsPlace()
     {
-        createMapConfig();
+        loadPrefabs();
         openScene();
         OrdersRoute.showOrdersRoute(() => { });
         OrdersPopUp board = find<OrdersPopUp>();
@@ -546,7 +519,7 @@ public class BuilderTests : GameTestBase
     }
 
     [Fact]
-    public void TheTask9TutorialsPlantSpeedUpGatherAndSell()
+    public void TheTask9TutorialsPlantSpeedUpGatherAndSellAndALaterSpeedUpIsPaid()
     {
         var map = openMap();
         Assert.True(BuilderTutorials.startTaskTutorial(TaskManager.Instance.getTaskById(9)));
@@ -584,6 +557,17 @@ public class BuilderTests : GameTestBase
         Assert.False(FieldSpeedUpWidget.tutorialMode);
         Assert.Null(BarnPopUp.hookOnPopUpCreated);
         Assert.Null(Object.FindObjectOfType<BarnPopUp>());
+
+        // After the tutorial's free speed-up, the next field's speed-up widget (a new clone) charges its crystals.
+        Assert.Equal(FieldStartGrowResult.Success, FieldsManager.Instance.startGrowing(fields[0].id, product(1)));
+        updated();
+        Engine.Run(60);
+        tap(map, fields[0]);
+        Assert.IsType<FieldSpeedUpWidget>(map.activeBuildingUI);
+        ((FieldSpeedUpWidget)map.activeBuildingUI).popupRendering.upgrateButton.onClick();
+        Engine.Run(120);
+        Assert.Equal(2, stock(1));
+        Assert.True(player.crystals < 101);
     }
 
     [Fact]

@@ -118,6 +118,42 @@ public class StartTests : GameTestBase
         Assert.Equal(1, welcome(map).manager.level_info.levelId);
     }
 
+    // The board's aims reach the score panel's counters (one aim panel in the level scene).
+    [Fact]
+    public void TheLevelsAimCountersGoDownAsItsAimsAreCollected()
+    {
+        LevelScene level = firstLaunch();
+        Engine.Run(300);
+        CandyLabel counter = level.panel.aims.aimPlace.GetComponentInChildren<ScoreAim>().labelQuantity;
+        int before = int.Parse(counter.text);
+        for (int i = 0; i < 10 && int.Parse(counter.text) >= before; i++)
+        {
+            GameMove move = level.manager.findMoves.getAllPossibleMoves().OrderByDescending(m => m.score).First();
+            level.manager.swipe.swipe(move.swipe, move.to);
+            Engine.Run(240);
+        }
+        Assert.True(int.Parse(counter.text) < before);
+    }
+
+    [Fact]
+    public void AnotherLanguageChosenInTheSettingsIsSavedAppliedAndTheMapOpensAgain()
+    {
+        launch();
+        popUp<TermsOfServicePopUp>().buttonAccept.signalOnClick.Invoke();
+        var map = scene<ChooseLevelScene>();
+        map.rightPanel.settingsButton.signalOnClick.Invoke();
+        map.rightPanel.settingsPanel.languageSettingsButton.signalOnClick.Invoke();
+        var buttons = popUp<Sources.PopUps.LanguageSettingPopUp.LanguageSettingPopUp>().GetComponentsInChildren<OneLanguageButton>();
+        Assert.Equal(System.Enum.GetValues<OneLanguageButton.Language>(), buttons.Select(b => b.languageToSet).OrderBy(l => l));
+
+        buttons.Single(b => b.languageToSet == OneLanguageButton.Language.de).GetComponent<GGButton>().signalOnClick.Invoke();
+        Assert.Equal("de", PlayerPrefs.GetString("uc_lang"));
+        Assert.Equal("de", Translation.Instance.language);
+        Assert.True(Engine.RunUntil(() => GameScene.activeScene != map && GameScene.activeScene is ChooseLevelScene && GameScene.activeScene.isActive, 3000));
+        Translation.saveLanguage("en"); // the later tests play in English
+        Translation.resetLanguage();
+    }
+
     [Fact]
     public void WonLevelShowsTheEndSceneThenTheMapWithTheNextLevel()
     {

@@ -58,23 +58,6 @@ public class WorldTests : GameTestBase
         player.completedTasks.Add(new CompletedTask { taskId = taskId, serverId = serverId, endTime = TimeUtilsMS.Now - 1000 });
     }
 
-    // The hero prefabs and dialog portraits that the inspector fills in MapConfig_Heroes and MDialogHerosHolder.
-    private static void addHeroPrefabs()
-    {
-        var alice = Resources.Load<AliceHero3D>("Alice");
-        alice.walkContorller.heroTrack = TrackHeroType.MainHero;
-        MapConfig.Instance.heroes.dictionary["Alice"] = alice.gameObject;
-        MapConfig.Instance.heroes.dictionary["Dog"] = Resources.Load<DogHero3D>("Dog").gameObject;
-        var butterfly = Resources.Load<ButterflyController>("Butterfly");
-        butterfly._materials = new[] { Resources.Load<Material>("butterfly") };
-        MapConfig.Instance.heroes.dictionary["Butterfly"] = butterfly.gameObject;
-        var portrait = Resources.Load<MDialogHero>("alice");
-        portrait.heroName = "Alice";
-        portrait.mapHeroID = "Alice";
-        Object.FindObjectOfType<MDialogHerosHolder>().heroesMap.GetComponent<PrefabDictionaryBuilder_GameObject>()
-            .dictionary.dictionary["alice"] = portrait.gameObject;
-    }
-
     private static ChooseLevelScene openMap(List<float> progress = null)
     {
         ChooseLevelScene opened = null;
@@ -240,7 +223,6 @@ public class WorldTests : GameTestBase
     [Fact]
     public void ATimedTaskWaitsForItsTimerAndCoinsSpeedItUp()
     {
-        addHeroPrefabs();
         var scene = openMap();
         Hero3D alice = scene.worldRenderer.heroesController.getVisibleHero("Alice");
         bool? shown = null;
@@ -314,7 +296,6 @@ public class WorldTests : GameTestBase
     [Fact]
     public void TheBigDialogShowsPortraitsTypesEachPhraseTurnsTheHeroesAndCallsBackOnce()
     {
-        addHeroPrefabs();
         var scene = openMap();
         MainDialogViewer viewer = scene.dialogViewer;
         Hero3D alice = scene.worldRenderer.heroesController.getVisibleHero("Alice");
@@ -350,7 +331,6 @@ public class WorldTests : GameTestBase
     [Fact]
     public void ABubbleDialogShowsTheHerosPhraseAndEnds()
     {
-        addHeroPrefabs();
         var scene = openMap();
         Hero3D alice = scene.worldRenderer.heroesController.getVisibleHero("Alice");
         FloatingDialogViewer bubble = scene.actionViewer.floatingDialogViewer;
@@ -379,7 +359,6 @@ public class WorldTests : GameTestBase
     public void HeroesWalkToATargetActReactToATappedObjectAndButterfliesFindTheFlowers()
     {
         done(1); // the dog comes with task 1
-        addHeroPrefabs();
         WorldRenderer map = openMap().worldRenderer;
         Hero3D alice = map.heroesController.getVisibleHero("Alice");
         Graph graph = map.world.graph;
@@ -407,6 +386,23 @@ public class WorldTests : GameTestBase
         var butterflies = Object.FindObjectsOfType<ButterflyController>();
         Assert.InRange(butterflies.Length, 1, 3);
         Assert.All(butterflies, b => Assert.Equal(ClickActionCategory.Flowers, b._occupied_spot.clickAction.customAnimationAction));
+    }
+
+    [Fact]
+    public void TheSoundSwitchInTheSettingsPanelIsKeptForTheNextLaunch()
+    {
+        var scene = openMap();
+        scene.rightPanel.settingsButton.signalOnClick.Invoke();
+        Engine.Run(30);
+        SettingsButton sound = scene.rightPanel.settingsPanel.GetComponentsInChildren<SettingsButton>().Single(b => b.mode == SettingsButton.Mode.Sound);
+        sound.button.signalOnClick.Invoke();
+        Assert.False(SoundManager.isSoundOn);
+        Assert.True(SoundManager.isMusicOn);
+        Assert.Same(sound.spriteOff, sound.icon.sprite2D);
+
+        Engine.Reset(); // the game ends: its settings are written, and read back on the next launch (Launcher)
+        SoundManager.Instance.onLaunch();
+        Assert.True(SoundManager.Instance.GetComponents<AudioSource>()[1].mute);
     }
 
     [Fact]
