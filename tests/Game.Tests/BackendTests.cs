@@ -128,7 +128,7 @@ public class BackendTests : ServerTestBase
     }
 
     [Fact]
-    public void TheBonusEventOfTheServersDataIsOfferedOnTheMapAndItsSceneOpens()
+    public void TheServersDataGivesTheMapItsPromoGamesAndItsBonusEventWhoseSceneOpens()
     {
         Assert.True(signIn());
         for (int id = 1; id < GameStory.BONUS_COLLECTION_EVENT_MIN_LEVEL; id++)
@@ -142,6 +142,10 @@ public class BackendTests : ServerTestBase
         ChooseLevelScene map = null;
         LoadingTaskExecutor.execute(ChooseLevelScene.getLoadingTask(new ChooseLevelScene.Params { customRoute = s => { } }, s => map = s), () => { });
         Assert.True(Engine.RunUntil(() => map != null, 300));
+
+        map.rightPanel.promoButton.signalOnClick.Invoke();
+        Assert.Equal(2, map.rightPanel.promoPanel.itemList.GetComponentsInChildren<CrossPromoViewer>().Length);
+        map.rightPanel.promoButton.signalOnClick.Invoke();
 
         BonusEventStartRoute.miniRoute(map, new MiniRouteParams(), () => { });
         BonusLevelInfoPopUp popUp = null;
