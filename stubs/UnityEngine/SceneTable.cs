@@ -99,12 +99,32 @@ namespace UnityEngine
             { "DailyBonusPopUp.jackpotList", () => Count("Jackpot", 5) },
             { "Wheel.categoryIcons", () => Count("Category", 8) },
             { "CrystalsPopUp.rows", () => Count("Row", 7) },
+            { "CoinsPacksPopUp.coinsRowsNoScrollView", () => Count("Coins", 3) },
+            { "CoinsPacksPopUp.coinspacksRowsNoScrollView", () => Count("Pack", 2) },
+            { "CoinsPacksPopUp.coinsRowsScrollView", () => Count("Coins", 7) },
+            { "CoinsPacksPopUp.coinspacksRowsScrollView", () => Count("Pack", 6) },
+            { "RightPanel.settingsSprites", () => Count("Settings", 2) },
+            { "RightPanel.promoSprites", () => Count("Promo", 2) },
+            { "BarnIncreaseMPopUp.rows", () => Count("Tool", 2) },
+            { "LoseLevelPopUp.bonusSpecialFruits", () => Count("Fruit", 2) },
+            // Missing DragonBones art: a blank file holds one armature with one blank animation (no bones), as Values name them.
+            { "DragonBonesFile.dragonBonesUnity.armatures", () => new[] { "Blank" } },
+            { "ArmatureDataUnity.animations", () => new[] { "Blank" } },
             { "CompleteDayPopUp.possibleBoosterSprites", () => AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                 .Where(t => t.IsEnum && t.Name == "Booster").SelectMany(Enum.GetNames) },
             // A StateLayout's states: the names of the enums that the editor offers it; a state shows and hides nothing here.
             { "StateLayout.variants", () => AppDomain.CurrentDomain.GetAssemblies().SelectMany(Types)
                 .Where(t => t.IsEnum && t.GetCustomAttributes(false).Any(a => a.GetType().Name == "StateLayoutEnum"))
                 .SelectMany(Enum.GetNames).Distinct() },
+        };
+
+        // Values of the fields of a blank placeholder, "Class.field" -> value: a blank DragonBones clip is the blank file's
+        // animation, a short one (duration, scale, fade-in time).
+        public static readonly Dictionary<string, object> Values = new Dictionary<string, object>
+        {
+            { "DragonBonesClip.clipName", "Blank" },
+            { "DragonBonesFile.armatureId", "Blank" },
+            { "AnimationDataUnity.floatValues", new Vector3(0.1f, 1f, 0f) },
         };
 
         // Prefab GameObject fields, "Class.field[.field]" -> the classes of the prefab's root components (a nested key names a

@@ -209,6 +209,11 @@ namespace UnityEngine
                     Fill(e, e.gameObject, depth + 1);
                     continue;
                 }
+                if (SceneTable.Values.TryGetValue(target.GetType().Name + "." + f.Name, out object value))
+                {
+                    f.SetValue(target, value);
+                    continue;
+                }
                 if (SceneTable.Lists.TryGetValue(path + "." + f.Name, out var names) && (v == null || ((IList)v).Count == 0))
                 {
                     f.SetValue(target, Entries(f.FieldType, names(), owner, depth));

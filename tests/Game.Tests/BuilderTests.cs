@@ -134,6 +134,30 @@ public class BuilderTests : GameTestBase
         Assert.False(reached);
     }
 
+    [Fact]
+    public void TheBarnUpgradePopUpBuysItsTwoMissingToolsThenUpgradesTheBarn()
+    {
+        bool loaded = false;
+        LoadingTaskExecutor.execute(LoadGame.getPrefabLoadingTask(), () => loaded = true); // the product icons
+        Assert.True(Engine.RunUntil(() => loaded, 300));
+        openScene();
+        bool? upgraded = null;
+        UpgradeBarnRoute.startUpgradeBarnRoute(ok => upgraded = ok);
+        for (int i = 0; i < 2; i++)
+        {
+            find<BarnIncreaseMPopUp>().rows[i].buyButton.onClick();
+            find<BuySomethingMPopUp>().buyButton.onClick();
+        }
+        Assert.Empty(BarnManager.Instance.getMissingIngredients(BarnManager.Instance.getBarnUpgradeInfo().tools));
+        find<BarnIncreaseMPopUp>().upgrateButton.onClick();
+        Engine.Run(30);
+
+        Assert.True(upgraded);
+        Assert.Equal(90, player.crystals);
+        Assert.Equal(1, player.builder.barn.level);
+        Assert.Equal(75, BarnManager.Instance.getBarnCapacity());
+    }
+
     // The map config that the game's first prefab holds, with empty sprite dictionaries and only the orders car among the heroes.
     private static void createMapConfig()
     {

@@ -189,6 +189,38 @@ public class EconomyPopUpTests : EconomyTestBase
         Assert.False(PiggyEventManager.Instance.hasValidPendingReward());
     }
 
+    // The scene's gift opens with its (blank) open animation, then the gift pop-up gives the prize.
+    [Fact]
+    public void ThreeBonusLevelsWonTheBonusSceneOpensItsGiftAndGivesItsPrize()
+    {
+        openMap();
+        var data = new BonusCollectionEventData { refillPrice = 30, refillDuration = TimeUtilsMS.hoursToMs(1), prizes = new List<BonusGift> { new BonusGift { coins = 7 } } };
+        var e = new BackendEventData { id = 5, type = BackendEventsTypes.BonusCollection, startDate = TimeUtilsMS.Now - 1000, duration = TimeUtilsMS.daysToMs(2), data = data.toJSON() };
+        BackendEventsManager.Instance.updateActiveEvents(new List<BackendEventData> { e }, TimeUtilsMS.Now, TimeUtilsMS.Now);
+        BonusCollectionManager bonus = BonusCollectionManager.Instance;
+        bonus.startEvent();
+        for (int level = 1; level <= 3; level++)
+            Sources.Backend.PendingActions.ApiPendingActions.Instance.addAction(new Sources.GameEvents.BonusCollection.PendingActions.BonusCollectionLevelWin { eventId = 5, scoreData = new ScoreData { level = bonus.getNextLevelId(), score = 1 } });
+
+        bonus.openBonusCollectionScene(new Sources.scenes.BonusCollectionScene.Params());
+        Assert.True(Engine.RunUntil(() => Object.FindObjectOfType<Sources.PopUps.OpenGiftPopUp.OpenGiftPopUp>() != null, 1200));
+
+        Assert.Equal(100 + 3 + 7, player.coins);
+        Assert.Equal(0, bonus.getNextAvailableGiftId());
+    }
+
+    [Fact]
+    public void TheMapsSettingsButtonOpensItsPanelWhoseButtonsAreWired()
+    {
+        ChooseLevelScene map = openMap();
+        map.rightPanel.settingsButton.signalOnClick.Invoke();
+        Engine.Run(30);
+        Assert.True(map.rightPanel.backgroundNode.gameObject.activeSelf);
+
+        map.rightPanel.settingsPanel.changeNameButton.signalOnClick.Invoke();
+        Assert.NotNull(find<ChangePlayerNamePopUp>());
+    }
+
     [Fact]
     public void TheBonusCollectionLivesPopUpRefillsTheEventsLivesForCoins()
     {
@@ -232,6 +264,30 @@ public class EconomyPopUpTests : EconomyTestBase
 
         Assert.False(enough);
         Assert.Equal(3, player.crystals);
+    }
+
+    [Fact]
+    public void TheCoinsShopListsItsOffersAndMoreOnDemandAndAnUnpaidRowLeavesTheCoins()
+    {
+        GameScene scene = openScene();
+        bool? bought = null;
+        scene.buyCoinsRoute.startBuyCoinsRoute(new Sources.Economics.Coins.Routes.BuyCoinsRoute.Params(RefererCategory.LevelScene), ok => bought = ok);
+        var shop = find<CoinsPacksPopUp>();
+        string[] quantities(List<CoinsPurchase> offers) => offers.ConvertAll(o => NumbersFormat.formatLongNumber(o.quantity)).ToArray();
+        string[] shown(List<CoinsPopUpOneRow> rows, int n) => rows.GetRange(0, n).ConvertAll(r => r.coinsQuantity.text).ToArray();
+
+        Assert.Equal(quantities(PaymentsManager.Instance.getSelectedCoinsList()), shown(shop.coinsRowsNoScrollView, 3));
+        Assert.Equal(quantities(PaymentsManager.Instance.getSelectedCoinsPacksList()), shown(shop.coinspacksRowsNoScrollView, 2));
+        shop.moreOffersButton.onClick();
+        Assert.Equal(quantities(PaymentsManager.Instance.getCoinsList(true)), shown(shop.coinsRowsScrollView, 7));
+        Assert.Equal(quantities(PaymentsManager.Instance.getCoinsPacksList()), shown(shop.coinspacksRowsScrollView, 6));
+
+        shop.coinsRowsScrollView[6].priceButton.onClick();
+        close(find<MessagePopUp>()); // offline: the payment route reports no internet
+        Assert.Null(bought);
+        close(find<CoinsPacksPopUp>()); // the shop again
+        Assert.False(bought);
+        Assert.Equal(100, player.coins);
     }
 
     [Fact]

@@ -124,9 +124,12 @@ public class StartTests : GameTestBase
         var map = levelOneDone();
         var level = playFromMap(map, 2);
         long coins = Api.Instance.currentPlayer.coins;
+        bool counted = false;
+        level.panel.girlEndLevel.signalStartAnimationEnded.AddListener(() => counted = true);
 
         play(level);
         var end = scene<EndLevelScene>();
+        Assert.True(counted); // the girl's start clip played to its end, and the coin counter ran
         Assert.True(end.winMode.gameObject.activeSelf);
         Assert.Equal(3, LevelManager.Instance.playerNextLevel);
 
@@ -145,6 +148,15 @@ public class StartTests : GameTestBase
         play(level, false);
         var lose = popUp<Sources.PopUps.LoseLevelPopUp.LoseLevelPopUp>();
         Assert.Equal(0, level.manager.game_status.moves);
+        lose.buttonPlayOnFree.signalOnClick.Invoke(); // the first offer is free, as its tutorial
+        Engine.Run(60);
+        Assert.Equal(5, level.manager.game_status.moves);
+
+        // Lost again: the offer adds a special fruit, shown as its piece.
+        level.manager.game_status.moves = 1;
+        play(level, false);
+        lose = popUp<Sources.PopUps.LoseLevelPopUp.LoseLevelPopUp>();
+        Assert.Contains(lose.bonusSpecialFruits[0].sprite2D, new[] { lose.offerIconSuperFruit, lose.offerIconBomb, lose.offerIconLine });
         lose.closePopUpButton.signalOnClick.Invoke();
 
         scene<EndLevelScene>();
