@@ -134,6 +134,28 @@ public class BuilderTests : GameTestBase
         Assert.False(reached);
     }
 
+    [Fact]
+    public void TheBarnUpgradePopUpBuysItsTwoMissingToolsThenUpgradesTheBarn()
+    {
+        loadPrefabs(); // the product icons
+        openScene();
+        bool? upgraded = null;
+        UpgradeBarnRoute.startUpgradeBarnRoute(ok => upgraded = ok);
+        for (int i = 0; i < 2; i++)
+        {
+            find<BarnIncreaseMPopUp>().rows[i].buyButton.onClick();
+            find<BuySomethingMPopUp>().buyButton.onClick();
+        }
+        Assert.Empty(BarnManager.Instance.getMissingIngredients(BarnManager.Instance.getBarnUpgradeInfo().tools));
+        find<BarnIncreaseMPopUp>().upgrateButton.onClick();
+        Engine.Run(30);
+
+        Assert.True(upgraded);
+        Assert.Equal(90, player.crystals);
+        Assert.Equal(1, player.builder.barn.level);
+        Assert.Equal(75, BarnManager.Instance.getBarnCapacity());
+    }
+
     // The prefabs that the game loads before its first scene (the map configs among them).
     private static void loadPrefabs()
     {
