@@ -120,7 +120,7 @@ public static class IsPackageInstalled
     {
 		if (package.androidPackage != null)
         {
-            openStoreById(package.androidPackage, openMode);
+            openStoreById(package.androidPackage, OpenMode.StoreListing);
 
 			return true;
     }
@@ -164,6 +164,6 @@ public static class IsPackageInstalled
         if (CurrentGameStore == GameStore.Amazon)
             openUrl("amzn://apps/android?p=" + store_id);
         else
-            openUrl("market://details?id=" + store_id + (openMode == OpenMode.Review ? "&showAllReviews=true" : ""));
+            openUrl("market://details?id=" + store_id);
     }
 }

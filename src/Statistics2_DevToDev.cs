@@ -331,7 +331,7 @@ public class Statistics2_DevToDev : Statistics2_Provider
 
     public override void logFirstSessionFinish(FirstSessionFinishReason reason, int lastEventId, string lastEventTitle)
     {
-        // Only Finish and Skipped are reported, and any other reason records nothing; lastEventId
+        // Only Completed and Skipped are reported, and any other reason records nothing; lastEventId
         // and lastEventTitle are not used.
         if (reason == FirstSessionFinishReason.Completed)
         {

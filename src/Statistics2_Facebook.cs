@@ -315,7 +315,7 @@ public class Statistics2_Facebook : Statistics2_Provider
     public override void logFirstSessionFinish(FirstSessionFinishReason reason, int lastEventId, string lastEventTitle)
     {
         waitSdk(() => {
-            // Only Finish and Skipped send an event; the check runs inside the deferred callback,
+            // Only Completed and Skipped send an event; the check runs inside the deferred callback,
             // using the captured values.
             if (reason == FirstSessionFinishReason.Completed)
             {

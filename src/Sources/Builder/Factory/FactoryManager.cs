@@ -619,7 +619,7 @@ namespace Sources.Builder.Factory
 		/// Lists products in the order of productsIds. It shows every one unlocked at the current
 		/// farm level plus only the first locked one. For example, with minLevels 1, 3, 5, 7 at
 		/// level 4, it returns the first two as available and the third as locked. Entries that are
-		/// not of type Product are skipped.
+		/// not of type FactoryProduct are skipped.
 		/// </summary>
 		public List<BarnProductUnlockState> getAvailableFactoryProducts(int factoryId)
 		{

@@ -18,7 +18,6 @@ namespace Sources.GameEvents.BonusCollection
     {
         public const int BONUS_COLLECTION_GIFTS = 3;
         public static readonly int[] BONUS_GIFTS_LEVELS = { 3, 6, 8 };
-        public const int BONUS_LEVELS = 8;
         public const int START_LEVEL = 20;
         private const int DEFAULT_REFILL_PRICE = 30;
         private static readonly long DEFAULT_REFILL_DURATION = TimeUtilsMS.hoursToMs(1);

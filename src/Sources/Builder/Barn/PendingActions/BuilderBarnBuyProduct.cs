@@ -34,10 +34,5 @@ namespace Sources.Builder.Barn.PendingActions
             CrystalsPendingActionsUtils.subtractCrystals(player, crystals);
             BarnPendingActionsUtils.addProduct(player, productId, quantity);
         }
-
-        public override bool shouldBeRepeated()
-        {
-            return true;
-        }
     }
 }

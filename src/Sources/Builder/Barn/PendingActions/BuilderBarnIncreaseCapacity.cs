@@ -37,10 +37,5 @@ namespace Sources.Builder.Barn.PendingActions
                 barn.level = barnLevel;
             }
         }
-
-        public override bool shouldBeRepeated()
-        {
-            return true;
-        }
     }
 }

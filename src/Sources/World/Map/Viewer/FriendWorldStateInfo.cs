@@ -3,7 +3,8 @@ using Sources.World.Tasks;
 
 namespace Sources.World.Map.Viewer
 {
-    // A friend's farm is only looked at: no taps, no building UI, no task heroes of the player.
+    // A friend's farm is only looked at: no taps and no building UI; its heroes are those that the
+    // friend's own completed tasks spawn.
     public class FriendWorldStateInfo : IWorldStateInfo
     {
         private readonly PlayerShort friend;
