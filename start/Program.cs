@@ -1,6 +1,7 @@
 // The engine's part of a start, and no more: the first scene holds one object with the Launcher;
-// frames run until the game waits for the player (or the frame limit). Everything else is the
-// game's own code. Usage: dotnet run --project start [frames]
+// frames run until the game waits for the player (a scene shown past loading, or a pop-up waiting
+// for a touch) or the frame limit. Everything else is the game's own code.
+// Usage: dotnet run --project start [frames]
 using System;
 using System.Linq;
 using UnityEngine;
@@ -11,7 +12,8 @@ public static class Program
     {
         int frames = args.Length > 0 ? int.Parse(args[0]) : 3600;
         new GameObject("Launcher").AddComponent<Launcher>();
-        Engine.RunUntil(() => GameScene.activeScene != null && GameScene.activeScene.isActive && !(GameScene.activeScene is LoadingScene), frames);
+        Engine.RunUntil(() => (GameScene.activeScene != null && GameScene.activeScene.isActive && !(GameScene.activeScene is LoadingScene))
+            || UnityEngine.Object.FindObjectsOfType<PopUp>().Any(p => !p.hideStarted), frames);
         Engine.Run(120);
         string popUps = string.Join(", ", UnityEngine.Object.FindObjectsOfType<PopUp>().Select(p => p.GetType().Name));
         Console.WriteLine("[start] active scene: " + (GameScene.activeScene != null ? GameScene.activeScene.GetType().Name : "none")
