@@ -100,22 +100,58 @@ public class Match3Tests : GameTestBase
     // 5x4: swapping (3,1) and (3,0) lines up the reds (1,1),(2,1),(3,1); (0,3)<->(1,3) matches nothing.
     private static readonly string[] Rows = { "GBRGB", "RRBRY", "YRRGB", "GBGRY" };
 
+    // Every level of GeneratedScore's collections opens through LevelManager (colN), is won by a player who swipes the best
+    // move (one of two boards), and each feature that Match3Config registers stands on some level.
     [Fact]
-    public void CollectionsLoadAndEveryLevelParses()
+    public void EveryLevelLoadsFromItsCollectionIsWonByPlayAndEveryFeatureStandsOnALevel()
     {
-        Assert.Equal(10, LevelManager.Instance.getGameLastLevelId());
-        for (int id = 1; id <= 10; id++)
+        int last = LevelManager.Instance.getGameLastLevelId();
+        Assert.True(last >= 155);
+        Assert.Contains(10, LevelManager.Instance.hardLevels);
+        var levels = new List<LevelInfo>();
+        for (int id = 1; id <= last; id++)
         {
             LevelInfo level = LevelManager.Instance.getLevelById(id);
-            Assert.True(level.moves > 0 && level.starScore3 > 0 && level.tasks.aimParts.Count > 0);
-            Assert.All(level.table.cells.Take(level.table.width * level.table.height), c => Assert.True(c.showable));
+            Assert.True(level != null && level.moves > 0 && level.starScore3 > 0 && level.tasks.aimParts.Count > 0, "level " + id);
+            levels.Add(level);
+            bool win = false;
+            for (int seed = 1; seed <= 2 && !win; seed++)
+            {
+                UnityEngine.Random.InitState(seed * 1000 + id);
+                won = lost = noMoves = false;
+                start(level.clone());
+                for (int m = 0; m < 80 && !won && !lost && !noMoves; m++)
+                {
+                    GameMove move = core.findMoves.getAllPossibleMoves().OrderByDescending(g => g.score).First();
+                    int before = finished;
+                    core.swipe.swipe(move.swipe, move.to);
+                    if (!Engine.RunUntil(() => finished > before, 3000))
+                        break;
+                }
+                win = won;
+            }
+            Assert.True(win, "level " + id + " not won");
         }
-        Assert.Null(LevelManager.Instance.getLevelById(11));
-        Assert.Contains(10, LevelManager.Instance.hardLevels);
+        Assert.Null(LevelManager.Instance.getLevelById(last + 1));
 
-        LevelInfo jelly = LevelManager.Instance.getLevelById(3);
-        Assert.Equal(15, jelly.table.cells.Count(c => layers(c) > 0));
-        Assert.Equal("Jelly", jelly.tasks.aimParts[0].aimInfo.taskTypeName);
+        var features = (List<Feature>)typeof(FeatureManager).GetField("_features", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(FeatureManager.Instance);
+        Assert.Equal(57, features.Count);
+        Assert.All(features, f => Assert.True(levels.Any(l => f.getAlgorithmExtensions(l.clone())?.Count > 0), f.GetType().Name + " on no level"));
+    }
+
+    // Level 2's lesson: the 4-match (2,3)>(2,2) makes a striped fruit, then (3,1)>(2,1) matches it whatever the refill.
+    [Fact]
+    public void LevelTwoLessonsSecondMoveMatchesWhateverTheRefill()
+    {
+        for (int seed = 1; seed <= 12; seed++)
+        {
+            start(LevelManager.Instance.getLevelById(2));
+            UnityEngine.Random.InitState(seed);
+            swipe(2, 3, 2, 2);
+            Assert.Equal(StandartFruitType.Line, fruit(2, 2).type);
+            swipe(3, 1, 2, 1);
+            Assert.Equal(18, core.game_status.moves);
+        }
     }
 
     [Fact]
