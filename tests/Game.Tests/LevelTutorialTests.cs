@@ -80,4 +80,63 @@ public class LevelTutorialStartTests : GameTestBase
         Assert.Equal(24, level.manager.game_status.moves);
         Assert.True(Engine.RunUntil(() => overlays().Length == 0, 600));
     }
+
+    // Each lesson on its level (LevelScene.Tutorials), opened from the map as the next level (the earlier ones scored): the
+    // lesson's moves are touched, each matches (spends a move), and the lesson ends. 13: the tractor, then its cell; 28: any moves.
+    [Fact]
+    public void EachLessonPlaysThroughOnItsLevel()
+    {
+        // The lesson's level, its moves (from, to), the cell that holds the feature it teaches.
+        var lessons = new (int level, Point[] moves, Point? at)[]
+        {
+            (2, new[] { new Point(2, 3), new Point(2, 2), new Point(3, 1), new Point(2, 1) }, null),
+            (11, new[] { new Point(2, 2), new Point(2, 3) }, new Point(2, 1)), (13, null, null), (14, new[] { new Point(2, 5), new Point(3, 5) }, new Point(2, 2)),
+            (19, new[] { new Point(0, 2), new Point(1, 2) }, new Point(1, 1)), (24, new[] { new Point(1, 3), new Point(1, 4), new Point(1, 5), new Point(1, 4) }, new Point(1, 3)),
+            (28, null, null), (31, new[] { new Point(4, 1), new Point(4, 2) }, new Point(4, 0)), (36, new[] { new Point(0, 5), new Point(1, 5) }, new Point(1, 4)),
+            (83, new[] { new Point(2, 7), new Point(2, 6) }, new Point(2, 8)), (155, new[] { new Point(2, 2), new Point(2, 3) }, new Point(1, 2)),
+        };
+        startTests<LevelScene>("firstLaunch");
+        Assert.True(Engine.RunUntil(() => overlays().Length == 1, 600));
+        int scored = 1;
+        foreach (var (id, moves, at) in lessons)
+        {
+            for (; scored < id; scored++)
+                LevelManager.Instance.setLevelScore(scored, 100, 0);
+            Sources.Economics.Lives.LifeManager.Instance.makeLivesFull();
+            LevelManager.Instance.openChooseLevelScene();
+            Assert.True(Engine.RunUntil(() => GameScene.activeScene is ChooseLevelScene && GameScene.activeScene.isActive, 600));
+            Engine.Run(300);
+            LevelScene level = startTests<LevelScene>("playFromMap", GameScene.activeScene, id);
+            Assert.True(Engine.RunUntil(() => overlays().Length > 0, 600), "no lesson on " + id);
+            Engine.Run(120);
+            int left = level.manager.game_status.moves;
+            Assert.Equal(id == 28, level.manager.game_status.tasks.multitask);
+            if (at is Point p)
+            {
+                Cell cell = level.manager.algorithm.table.getCell(p);
+                Assert.True(cell.activeLayers.Values.Sum() > 0 || cell.fruit.type != StandartFruitType.Normal, "no feature at " + p + " on " + id);
+            }
+            if (id == 13)
+            {
+                Table table = level.manager.algorithm.table;
+                level.panel.boosterPanel.getBoosterButton(Booster.Stripes).signalOnClick.Invoke(Booster.Stripes);
+                Engine.Run(120);
+                int hit = table.getCell2(1, 0).fruit.ID;
+                touch(level, new Point(1, 4), new Point(1, 4));
+                Engine.Run(240);
+                Assert.DoesNotContain(table.cells, c => c?.fruit != null && c.fruit.ID == hit);
+            }
+            for (int i = 0; i < (id == 28 ? 2 : moves?.Length / 2 ?? 0); i++)
+            {
+                Assert.True(Engine.RunUntil(() => overlays().Length > 0 && level.manager.findMoves.getAllPossibleMoves().Count > 0, 600), "no step " + i + " on " + id);
+                if (id == 28)
+                    touchAnyMove(level);
+                else
+                    touch(level, moves[2 * i], moves[2 * i + 1]);
+                Assert.True(--left == level.manager.game_status.moves, "step " + i + " on " + id + " matched nothing");
+                Engine.Run(240);
+            }
+            Assert.True(Engine.RunUntil(() => overlays().Length == 0, 600), "lesson on " + id + " not ended");
+        }
+    }
 }
