@@ -139,9 +139,10 @@ public class Match3Tests : GameTestBase
         Assert.All(features, f => Assert.True(levels.Any(l => f.getAlgorithmExtensions(l.clone())?.Count > 0), f.GetType().Name + " on no level"));
     }
 
-    // Level 2's lesson: the 4-match (2,3)>(2,2) makes a striped fruit, then (3,1)>(2,1) matches it whatever the refill.
+    // The two-move lessons: on level 2 the 4-match (2,3)>(2,2) makes a striped fruit, then (3,1)>(2,1) matches it; on level 24
+    // the three bees matched by (1,3)>(1,4) leave honey, then (1,5)>(1,4) matches over it. The second move matches whatever the refill.
     [Fact]
-    public void LevelTwoLessonsSecondMoveMatchesWhateverTheRefill()
+    public void TwoMoveLessonsSecondMoveMatchesWhateverTheRefill()
     {
         for (int seed = 1; seed <= 12; seed++)
         {
@@ -151,6 +152,14 @@ public class Match3Tests : GameTestBase
             Assert.Equal(StandartFruitType.Line, fruit(2, 2).type);
             swipe(3, 1, 2, 1);
             Assert.Equal(18, core.game_status.moves);
+
+            start(LevelManager.Instance.getLevelById(24));
+            UnityEngine.Random.InitState(seed);
+            swipe(1, 3, 1, 4);
+            Assert.Equal(1, table.getCell2(0, 4).getLayer(HoneyFeature.LayerId));
+            swipe(1, 5, 1, 4);
+            Assert.Equal(23, core.game_status.moves);
+            Assert.Equal(0, layers(table.getCell2(1, 4)));
         }
     }
 
