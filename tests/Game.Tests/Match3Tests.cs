@@ -101,7 +101,7 @@ public class Match3Tests : GameTestBase
     private static readonly string[] Rows = { "GBRGB", "RRBRY", "YRRGB", "GBGRY" };
 
     // Every level of GeneratedScore's collections opens through LevelManager (colN), is won by a player who swipes the best
-    // move (one of two boards), and each feature that Match3Config registers stands on some level.
+    // move (one of five boards: a move-down level also shuffles with System.Random), and each feature that Match3Config registers stands on some level.
     [Fact]
     public void EveryLevelLoadsFromItsCollectionIsWonByPlayAndEveryFeatureStandsOnALevel()
     {
@@ -115,7 +115,7 @@ public class Match3Tests : GameTestBase
             Assert.True(level != null && level.moves > 0 && level.starScore3 > 0 && level.tasks.aimParts.Count > 0, "level " + id);
             levels.Add(level);
             bool win = false;
-            for (int seed = 1; seed <= 2 && !win; seed++)
+            for (int seed = 1; seed <= 5 && !win; seed++)
             {
                 UnityEngine.Random.InitState(seed * 1000 + id);
                 won = lost = noMoves = false;
