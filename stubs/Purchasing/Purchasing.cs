@@ -1,10 +1,12 @@
 // Stand-in for Unity IAP (UnityEngine.Purchasing), written for this project's callers (PaymentProvider.cs,
 // MireRaNative.cs, IsPackageInstalled.cs, Statistics2.cs): a billing stand-in with no store behind it.
-// It initializes at once and lists the configured products; every purchase ends unpaid in OnPurchaseFailed,
-// unless test code gives StandInBilling.ReceiptFromTests, the store that answers a purchase with its receipt.
+// It initializes at once and lists the configured products that its catalogue holds (store-catalogue.json beside
+// it, read when the store initializes: each product's price and currency as the store shows them); every purchase
+// ends unpaid in OnPurchaseFailed, unless test code gives StandInBilling.ReceiptFromTests, the store that answers a
+// purchase with its receipt.
 using System;
 using System.Collections.Generic;
-using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 
@@ -86,25 +88,32 @@ namespace UnityEngine.Purchasing
         }
     }
 
-    // No store tells a price here: each product is listed at zero in the machine's currency.
+    // The price and currency that the store's catalogue gives the product.
     public class ProductMetadata
     {
-        public decimal localizedPrice { get; } = 0m;
-        public string isoCurrencyCode { get; } = RegionInfo.CurrentRegion.ISOCurrencySymbol;
+        public decimal localizedPrice { get; }
+        public string isoCurrencyCode { get; }
+
+        internal ProductMetadata(JsonElement entry)
+        {
+            localizedPrice = entry.GetProperty("price").GetDecimal();
+            isoCurrencyCode = entry.GetProperty("currency").GetString();
+        }
     }
 
     public class Product
     {
         public ProductDefinition definition { get; }
-        public ProductMetadata metadata { get; } = new ProductMetadata();
+        public ProductMetadata metadata { get; }
         public bool availableToPurchase => true;
         public bool hasReceipt => receipt != null;
         public string receipt { get; internal set; }
         public string transactionID { get; internal set; }
 
-        internal Product(ProductDefinition definition)
+        internal Product(ProductDefinition definition, ProductMetadata metadata)
         {
             this.definition = definition;
+            this.metadata = metadata;
         }
     }
 
@@ -160,7 +169,11 @@ namespace UnityEngine.Purchasing
             public Controller(IStoreListener listener, ConfigurationBuilder builder)
             {
                 this.listener = listener;
-                products = new ProductCollection(builder.products.Select(d => new Product(d)));
+                string path = Path.Combine(AppContext.BaseDirectory, "store-catalogue.json");
+                JsonElement catalogue = JsonDocument.Parse(File.ReadAllText(path)).RootElement;
+                products = new ProductCollection(builder.products
+                    .Where(d => catalogue.TryGetProperty(d.storeSpecificId, out _))
+                    .Select(d => new Product(d, new ProductMetadata(catalogue.GetProperty(d.storeSpecificId)))));
             }
 
             public void InitiatePurchase(Product product, string payload)

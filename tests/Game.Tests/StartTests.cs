@@ -222,6 +222,29 @@ public class StartTests : GameTestBase
         Assert.NotNull(find<Tutorial>());
     }
 
+    // A weekend sale left running at the weekend pop-up's level: the next start's map shows it, priced by the store.
+    [Fact]
+    public void ARunningWeekendSaleShowsItsStorePricedPopUpAtTheNextStartAndClosedTheStartRoutesGoOn()
+    {
+        firstLaunch();
+        for (int id = 1; id < GameStory.WeekendSale_PopUp_MinNextLevel; id++)
+            LevelManager.Instance.setLevelScore(id, 100, 0);
+        KeyValue.writeString("sale.active.id", Sources.Economics.Sales.Info.WeekendSaleInfo.SaleId);
+        KeyValue.writeLong("sale.active.end", TimeUtilsMS.Now + TimeUtilsMS.daysToMs(1));
+        KeyValue.writeLong("sale.popUp." + Sources.Economics.Sales.Info.WeekendSaleInfo.SaleId, 0);
+        launch();
+        scene<LoadingScene>();
+        scene<ChooseLevelScene>();
+        popUp<MessagePopUp>().popUpBackground.closeButton.signalOnClick.Invoke(); // the invitation to play with friends
+
+        var sale = popUp<Sources.PopUps.SaleWithBoostersPopUp.SaleWithBoostersPopUp>(3000);
+        Assert.Equal("-33%", sale.weekendDiscountLabel.text); // 1.99 for 30 coins, where 1.99 buys 20
+        Assert.Contains("1.99", sale.salePrice.newPrice.text);
+        sale.popUpBackground.closeButton.signalOnClick.Invoke();
+        Assert.True(Engine.RunUntil(() => find<Sources.PopUps.SaleWithBoostersPopUp.SaleWithBoostersPopUp>() == null, 600));
+        popUp<Sources.PopUps.PiggyEventPopUp.PiggyEventPopUp>();
+    }
+
     [Fact]
     public void FriendsFarmIsVisitedAndBackLeadsToTheMapWithTheFriendsPopUp()
     {
