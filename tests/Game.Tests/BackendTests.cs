@@ -50,7 +50,6 @@ public abstract class ServerTestBase : GameTestBase, IDisposable
     public new void Dispose()
     {
         server.Stop();
-        typeof(ApiOnline).GetField("is_online", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         base.Dispose();
     }
 

@@ -4,16 +4,21 @@ namespace Game.Tests;
 
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
 
-// Each test starts on a fresh engine: no objects or scenes, time at zero, and PlayerPrefs in a new folder.
+// Each test starts on a fresh engine: no objects or scenes, time at zero, PlayerPrefs and the secured storage in a new
+// folder, and offline.
 public abstract class GameTestBase : IDisposable
 {
     protected GameTestBase()
     {
         Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        // The secured storage keeps the first folder it finds for the process (PersistantPath): each test finds its own.
+        typeof(PersistantPath).GetField("_persistantChecked", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        typeof(PersistantPath).GetField("_persistantFolder", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         Engine.Reset();
     }
 
@@ -38,8 +43,11 @@ public abstract class GameTestBase : IDisposable
         return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
     }
 
+    // Online lasts for the process once signed in (the game has no path back to offline): the next test starts offline, as
+    // a new process does.
     public void Dispose()
     {
+        typeof(ApiOnline).GetField("is_online", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Engine.Reset();
     }
 }

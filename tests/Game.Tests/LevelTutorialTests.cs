@@ -26,9 +26,9 @@ public class LevelTutorialStartTests : GameTestBase
         UICamera.Release();
     }
 
-    private static void touchAnyMove(LevelScene level)
+    private static void touchAnyMove(LevelScene level, int index = 0)
     {
-        GameMove move = level.manager.findMoves.getAllPossibleMoves().First();
+        GameMove move = level.manager.findMoves.getAllPossibleMoves().Skip(index).First();
         touch(level, move.swipe, move.to);
     }
 
@@ -126,11 +126,24 @@ public class LevelTutorialStartTests : GameTestBase
                 Engine.Run(240);
                 Assert.DoesNotContain(table.cells, c => c?.fruit != null && c.fruit.ID == hit);
             }
+            // Each move is touched when the board is still (a cascade can run for seconds). A step that comes at the end of its
+            // move's animation is seen then: a board reshuffled after the move (no moves left) ends a second animation, which
+            // can take the lesson on before the next touch.
+            bool still = true, stepShown = false;
+            int ends = 0;
+            level._animation.signalAnimationStarted.AddListener(() => still = false);
+            level._animation.signalAnimationFinished.AddListener(() => { still = true; if (ends++ == 0) stepShown = overlays().Length > 0; });
             for (int i = 0; i < (id == 28 ? 2 : moves?.Length / 2 ?? 0); i++)
             {
-                Assert.True(Engine.RunUntil(() => overlays().Length > 0 && level.manager.findMoves.getAllPossibleMoves().Count > 0, 600), "no step " + i + " on " + id);
-                if (id == 28)
-                    touchAnyMove(level);
+                Assert.True(Engine.RunUntil(() => still && level.manager.findMoves.getAllPossibleMoves().Count > 0
+                    && (overlays().Length > 0 || i > 0 && stepShown), 6000), "no step " + i + " on " + id);
+                if (overlays().Length == 0)
+                    break;
+                ends = 0;
+                stepShown = false;
+                if (id == 28) // any move: the next listed one if a listed move does not swipe
+                    for (int tries = 0; tries < 3 && tries < level.manager.findMoves.getAllPossibleMoves().Count && left == level.manager.game_status.moves; tries++)
+                        touchAnyMove(level, tries);
                 else
                     touch(level, moves[2 * i], moves[2 * i + 1]);
                 Assert.True(--left == level.manager.game_status.moves, "step " + i + " on " + id + " matched nothing");

@@ -100,8 +100,22 @@ public class Match3Tests : GameTestBase
     // 5x4: swapping (3,1) and (3,0) lines up the reds (1,1),(2,1),(3,1); (0,3)<->(1,3) matches nothing.
     private static readonly string[] Rows = { "GBRGB", "RRBRY", "YRRGB", "GBGRY" };
 
-    // Every level of GeneratedScore's collections opens through LevelManager (colN), is won by a player who swipes the best
-    // move (one of five boards: a move-down level also shuffles with System.Random), and each feature that Match3Config registers stands on some level.
+    // The best move, but first a move that clears a cell under a move-down piece, as a player brings the pieces down.
+    private GameMove playerMove()
+    {
+        var pieces = new[] { "MoveDown1", "MoveDown2" }.Select(Fruit.typeFromString).ToList();
+        var under = new List<Point>();
+        table.forEach((cell, p) =>
+        {
+            if (cell?.fruit != null && pieces.Contains(cell.fruit.type))
+                under.AddRange(Enumerable.Range(0, p.y).Select(y => new Point(p.x, y)));
+        });
+        var moves = core.findMoves.getAllPossibleMoves().OrderByDescending(g => g.score).ToList();
+        return moves.FirstOrDefault(m => m.detonate != null && m.detonate.Any(under.Contains)) ?? moves.First();
+    }
+
+    // Every level of GeneratedScore's collections opens through LevelManager (colN), is won by a player (playerMove) given
+    // three times its moves, so that any refill or shuffle wins, and each feature that Match3Config registers stands on some level.
     [Fact]
     public void EveryLevelLoadsFromItsCollectionIsWonByPlayAndEveryFeatureStandsOnALevel()
     {
@@ -114,23 +128,18 @@ public class Match3Tests : GameTestBase
             LevelInfo level = LevelManager.Instance.getLevelById(id);
             Assert.True(level != null && level.moves > 0 && level.starScore3 > 0 && level.tasks.aimParts.Count > 0, "level " + id);
             levels.Add(level);
-            bool win = false;
-            for (int seed = 1; seed <= 5 && !win; seed++)
+            won = lost = noMoves = false;
+            start(level.clone());
+            core.game_status.moves = 3 * level.moves;
+            for (int m = 0; m < 3 * level.moves && !won && !lost && !noMoves; m++)
             {
-                UnityEngine.Random.InitState(seed * 1000 + id);
-                won = lost = noMoves = false;
-                start(level.clone());
-                for (int m = 0; m < 80 && !won && !lost && !noMoves; m++)
-                {
-                    GameMove move = core.findMoves.getAllPossibleMoves().OrderByDescending(g => g.score).First();
-                    int before = finished;
-                    core.swipe.swipe(move.swipe, move.to);
-                    if (!Engine.RunUntil(() => finished > before, 3000))
-                        break;
-                }
-                win = won;
+                GameMove move = playerMove();
+                int before = finished;
+                core.swipe.swipe(move.swipe, move.to);
+                if (!Engine.RunUntil(() => finished > before, 3000))
+                    break;
             }
-            Assert.True(win, "level " + id + " not won");
+            Assert.True(won, "level " + id + " not won");
         }
         Assert.Null(LevelManager.Instance.getLevelById(last + 1));
 
@@ -562,7 +571,9 @@ public class Match3Tests : GameTestBase
     [Fact]
     public void ColourBetonBesideAMatchGoesOnlyWhenTheMatchHasItsColour()
     {
-        string[] rows = { "GBRGB", "R###Y", "#RRG#", "G#GRY" };
+        // No cell above the board spawns (its top row is '.'), so no new fruit falls beside the betons; the cut-off
+        // right part always holds a move (swap (7,3) and (7,2)), so the board is never shuffled into a match.
+        string[] rows = { ".........", "GBRGB.BYB", "R###Y.YBY", "#RRG#....", "G#GRY...." };
         start(board(rows, 10, Reds, ",\"redBeton\":[[[4,1],1]],\"blueBeton\":[[[0,1],1]],\"greenBeton\":[[[1,0],1]],"
             + "\"yellowBeton\":[[[1,2],1]],\"orangeBeton\":[[[2,2],1]],\"violetBeton\":[[[3,2],1]]"));
 

@@ -72,12 +72,9 @@ public class SocialTests : ServerTestBase
         Assert.True(wait(() => FriendsManager.Instance.gameFriends.Exists(p => p.playerId == other.playerId)));
     }
 
-    private static SocialTestScene openScene()
+    private static SocialTestScene openSocialScene()
     {
-        SocialTestScene scene = null;
-        LoadingTaskExecutor.execute(GameScene.getOpenSceneLoadingTask<SocialTestScene>("SocialTestScene", opened => scene = opened), () => { });
-        Assert.True(Engine.RunUntil(() => scene != null, 60));
-        Engine.Run(2);
+        SocialTestScene scene = openScene<SocialTestScene>("SocialTestScene");
         SocialAuthenticate.Instance.initSDK(ready => { });
         return scene;
     }
@@ -108,7 +105,7 @@ public class SocialTests : ServerTestBase
     public void FacebookSignInLinksTheAccountAndSignOutForgetsIt()
     {
         Assert.True(signIn());
-        var scene = openScene();
+        var scene = openSocialScene();
 
         Assert.True(facebookLogIn(scene));
 
@@ -125,7 +122,7 @@ public class SocialTests : ServerTestBase
     public void ACancelledFacebookSignInLeavesThePlayerUnlinked()
     {
         Assert.True(signIn());
-        var scene = openScene();
+        var scene = openSocialScene();
         Facebook.Unity.StandInGraph.CancelLogIn = true;
         try
         {
@@ -145,7 +142,7 @@ public class SocialTests : ServerTestBase
     {
         var other = otherPlayer("old-phone", Facebook.Unity.StandInGraph.UserId);
         Assert.True(signIn());
-        var scene = openScene();
+        var scene = openSocialScene();
         bool? loggedIn = null;
         SocialLoginRoute.logIn(scene, success => loggedIn = success);
         MergeProfilesPopUp popUp = null;
@@ -163,7 +160,7 @@ public class SocialTests : ServerTestBase
     public void NameChangedInThePopUpReachesThePlayerAndTheServer()
     {
         Assert.True(signIn());
-        var scene = openScene();
+        var scene = openSocialScene();
         ChangePlayerNamePopUp.createPopUp(scene, ChangePlayerNamePopUp.Mode.ChangeFarmName);
         ChangePlayerNamePopUp popUp = null;
         Assert.True(Engine.RunUntil(() => (popUp = Object.FindObjectOfType<ChangePlayerNamePopUp>()) != null, 30));
@@ -180,7 +177,7 @@ public class SocialTests : ServerTestBase
     public void InvitePromptComesFromLevel14AndNotAgainInTheSameLaunch()
     {
         Assert.True(signIn());
-        var scene = openScene();
+        var scene = openSocialScene();
         Api.Instance.currentPlayer.level = new List<int>(new int[12]);
         bool ended = false;
         InviteFriends.miniRouteInvite(scene, new MiniRouteParams { freshStart = true }, () => ended = true);
@@ -207,7 +204,7 @@ public class SocialTests : ServerTestBase
     public void AnInviteGoesToTheLocalUsersFriendsAndIsMarkedAndWithoutFriendsItIsCancelled()
     {
         Assert.True(signIn());
-        var scene = openScene();
+        var scene = openSocialScene();
         Assert.True(facebookLogIn(scene));
         InviteFriends.showNativeInviteFriends();
         Assert.False(InviteFriendsPopUp.isInvited());
@@ -229,7 +226,7 @@ public class SocialTests : ServerTestBase
     [Fact]
     public void TermsOfServiceAreAskedUntilAcceptedOnce()
     {
-        openScene();
+        openSocialScene();
         bool accepted = false;
         Sources.PopUps.TermsOfServicePopUp.EnsureTermsOfServiceRoute.startRoute(() => accepted = true);
         Sources.PopUps.TermsOfServicePopUp.TermsOfServicePopUp popUp = null;
@@ -394,7 +391,7 @@ public class SocialTests : ServerTestBase
     public void CrossPromoPopUpListsTheGamesOfTheServersDataFile()
     {
         Assert.True(signIn());
-        var scene = openScene();
+        var scene = openSocialScene();
         bool ended = false;
 
         CrossPromoRoute.showPromo(scene, () => ended = true);
@@ -411,7 +408,7 @@ public class SocialTests : ServerTestBase
     public void ZooPromoOpensFromLevel26OnceAndSavesWhenItWasShown()
     {
         Assert.True(signIn());
-        var scene = openScene();
+        var scene = openSocialScene();
         Api.Instance.currentPlayer.level = new List<int>(new int[24]);
         bool ended = false;
         СustomCrossPromoRoute.miniRoute(scene, new MiniRouteParams { freshStart = true }, () => ended = true);
@@ -434,7 +431,7 @@ public class SocialTests : ServerTestBase
     [Fact]
     public void LikePromptComesOnceBetweenLevelsAndSavesTheLike()
     {
-        var scene = openScene();
+        var scene = openSocialScene();
         Api.Instance.currentPlayer.level = new List<int>(new int[15]);
         bool ended = false;
         LikeMiniRoute.miniRoute(scene, new MiniRouteParams { freshStart = true }, () => ended = true);
@@ -455,7 +452,7 @@ public class SocialTests : ServerTestBase
     public void AvatarPickedInThePopUpReachesThePlayerAndTheServer()
     {
         Assert.True(signIn());
-        var scene = openScene();
+        var scene = openSocialScene();
         Sources.PopUps.PlayerAvatarPopUp.PlayerAvatarPopUp.createPopUp(scene);
         var popUp = popUp<Sources.PopUps.PlayerAvatarPopUp.PlayerAvatarPopUp>();
 
@@ -473,7 +470,7 @@ public class SocialTests : ServerTestBase
         Translation.saveLanguage("en");
         Translation.Instance.setSupportedLanguages(new List<string> { "en", "ru" });
         Translation.resetLanguage();
-        var scene = openScene();
+        var scene = openSocialScene();
         Sources.PopUps.LanguageSettingPopUp.LanguageSettingPopUp.createPopUp(scene);
         OneLanguageButton russian = popUp<Sources.PopUps.LanguageSettingPopUp.LanguageSettingPopUp>().defaultLanguage;
         russian.languageToSet = OneLanguageButton.Language.ru;
@@ -498,7 +495,7 @@ public class SocialTests : ServerTestBase
         FriendsManager.Instance.ensureFriendsLoaded(() => loaded = true);
         Assert.True(wait(() => loaded));
         loadIcons();
-        openScene();
+        openSocialScene();
         FarmFriendsRoute.startRoute(null, () => { });
         var popUp = popUp<Sources.PopUps.FarmFriendsPopUp.FarmFriendsPopUp>();
 
@@ -517,7 +514,7 @@ public class SocialTests : ServerTestBase
         reachLevel(GameStory.SendLives_MinNextLevel);
         befriend(other);
         loadIcons();
-        openScene();
+        openSocialScene();
         FarmFriendsRoute.startRoute(null, () => { });
         var popUp = popUp<Sources.PopUps.FarmFriendsPopUp.FarmFriendsPopUp>();
         var row = popUp.friendsGrid.GetComponentsInChildren<Sources.PopUps.FarmFriendsPopUp.OneFarmFriend>().Single(r => r.friend.playerId == other.playerId);
@@ -539,7 +536,7 @@ public class SocialTests : ServerTestBase
     {
         Assert.True(signIn());
         Api.Instance.currentPlayer.farmName = "Farm";
-        var scene = openScene();
+        var scene = openSocialScene();
         ChangePlayerNamePopUp.createPopUp(scene, ChangePlayerNamePopUp.Mode.ChangePetName);
         var popUp = popUp<ChangePlayerNamePopUp>();
         Assert.Equal("Dog", popUp.searchInput.value);
@@ -557,7 +554,7 @@ public class SocialTests : ServerTestBase
         otherPlayer("old-phone", Facebook.Unity.StandInGraph.UserId);
         Assert.True(signIn());
         string me = Api.Instance.currentPlayer.playerId;
-        var scene = openScene();
+        var scene = openSocialScene();
         bool? loggedIn = null;
         SocialLoginRoute.logIn(scene, success => loggedIn = success);
         var popUp = popUp<MergeProfilesPopUp>();
@@ -576,7 +573,7 @@ public class SocialTests : ServerTestBase
     {
         Assert.True(signIn());
         loadIcons();
-        var scene = openScene();
+        var scene = openSocialScene();
         Sources.PopUps.PlayerAvatarPopUp.PlayerAvatarPopUp.createPopUp(scene);
         var popUp = popUp<Sources.PopUps.PlayerAvatarPopUp.PlayerAvatarPopUp>();
 
@@ -592,7 +589,7 @@ public class SocialTests : ServerTestBase
     {
         Assert.True(signIn());
         ApiLevel.Instance.setLevelScore(1, 100, 0);
-        var scene = openScene();
+        var scene = openSocialScene();
         bool ended = false;
         ResetProgressRoute.startResetProgressRoute(scene, () => ended = true);
 
