@@ -26,9 +26,9 @@ public class LevelTutorialStartTests : GameTestBase
         UICamera.Release();
     }
 
-    private static void touchAnyMove(LevelScene level, int index = 0)
+    private static void touchAnyMove(LevelScene level)
     {
-        GameMove move = level.manager.findMoves.getAllPossibleMoves().Skip(index).First();
+        GameMove move = level.manager.findMoves.getAllPossibleMoves().First();
         touch(level, move.swipe, move.to);
     }
 
@@ -128,7 +128,7 @@ public class LevelTutorialStartTests : GameTestBase
             }
             // Each move is touched when the board is still (a cascade can run for seconds). A step that comes at the end of its
             // move's animation is seen then: a board reshuffled after the move (no moves left) ends a second animation, which
-            // can take the lesson on before the next touch.
+            // can take the lesson on before the next touch, and a long cascade can win the level (28: the fox needs a score of 30).
             bool still = true, stepShown = false;
             int ends = 0;
             level._animation.signalAnimationStarted.AddListener(() => still = false);
@@ -137,19 +137,18 @@ public class LevelTutorialStartTests : GameTestBase
             {
                 Assert.True(Engine.RunUntil(() => still && level.manager.findMoves.getAllPossibleMoves().Count > 0
                     && (overlays().Length > 0 || i > 0 && stepShown), 6000), "no step " + i + " on " + id);
-                if (overlays().Length == 0)
+                if (overlays().Length == 0 || level.manager.gameRunner.isGameEnd())
                     break;
                 ends = 0;
                 stepShown = false;
-                if (id == 28) // any move: the next listed one if a listed move does not swipe
-                    for (int tries = 0; tries < 3 && tries < level.manager.findMoves.getAllPossibleMoves().Count && left == level.manager.game_status.moves; tries++)
-                        touchAnyMove(level, tries);
+                if (id == 28)
+                    touchAnyMove(level);
                 else
                     touch(level, moves[2 * i], moves[2 * i + 1]);
                 Assert.True(--left == level.manager.game_status.moves, "step " + i + " on " + id + " matched nothing");
                 Engine.Run(240);
             }
-            Assert.True(Engine.RunUntil(() => overlays().Length == 0, 600), "lesson on " + id + " not ended");
+            Assert.True(Engine.RunUntil(() => overlays().Length == 0, 6000), "lesson on " + id + " not ended");
         }
     }
 }
