@@ -145,9 +145,11 @@ namespace GameServer
                 catch (Exception e)
                 {
                     Console.WriteLine("[GameServer] " + e);
-                    ctx.Response.StatusCode = 500;
+                    try { ctx.Response.StatusCode = 500; }
+                    catch (Exception) { } // the reply has begun, or Stop closed the listener meanwhile
                 }
-                ctx.Response.Close();
+                try { ctx.Response.Close(); }
+                catch (ObjectDisposedException) { } // Stop closed it with the listener
             }
         }
 
