@@ -169,11 +169,12 @@ namespace UnityEngine.Purchasing
             public Controller(IStoreListener listener, ConfigurationBuilder builder)
             {
                 this.listener = listener;
-                string path = Path.Combine(AppContext.BaseDirectory, "store-catalogue.json");
-                JsonElement catalogue = JsonDocument.Parse(File.ReadAllText(path)).RootElement;
-                products = new ProductCollection(builder.products
-                    .Where(d => catalogue.TryGetProperty(d.storeSpecificId, out _))
-                    .Select(d => new Product(d, new ProductMetadata(catalogue.GetProperty(d.storeSpecificId)))));
+                using JsonDocument catalogue = JsonDocument.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "store-catalogue.json")));
+                var listed = new List<Product>();
+                foreach (ProductDefinition d in builder.products)
+                    if (catalogue.RootElement.TryGetProperty(d.storeSpecificId, out JsonElement entry))
+                        listed.Add(new Product(d, new ProductMetadata(entry)));
+                products = new ProductCollection(listed);
             }
 
             public void InitiatePurchase(Product product, string payload)
