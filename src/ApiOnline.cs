@@ -29,7 +29,7 @@ public class ApiOnline  {
 
     static private bool isOnlineSync(float timeout) {
         if (extended_check_done) {
-            if (!extneded_check_online) {
+            if (!extneded_check_online || !hasNetwork()) {
                 planNetworkCheck(timeout);
             }
             return extneded_check_online;
@@ -60,7 +60,7 @@ public class ApiOnline  {
     public static void runOnlineCheck(float timeout, CallbackSuccess callback) {
         Api.Instance.apiPing(timeout, (success) => {
             extended_check_done = true;
-            extneded_check_online = extneded_check_online || success;
+            extneded_check_online = success;
 
             if (success) {
                 Debug.Log("[ONLINE] network ready");

@@ -43,11 +43,12 @@ public abstract class GameTestBase : IDisposable
         return Path.Combine(Application.persistentDataPath, "PlayerPrefs.json");
     }
 
-    // Online lasts for the process once signed in (the game has no path back to offline): the next test starts offline, as
-    // a new process does.
+    // Online lasts for the process once signed in (the game has no path back to offline), and so does the last network
+    // check: the next test starts offline and unchecked, as a new process does.
     public void Dispose()
     {
-        typeof(ApiOnline).GetField("is_online", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+        foreach (string field in new[] { "is_online", "extended_check_done", "extneded_check_online", "extended_check_running" })
+            typeof(ApiOnline).GetField(field, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         Engine.Reset();
     }
 }
