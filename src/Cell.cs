@@ -197,6 +197,7 @@ public class Cell
     public void setMultiLayer(int id, MultiLayer layer)
     {
         activeMultiLayers[id] = layer;
+        updateCellConstrains();
     }
 
     public void removeLayerQuantity(int id, int quantity)
