@@ -422,12 +422,14 @@ public class ChooseLevelScene : GameScene
         
         saleIcon.passInfo(this, sale);
 
-        SaleManager.Instance.saleFinished.AddListener(() =>
-        {
-            if(saleIcon!=null)
-                saleIcon.hide();
-        });
+        SaleManager.Instance.saleFinished.AddListener(onSaleFinished);
 
+    }
+
+    private void onSaleFinished()
+    {
+        if(saleIcon!=null)
+            saleIcon.hide();
     }
 
     GameObject getSaleButtonPrefab(Sale sale)
@@ -737,6 +739,7 @@ public class ChooseLevelScene : GameScene
 
     protected override void onBeforeDestroy()
     {
+        SaleManager.Instance.saleFinished.RemoveListener(onSaleFinished);
         worldRenderer.destroyCompletely();
     }
 
