@@ -81,7 +81,7 @@ public class Core_CalculateDetonation
 				break;
 		}
 		
-		if(res != null && is_neighboor)
+		if(res != null && is_neighboor && info != null)
 			info.processedNeigboors.Add(point);
 
 		return res;
