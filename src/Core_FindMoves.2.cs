@@ -205,8 +205,10 @@ public class FindMoves {
                 }
             }
 
-            pushIfCombo(x, y, x+1, y);
-            pushIfCombo(x, y, x, y+1);
+            if (mode == (Point.Modifier)Point.Horizontal) {
+                pushIfCombo(x, y, x+1, y);
+                pushIfCombo(x, y, x, y+1);
+            }
         }
     }
 }
