@@ -67,7 +67,7 @@ public class Core_FruitPlacement
 
 		List<Point> nearbyKeys = new List<Point>(nearbyPairs.Keys);
 
-		if (nearbyKeys.Count > 1) {
+		if (nearbyKeys.Count > 0) {
 			Point point1 = URandom.getArrayRandomElement<Point>(nearbyKeys);
 			Point point2 = nearbyPairs[point1];
 			return new List<Point> {

@@ -280,6 +280,22 @@ public class Match3Tests : GameTestBase
         Assert.Contains(StandartFruitType.Line, types);
     }
 
+    // Cells (0,0) and (1,0) are the board's only side-by-side pair: a nearby offer of two fruits takes them.
+    [Fact]
+    public void FruitOfferPlacesItsFruitsOnTheOnlyNearbyPair()
+    {
+        start(board(new[] { "RG.B.Y.R.G.B" }, 10, aim("AimFruits", 30, "Red")));
+        var offer = new FruitsOffer { placeNearby = true };
+        offer.offerFruitTypes.Add(OfferFruitType.Bomb);
+        offer.offerFruitTypes.Add(OfferFruitType.Line);
+
+        core.boosters.applyFruitsOffer(offer);
+
+        var placed = new List<int>();
+        table.forEach((cell, p) => { if (cell?.fruit != null && cell.fruit.type != 1) placed.Add(p.x); });
+        Assert.Equal(new[] { 0, 1 }, placed.OrderBy(x => x));
+    }
+
     [Fact]
     public void ShovelAndTractorBoostersClearCellsAndCostAMove()
     {
