@@ -638,7 +638,6 @@ public class DefaultFruitDetonationAnimation : BasicAnimationExtension
         tween.stopAllActionsByTag(ft.node, HIGHLIGHT_TAG);
         tween.stopAllActionsByField(ft.node, UTweenAction.Field.Scale);
         SoundManager.playEffect(fruitSprites.Sound_DetonateSpecial_Appear);
-        SoundManager.playEffect(fruitSprites.Sound_DetonateSpecial_Explode);
         tween.runAction(ft.node,
             UTweenAction.Ease(Easing.EaseOut, UTweenAction.RotateBy(rotationTime, -1080)).then(
                 UTweenAction.CallFunc(delegate ()
