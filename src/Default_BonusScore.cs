@@ -93,7 +93,7 @@ public class Default_BonusScore
 
             int colorsCount = comboUtils.core.fruitSpawn.getColorsCount();
             int c = addColorsOnIteration[colorsCount];
-            if (c >= detonateIteration)
+            if (detonateIteration >= c)
             {
                 comboUtils.core.fruitSpawn.addFruitColor(StandartCombinations.allowedColors);
             }
