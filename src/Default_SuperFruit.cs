@@ -248,7 +248,7 @@ public class Default_SuperFruit
         //Start ray at once
         foreach (Point point in points)
         {
-            detonationDelay[point] -= Mathf.RoundToInt(minimalAngle);
+            detonationDelay[point] -= Mathf.RoundToInt(minimalAngle / 10f * SuperPropagationTime);
         }
 
         return detonationDelay;
