@@ -171,7 +171,10 @@ namespace DragonBones.Unity.Parsers
             for (int i = 0; i < length; i++)
             {
                 result[i] = list[i].getData(armatureData);
-                result[i].parent = parent;
+                if (result[i] != null)
+                {
+                    result[i].parent = parent;
+                }
             }
             return result;
         }
