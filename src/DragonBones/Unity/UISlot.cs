@@ -252,8 +252,8 @@ namespace DragonBones.Unity
                     isMesh = true;
                     for (int i = 0, iV = vertexOffset, iU = uvOffset; i < vertexCount; ++i)
                     {
-                        _vertices[i].x = floatArray[iV++] * scale;
-                        _vertices[i].y = floatArray[iV++] * scale;
+                        _vertices[i].x = floatArray[iV++] * _armature.armatureData.scale;
+                        _vertices[i].y = floatArray[iV++] * _armature.armatureData.scale;
 
                         // u is a fraction of the texture region: u 0.5 in a region at x 64 and 128
                         // wide, on a 512-wide atlas, gives (64 + 64) / 512 = 0.25.
@@ -485,7 +485,7 @@ namespace DragonBones.Unity
             else if (hasFFD)
             {
                 // Unweighted mesh with offsets: each position is the scaled base vertex plus its
-                // offset, stored with y negated.
+                // offset.
                 var vertexOffset = intArray[meshData.offset + (int) BinaryOffset.MeshVertexOffset];
                 if (vertexOffset < 0) vertexOffset += 65536; // Fixed out of bouds bug.
 
@@ -500,7 +500,7 @@ namespace DragonBones.Unity
                     yL = floatArray[vertexOffset + vvOffset + 1] * scale + _ffdVertices[ffdIndex + 1];
 
                     _vertices[i].x = xL;
-                    _vertices[i].y = -yL;
+                    _vertices[i].y = yL;
 
                     _vertices2[i].x = _vertices[i].x;
                     _vertices2[i].y = _vertices[i].y;
