@@ -39,7 +39,7 @@ public class FacebookRequests : SocialRequests
             OGActionType.TURN
             , null
             , prepareIds(ids)
-            , string.Empty
+            , request_ref
             , string.Empty
             , delegate (IAppRequestResult result)
             {
