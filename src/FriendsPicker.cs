@@ -251,8 +251,9 @@ public class FriendsPicker : MonoBehaviour
     public void
     initFriends( List<SocialFriend> friends )
     {
-        // Keeps a reference to the caller's list and appends every friend to visible_friends.
+        // Keeps a reference to the caller's list and refills visible_friends with every friend.
         all_friends = friends;
+        visible_friends.Clear ();
         foreach (var one in friends) {
             visible_friends.Add (one);
         }
