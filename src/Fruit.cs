@@ -44,6 +44,7 @@ public class Fruit : IEquatable<Fruit> {
 	public Fruit clone() {
 		return new Fruit {
 			ID = this.ID,
+			delayedDetonation = this.delayedDetonation,
 			color = this.color,
 			type = this.type,
 			lineDirection = this.lineDirection,
