@@ -52,6 +52,7 @@ public static class IsPackageInstalled
                     AndroidJavaObject packageInfo = packagesList.Call<AndroidJavaObject>("get", i);
 
                     string package_id = packageInfo.Get<string>("packageName");
+                    packageInfo.Dispose();
 
                     _packages.Add(package_id);
                 }
@@ -104,6 +105,8 @@ public static class IsPackageInstalled
         AndroidJavaClass cls = new AndroidJavaClass("com.unity3d.player.UnityPlayer");
         AndroidJavaObject activity = cls.GetStatic<AndroidJavaObject>("currentActivity");
         activity.Call<bool>("moveTaskToBack", true);
+        cls.Dispose();
+        activity.Dispose();
     }
 
 	public static bool openPackage(ApplicationPackage package)
@@ -139,6 +142,7 @@ public static class IsPackageInstalled
         try
         {
             intent = packageManager.Call<AndroidJavaObject>("getLaunchIntentForPackage", package_id);
+            success = intent != null;
         }
         catch (Exception)
         {
