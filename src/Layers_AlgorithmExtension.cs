@@ -221,9 +221,9 @@ public class Layers_AlgorithmExtension : AlgorithmExtension {
 			return;
 		}
 
-		removeLayerIternal(delay, info, p, cell, layers_diff);
+		LayerDetonationResult result = removeLayerIternal(delay, info, p, cell, layers_diff);
 
-		if (notify_statistics) {
+		if (notify_statistics && result != null) {
 			core.solver.onLayerChanged(config.layerInfo, -layers_diff);
 		}
 	}
