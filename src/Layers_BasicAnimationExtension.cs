@@ -180,7 +180,7 @@ public class Layers_BasicAnimationExtension : BasicAnimationExtension
 
             if (mode == LayerProcessingType.RemoveLayer)
             {
-                var newLayers = lt.layers + 1;
+                var newLayers = lt.layers - layerDiff;
 
                 if (!this.playDragonBonesParticle(prefab.getLayerDetonationAnimation(newLayers), cellPosition) && e_info.showDetonationEffect)
                 {
