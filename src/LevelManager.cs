@@ -130,7 +130,7 @@ public class LevelManager {
         result.value = new Collection(coll);
         yield return Sources.Utilities.Loading.JsonResource.readResouceFromFileAsync("collections/json/col" + colId, percents, result);
         if (result.value != null) {
-            loadedCollections.Add(colId, result.value);
+            loadedCollections[colId] = result.value;
         }
     }
 

@@ -148,6 +148,18 @@ public class Match3Tests : GameTestBase
         Assert.All(features, f => Assert.True(levels.Any(l => f.getAlgorithmExtensions(l.clone())?.Count > 0), f.GetType().Name + " on no level"));
     }
 
+    // A level read at once (getLevelById) while the preload of its collection is under way: the preload still finishes.
+    [Fact]
+    public void CollectionPreloadFinishesWhenTheLevelWasReadMeanwhile()
+    {
+        typeof(LevelManager).GetField("instance", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+        bool done = false;
+        LoadingTaskExecutor.execute(LevelManager.Instance.getPreloadLevelsLoadingTask(new[] { 1 }), () => done = true);
+
+        Assert.NotNull(LevelManager.Instance.getLevelById(1));
+        Assert.True(Engine.RunUntil(() => done, 600));
+    }
+
     // The two-move lessons: on level 2 the 4-match (2,3)>(2,2) makes a striped fruit, then (3,1)>(2,1) matches it; on level 24
     // the three bees matched by (1,3)>(1,4) leave honey, then (1,5)>(1,4) matches over it. The second move matches whatever the refill.
     [Fact]
