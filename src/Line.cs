@@ -17,9 +17,9 @@ public class Line {
 	public int size() {
 		int size = 0;
 		if (this.begin.x == this.end.x) {//vertical line
-			size = this.end.y - this.begin.y + 1;
+			size = Math.Abs(this.end.y - this.begin.y) + 1;
 		} else {//horizontal line
-			size = this.end.x - this.begin.x + 1;
+			size = Math.Abs(this.end.x - this.begin.x) + 1;
 		}
 		return size;
 	}
