@@ -29,7 +29,7 @@ public class MireRaNative : MonoBehaviour
 	{
 		if (SecuredKeyValue.isInitialized)
 		{
-			return SecuredKeyValue.readString("pushToken", string.Empty);
+			return SecuredKeyValue.readString("pushToken", pushToken ?? string.Empty);
         }
         else
         {
@@ -131,12 +131,14 @@ public class MireRaNative : MonoBehaviour
 	{
 		int timeZoneOffset = 0;
 
-		AndroidJavaClass calendarTimeZoneClass = new AndroidJavaClass("java.util.TimeZone");
-		AndroidJavaObject calendarTimeZone = calendarTimeZoneClass.CallStatic<AndroidJavaObject>("getDefault");
-		AndroidJavaObject calendar = new AndroidJavaObject("java.util.Date");
-		long ticks = calendar.Call<long>("getTime");
-		int offset = calendarTimeZone.Call<int>("getOffset", ticks);
-		timeZoneOffset = offset / 1000 / 60;
+		using (AndroidJavaClass calendarTimeZoneClass = new AndroidJavaClass("java.util.TimeZone"))
+		using (AndroidJavaObject calendarTimeZone = calendarTimeZoneClass.CallStatic<AndroidJavaObject>("getDefault"))
+		using (AndroidJavaObject calendar = new AndroidJavaObject("java.util.Date"))
+		{
+			long ticks = calendar.Call<long>("getTime");
+			int offset = calendarTimeZone.Call<int>("getOffset", ticks);
+			timeZoneOffset = offset / 1000 / 60;
+		}
 
 		return timeZoneOffset;
 	}
@@ -195,7 +197,7 @@ public class MireRaNative : MonoBehaviour
             info.Add("CHF", new CurrencyInfo("Fr."));
             info.Add("NIO", new CurrencyInfo("C$", true));
             info.Add("JPY", new CurrencyInfo("¥", true, true));
-            info.Add("ISK", new CurrencyInfo("kr;"));
+            info.Add("ISK", new CurrencyInfo("kr"));
             info.Add("TWD", new CurrencyInfo("NT$", true));
             info.Add("NZD", new CurrencyInfo("NZ$", true));
             info.Add("CZK", new CurrencyInfo("Kč", true));
@@ -218,7 +220,7 @@ public class MireRaNative : MonoBehaviour
             info.Add("CAD", new CurrencyInfo("C$", true));
             info.Add("LVL", new CurrencyInfo("Ls", true));
             info.Add("INR", new CurrencyInfo("₹", true));
-            info.Add("LTL", new CurrencyInfo("Lt;"));
+            info.Add("LTL", new CurrencyInfo("Lt"));
             info.Add("KRW", new CurrencyInfo("₩", true, true));
             info.Add("GTQ", new CurrencyInfo("Q", true));
             info.Add("AED", new CurrencyInfo("AED"));
