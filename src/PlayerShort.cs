@@ -69,7 +69,7 @@ public class PlayerShort : JSONSupport {
         JSONObject obj = new JSONObject();
         obj.set("playerId", playerId);
 
-        obj.set("name", name);
+        obj.set("name", _name);
         obj.set("avatar", avatar);
         obj.set("photo", photo);
         obj.set("nick", nickname);
