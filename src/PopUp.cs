@@ -108,6 +108,11 @@ public class PopUp : ISceneLayer {
 			if (this.GetType() != _next_scene_type) {
 				Debug.LogError("PopUp of wrong type created", this);
 				
+				_is_scene_pending = false;
+				_next_scene_type = null;
+				_next_parent = null;
+				_next_callback = null;
+				
 				Destroy(gameObject);
 				return;
 			}

@@ -94,8 +94,8 @@ public class ScenesTests : GameTestBase
         Assert.Null(opened);
         Assert.Empty(Object.FindObjectsOfType<PopUpB>());
 
-        // The open still waits for its own type.
-        UnityEngine.SceneManagement.SceneManager.LoadSceneAsync("PopUpA", UnityEngine.SceneManagement.LoadSceneMode.Additive);
+        // The refused open is over: the next open is not refused.
+        PopUp.openPopUp<PopUpA>(scene, "PopUpA", popUp => opened = popUp);
         Engine.Run(5);
         Assert.NotNull(opened);
     }
