@@ -41,7 +41,7 @@ public class SettingsPanel : MonoBehaviour
                     UTweenAction.Ease(Easing.EaseOutBack, UTweenAction.ScaleTo(0.4f, 1))
                 ).then(UTweenAction.CallFunc (()=>
                 {
-                    openButton.isEnabled = true;
+                    openButton.isEnabled = blocked == 0;
                 })),
                 0);
             tween.runAction(hiddenPart,
