@@ -281,6 +281,11 @@ namespace Sources.Builder.AnimalHouse
                 return false; // There is nothing to collect
             }
 
+            if (animalState.state == AnimalHousePieceInfo.State.Producing && speedUpCrystals <= 0)
+            {
+                return false; // Unfinished products need crystals to collect
+            }
+
             if (speedUpCrystals == 0 && !hasEnoughStorageInBarnForNewProduct(animalHouseInfo))
             {
                 return false; // Not enough space in barn
