@@ -41,6 +41,10 @@ namespace Sources.Builder.Barn.Routes
 		{
 			bool isSuccess = BarnManager.Instance.buyBarnProduct(productToBuy);
 			onEnd(isSuccess);
+			if (isSuccess)
+			{
+				AnalyticsManager.Instance.logInnerCurrencyUsage(productToBuy.price, PaymentCurrency.Crystals, referer);
+			}
 		}
 
 		private void start()
@@ -70,7 +74,6 @@ namespace Sources.Builder.Barn.Routes
 				}
 
 				processTransaction();
-				AnalyticsManager.Instance.logInnerCurrencyUsage(productToBuy.price, PaymentCurrency.Crystals, referer);
 			});
 		}
 	}
