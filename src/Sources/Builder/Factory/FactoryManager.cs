@@ -386,7 +386,7 @@ namespace Sources.Builder.Factory
 					BuilderAnalyticsEvents.Factory_StartProducing,
 					product.idName, 0);
 
-				return factoryId;
+				return freeBoxId;
 			}
 			return -1;
 		}
