@@ -12,6 +12,7 @@ namespace Sources.Builder.FarmLevel.UI {
 
 		void OnEnable() {
 			FarmLevelManager.Instance.signalOnFarmLevelChanged.AddListener(updateCount);
+			updateCount(FarmLevelManager.Instance.farmLevel);
 		}
 
 		void OnDisable() {
