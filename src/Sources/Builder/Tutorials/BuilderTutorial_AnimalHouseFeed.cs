@@ -76,6 +76,11 @@ namespace Sources.Builder.Tutorials
             AnimalHousePopUp.hookOnAnimalStartEating = null;
             BuySomethingMPopUp.hookOnPopUpCreated = null;
             FieldDraggableIcon.hookDragStart = null;
+            if (tutorialDrag != null)
+            {
+                tutorialDrag.stopAnimation();
+                tutorialDrag = null;
+            }
             clearOverlays();
             BuilderTutorialUtilities.releaseSceneAfterTutorialEnd(scene);
         }
