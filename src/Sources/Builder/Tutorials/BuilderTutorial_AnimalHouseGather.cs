@@ -77,6 +77,7 @@ namespace Sources.Builder.Tutorials
 
 		void onTutorialFinish()
 		{
+			animalHousePopUp.signalOnClose.RemoveListener(onCancel);
 			AnimalHousePopUp.hookOnPopUpOpened = null;
 			AnimalHousePopUp.hookOnCollectProduct = null;
 
