@@ -88,6 +88,7 @@ namespace Sources.Builder.Tutorials
 
 		void onTutorialFinish()
 		{
+			animalHousePopUp.signalOnClose.RemoveListener( onCancel );
 			AnimalHousePopUp.hookOnPopUpOpened = null;
 
 			AnimalSpeedUpPopUp.hookOnPopUpCreated = null;
