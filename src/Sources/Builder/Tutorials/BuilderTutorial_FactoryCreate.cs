@@ -146,6 +146,7 @@ namespace Sources.Builder.Tutorials
             FactoryPopUp.hookOnActiveBoxSet = null;
             BuySomethingMPopUp.hookOnPopUpCreated = null;
             FieldDraggableIcon.hookDragStart = null;
+            factoryPopUp.signalOnClose.RemoveListener(onCancel);
             
             clearOverlays();
             
