@@ -114,6 +114,7 @@ namespace Sources.Builder.Tutorials
         private void onTutorialFinish()
         {
             FactoryShelfItem.hookOnMoveToBarn = null;
+            factoryPopUp.signalOnClose.RemoveListener(onCancel);
             
             clearOverlays();
             
