@@ -115,6 +115,8 @@ namespace Sources.Builder.Tutorials
         {
             FactoryPopUp.hookOnSpeedUp = null;
             
+            factoryPopUp.signalOnClose.RemoveListener(onCancel);
+            
             clearOverlays();
             
             BuilderTutorialUtilities.releaseSceneAfterTutorialEnd(scene);
