@@ -5,6 +5,8 @@ namespace Sources.Economics.Avatars.UI {
     public class PlayerAvatarAutoUpdate : MonoBehaviour {
         PlayerAvatarViewer avatar;
         int lastAvatar = -1;
+        int lastFarmLevel = -1;
+        string lastPhoto;
 
         void Awake() {
             avatar = gameObject.GetComponent<PlayerAvatarViewer>();
@@ -25,8 +27,10 @@ namespace Sources.Economics.Avatars.UI {
         }
 
         void updateAvatar(PlayerShort player) {
-            if (lastAvatar != player.avatar) {
+            if (lastAvatar != player.avatar || lastFarmLevel != player.builder.farmLevel || lastPhoto != player.photo) {
                 lastAvatar = player.avatar;
+                lastFarmLevel = player.builder.farmLevel;
+                lastPhoto = player.photo;
 
                 avatar.changeAvatar(player);
             }
