@@ -69,6 +69,7 @@ namespace Sources.Economics.Coins.UI
         
         public void stop()
         {
+            StopAllCoroutines();
             if (coinsObjects != null)
             {
                 foreach (TableObject sprite in coinsObjects)
