@@ -42,7 +42,7 @@ namespace Sources.Economics.Sales
         public InAppPrice getPrice()
         {
             InAppProduct product = getProduct();
-            InAppPrice price = product.price;
+            InAppPrice price = product != null ? product.price : null;
 
             return price;
         }
