@@ -151,13 +151,14 @@ namespace Sources.Economics.Transactions.Routes
 		/// </summary>
 		private void callCallback(bool success)
 		{
-			if (_last_callback != null)
-			{
-				_last_callback(success);
-			}
+			CallbackSuccess callback = _last_callback;
 			_last_callback = null;
 			_product = null;
 			_params = null;
+			if (callback != null)
+			{
+				callback(success);
+			}
 		}
 
 		/// <summary>
