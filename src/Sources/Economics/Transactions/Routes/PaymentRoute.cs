@@ -277,14 +277,16 @@ namespace Sources.Economics.Transactions.Routes
 
         private void callCallback(bool success)
         {
-            if (_last_callback != null)
-                _last_callback(success);
+            CallbackSuccess callback = _last_callback;
 
             _scene.unblockScene();
             _last_callback = null;
             _payment_result = null;
             _params = null;
             checkRepeated = 0;
+
+            if (callback != null)
+                callback(success);
         }
     }
 }
