@@ -186,6 +186,7 @@ namespace Sources.Platform.Pushes
 
         public static void cancelNotification(string pushId)
         {
+            pendingNotifications.RemoveAll(n => n.pushTypeId == pushId);
             Api.Instance.cancelNotification(pushId, success =>
             {
                 //Do nothing.
@@ -248,6 +249,17 @@ namespace Sources.Platform.Pushes
             Api.Instance.scheduleNotifications(ToSend, success =>
             {
                 Debug.Log($"[PushNotifications] Schedule Push Notifications callback success={success}");
+                if (!success)
+                {
+                    //Keep unsent notifications for the next attempt unless a newer one replaced them.
+                    foreach (PushNotification n in ToSend)
+                    {
+                        if (!pendingNotifications.Exists(p => p.pushTypeId == n.pushTypeId))
+                        {
+                            pendingNotifications.Add(n);
+                        }
+                    }
+                }
             });
         }
 
