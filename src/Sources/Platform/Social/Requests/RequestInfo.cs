@@ -55,7 +55,7 @@ namespace Sources.Platform.Social.Requests
 		{
 			RequestType requestType = (RequestType)id;
 			int num = (int)requestType;
-			if (num == id)
+			if (num == id && System.Enum.IsDefined(typeof(RequestType), requestType))
 			{
 				return requestType;
 			}
