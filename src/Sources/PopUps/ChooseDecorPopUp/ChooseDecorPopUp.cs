@@ -174,12 +174,12 @@ namespace Sources.PopUps.ChooseDecorPopUp
             
             if (itemRight > relativeScrollRight) // Need to move to left
             {
-                var offset = new Vector3(relativeScrollRight - itemRight, itemPosition.y, itemPosition.z);
+                var offset = new Vector3(relativeScrollRight - itemRight, 0f, 0f);
                 scroll.MoveRelative(offset);
             }
             else if (itemLeft < relativeScrollLeft)
             {
-                var offset = new Vector3(relativeScrollLeft - itemLeft, itemPosition.y, itemPosition.z);
+                var offset = new Vector3(relativeScrollLeft - itemLeft, 0f, 0f);
                 scroll.MoveRelative(offset);
             }
         }
