@@ -71,7 +71,7 @@ namespace Sources.PopUps.FactoryPopUp
         {
             tween = NGUITools.AddMissingComponent<UTweenManager>(gameObject);
 
-            dropZoneBounds = productDropZone.CalculateBounds();
+            dropZoneBounds = productDropZone.CalculateBounds(productDropZone.parent.transform);
 
             factoryInfo = newFactoryInfo;
 
