@@ -231,6 +231,8 @@ namespace Sources.PopUps.OpenGiftPopUp
 
 		private IEnumerator launchBoostersAnimation()
 		{
+			if(giftBoosters==null)
+				yield break;
 			for(int i = 0; i < giftBoosters.Count; i++)
 			{
 				boosters[i].gameObject.SetActive(true);
