@@ -14,6 +14,7 @@ namespace Sources.World.Dialogs.Viewer
         private CallbackVoid _current_callback;
         private bool _is_typing;
         private int _current_length;
+        private int _typing_id;
 
         private const float _LETTER_TIME = 0.035f;
         private const float _PAUSE_TIME = 0.5f;
@@ -36,6 +37,7 @@ namespace Sources.World.Dialogs.Viewer
 
             _is_typing = true;
             _current_length = 0;
+            _typing_id++;
             typeNextLetter();
         }
 
@@ -172,7 +174,14 @@ namespace Sources.World.Dialogs.Viewer
             _current_length++;
             var letter_time = _current_phrase.getWaitLetter(_current_length) * _LETTER_TIME +
                               _current_phrase.getPause(_current_length) * _PAUSE_TIME;
-            tween.delayTime(letter_time, typeNextLetter);
+            var typing_id = _typing_id;
+            tween.delayTime(letter_time, () =>
+            {
+                if (typing_id == _typing_id)
+                {
+                    typeNextLetter();
+                }
+            });
         }
 
         public void clean()
