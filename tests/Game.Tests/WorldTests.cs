@@ -341,6 +341,14 @@ public class WorldTests : GameTestBase
         Assert.Contains("Home, sweet home.", bubble.dialogTextLabel.text);
         Assert.True(Engine.RunUntil(() => ended != null, 1200));
         Assert.True(ended);
+
+        // A bubble whose object is gone ends too.
+        ended = null;
+        var spot = new GameObject("spot").AddComponent<Sources.World.Map.Isometry.IsoTransform>();
+        bubble.startDialog(WorldHolder.Instance.dialogs.getDialog("hero_main_house/1"), spot, ok => ended = ok);
+        Engine.Run(30);
+        Object.Destroy(spot.gameObject);
+        Assert.True(Engine.RunUntil(() => ended != null, 1200));
     }
 
     [Fact]

@@ -112,11 +112,12 @@ namespace Sources.World.Dialogs.Viewer
             dialogBackground.height = Mathf.RoundToInt(dialogSize.y);
 
             var active_phrase = this.activePhrase;
+            var active_dialog = this.activeDialog;
 
             tween.delayTime(0.1f * phrase_parser.getLength(),
                 () =>
                 {
-                    if (activePhrase == active_phrase)
+                    if (activeDialog == active_dialog && activePhrase == active_phrase)
                     {
                         showNextPhrase();
                     }
@@ -173,7 +174,11 @@ namespace Sources.World.Dialogs.Viewer
             {
                 if (followTransform == null)
                 {
-                    hideDialog();
+                    if (activeDialog != null)
+                    {
+                        activeDialog = null;
+                        hideDialog();
+                    }
                     return;
                 }
 
