@@ -361,6 +361,7 @@ public class WorldTests : GameTestBase
         Assert.Equal("[884a05]Hi Ann, [-][098200]look[-][884a05]at Rex[-]", parser.getFullPhrase());
         Assert.Equal(1, parser.getPause("Hi Ann, look".Length + 1));
         Assert.Equal("[884a05]Hi A[-]", parser.getFormattedPhrase(4));
+        Assert.Equal("[884a05]Rex and Ann[-]", new MDialogPhraseParser(new SerDialogPhrase { text = "{Dog} and {NAME}", isTranslated = true }).getFullPhrase());
     }
 
     [Fact]

@@ -132,7 +132,7 @@ namespace Sources.World.Dialogs.Viewer
                 {
                     dialogName = Translation._("Friend");
                 }
-                phrase = phrase.Replace(_NAME_PLACEHOLDER, dialogName);
+                phrase = phrase.Replace(_NAME_PLACEHOLDER, dialogName, StringComparison.OrdinalIgnoreCase);
             }
 
             if (phrase.IndexOf(_DOG_PLACEHOLDER, StringComparison.OrdinalIgnoreCase) >= 0)
@@ -151,7 +151,7 @@ namespace Sources.World.Dialogs.Viewer
                 {
                     petName = Translation._("Dog");
                 }
-                phrase = phrase.Replace(_DOG_PLACEHOLDER, petName);
+                phrase = phrase.Replace(_DOG_PLACEHOLDER, petName, StringComparison.OrdinalIgnoreCase);
             }
 
             for (int i = 0; i < phrase.Length; i++)
