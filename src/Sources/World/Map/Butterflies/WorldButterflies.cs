@@ -126,7 +126,7 @@ namespace Sources.World.Map.Butterflies
         private bool enoughButterflies(int spotsCount)
         {
             int lack = _must_be_butterflies - _butterflies.Count;
-            if (lack >= spotsCount / 2)
+            if (_butterflies.Count >= spotsCount / 2)
             {
                 return true;
             }
