@@ -17,11 +17,13 @@ namespace Sources.World.Map.MainCharacters.Actions
         protected override void onActionStart()
         {
             next_action = 0;
+            canceled = false;
             performNextAction();
         }
 
         protected override void onActionCancel()
         {
+            canceled = true;
             if (next_action < actions.Count)
             {
                 IHeroAction action = actions[next_action];
@@ -47,7 +49,10 @@ namespace Sources.World.Map.MainCharacters.Actions
                 action.start((Result result) =>
                 {
                     if (canceled)
+                    {
+                        finish(Result.Canceled);
                         return;
+                    }
 
                     if (result != Result.Success)
                     {
