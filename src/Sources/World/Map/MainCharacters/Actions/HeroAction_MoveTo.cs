@@ -68,7 +68,14 @@ namespace Sources.World.Map.MainCharacters.Actions
             }
             else
             {
-                targetHero.walkContorller.walkToImmediate(target, action);
+                if (target != null)
+                {
+                    targetHero.walkContorller.walkToImmediate(target, action);
+                }
+                else
+                {
+                    targetHero.walkContorller.isoTr.Position = point;
+                }
                 finish(Result.Success);
             }
         }
