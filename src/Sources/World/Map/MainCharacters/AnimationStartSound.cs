@@ -114,7 +114,7 @@ namespace Sources.World.Map.MainCharacters
 
         override public void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
 		{
-            if(source != null){
+            if(source != null && input != null){
 				updateSound();
 			}
         }
