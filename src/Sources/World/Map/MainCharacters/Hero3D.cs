@@ -254,6 +254,8 @@ namespace Sources.World.Map.MainCharacters {
 			ShortPhraseList phrase = ShortPhrasesHolder.Instance.getDialogs(dialog_id);
 			if (phrase != null) {
 				showOneDialogNearMe(phrase.getDialog(), callback);
+			} else if (callback != null) {
+				callback(false);
 			}
 		}
 
