@@ -183,6 +183,10 @@ namespace Sources.World.Map.Walking
         public void walkToImmediatePosition(IsoTransform target, Vector3 to, WalkTargetAction action)
         {
             var p_to = graph.getNearestPoint(to, heroTrack, 5f);
+            if (p_to == null) {
+                Debug.LogWarning("No end point found");
+                return;
+            }
             _walkToImmediatePositionInner(target, p_to, action);
         }
 
