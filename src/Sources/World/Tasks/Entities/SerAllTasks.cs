@@ -51,6 +51,8 @@ namespace Sources.World.Tasks.Entities
             }
 
             tasks.Clear();
+            tasksDays.Clear();
+            variationTasks.Clear();
             foreach (var day in days)
             {
                 foreach (var task in day.tasks)
