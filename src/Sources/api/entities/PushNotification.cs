@@ -8,8 +8,8 @@ namespace Sources.api.entities {
 
         public NotificationContent(string variantId, string title, string text) {
             this.variantId = !string.IsNullOrEmpty(variantId) ? variantId : string.Empty;
-            this.title = !string.IsNullOrEmpty(variantId) ? title : string.Empty;
-            this.text = !string.IsNullOrEmpty(variantId) ? text : string.Empty;
+            this.title = !string.IsNullOrEmpty(title) ? title : string.Empty;
+            this.text = !string.IsNullOrEmpty(text) ? text : string.Empty;
             this.data = variantId;
         }
         
@@ -96,8 +96,8 @@ namespace Sources.api.entities {
             this.nextPushUTC = obj.getLong("nextPushUTC");
             this.timezone = obj.getInt("timezone");
             this.repeat = obj.getInt("repeat");
-            this.repeatInterval = obj.getInt("repeatInterval");
-            this.repeatDiff = obj.getInt("repeatDiff");
+            this.repeatInterval = obj.getLong("repeatInterval");
+            this.repeatDiff = obj.getLong("repeatDiff");
             string modeString = obj.getString("nightMode");
             if (!String.IsNullOrEmpty(modeString)) {
                 try
