@@ -25,8 +25,8 @@ namespace Sources.common.eventBar
         public UTweenable plantHolderNode;
 
         /// <summary>
-        /// Members run from PlantLevel0 to PlantLevel12, which is why init clamps barLevel into
-        /// 0..12 before casting to this enum.
+        /// Members run from PlantLevel0 to PlantLevel12, which is why barLevel and the next step's
+        /// level are clamped into 0..12 before casting to this enum.
         /// </summary>
         [StateLayoutEnum]
         public enum PlantLevelState
@@ -216,7 +216,7 @@ namespace Sources.common.eventBar
             UTweenAction.FadeToWidget(ANIMAL_HOLDER_FADE_IN_DURATION, 0).then(
                 UTweenAction.CallFunc(() =>
                 {
-                    plantLevelStateLayout.setState((PlantLevelState)barLevelToUpdate);
+                    plantLevelStateLayout.setState((PlantLevelState)Mathf.Clamp(barLevelToUpdate, 0, 12));
                 })
             ).then(UTweenAction.FadeToWidget(ANIMAL_HOLDER_SHOW_UP_DURATION, 1)));
     }
