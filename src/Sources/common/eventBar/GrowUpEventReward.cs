@@ -95,15 +95,14 @@ namespace Sources.common.eventBar
 
         /// <summary>
         /// Pairs the dictionary's Keys and Values by index, which works because both enumerate in
-        /// the same order. The gift needs at least as many boosters as there are button slots, or
-        /// the indexing throws.
+        /// the same order. Button slots beyond the gift's booster count are left unfilled.
         /// </summary>
         private void initBoosters()
         { 
             List<Sources.Economics.Boosters.Booster> boosters = new List<Sources.Economics.Boosters.Booster>(gift.boosters.Keys);
             List<int> boosterQuantities = new List<int>(gift.boosters.Values);
 
-            for (int i = 0; i < this.boosters.Count; i++)
+            for (int i = 0; i < this.boosters.Count && i < boosters.Count; i++)
             {
                 BoosterButton boosterButton = this.boosters[i].gameObject.GetComponent<BoosterButton>();
                 boosterButton.booster = boosters[i];
@@ -126,13 +125,14 @@ namespace Sources.common.eventBar
         }
 
         /// <summary>
-        /// Grows each booster to full size over 0.2 s, starting 0.15 s apart: three boosters begin
-        /// at 0, 0.15 and 0.3 s.
+        /// Grows each filled booster to full size over 0.2 s, starting 0.15 s apart: three boosters
+        /// begin at 0, 0.15 and 0.3 s.
         /// </summary>
         private IEnumerator launchBoostersAnimations()
         {
             foreach (Transform booster in boosters)
             {
+                if (boosters.IndexOf(booster) >= gift.boosters.Count) yield break;
                 booster.gameObject.SetActive(true);
                 UTweenable boosterNode = booster.GetComponent<UTweenable>();
                 tween.runAction(boosterNode, UTweenAction.ScaleTo(BOOSTER_SCALE_DURATION, 1));
