@@ -1,9 +1,12 @@
+using System.Collections.Generic;
+
 public class StateId {
 	private static int NextId = 1;
 
 	public int zone = 0;
 	private int nextTag = 1;
 	private int nextState = 1;
+	private Dictionary<int, int> stateCounts = new Dictionary<int, int>();
 
 	private StateId(int zone) {
 		this.zone = zone;
@@ -16,7 +19,10 @@ public class StateId {
 	}
 
 	public int createState(int tag) {
-		int result = nextState;
+		int result;
+		stateCounts.TryGetValue(tag, out result);
+		result++;
+		stateCounts[tag] = result;
 		nextState++;
 		return zone * 10000 + tag * 100 + result;
 	}
