@@ -135,6 +135,7 @@ public class Table {
 		result.direction_backModifier = direction_backModifier;
 		result.direction_rotateAnchorPoint = direction_rotateAnchorPoint;
 		result.direction_widthHeight = direction_widthHeight;
+		result.direction = direction;
 		
 		for (int i = 0; i < cellsSize; i++)
 			cells[i].copyTo(result.cells[i]);
