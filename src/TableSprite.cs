@@ -112,7 +112,9 @@ public class TableSprite : MonoBehaviour {
     }
 
     private T makeWidgetActive<T>() where T: UIWidget {
-        activeWidget = gameObject.GetComponent<UIWidget>();
+        if (activeWidget == null) {
+            activeWidget = gameObject.GetComponent<UIWidget>();
+        }
         T activeTypedWidget = activeWidget as T;
 
         if (activeTypedWidget != null) {
