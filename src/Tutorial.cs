@@ -113,7 +113,7 @@ public class Tutorial : MonoBehaviour
 	public static Tutorial createWithConfig(ISceneLayer scene, GameObject prefab, TutorialConfig config)
 	{
 		Tutorial tutorial = _create(((Component)scene).gameObject, scene.myDepth + config.additionalDepth, prefab, config);
-		if (!config.showSkip)
+		if (!config.showSkip && tutorial.content.skipButton != null)
 		{
 			((Component)tutorial.content.skipButton).gameObject.SetActive(false);
 		}
