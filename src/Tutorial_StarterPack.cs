@@ -32,6 +32,11 @@ public class Tutorial_StarterPack
 		}
 
 		CallbackVoid done = callback;
+		if (scene != null && scene.saleIcon != null)
+		{
+			scene.saleIcon.signalOnClick.RemoveListener(onEnd);
+		}
+
 		callback = null;
 		scene = null;
 
