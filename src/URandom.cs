@@ -32,19 +32,20 @@ internal static class URandomExtensions
 
 public class URandom
 {
+	private static readonly System.Random sharedRng = new System.Random();
 	public URandom()
 	{
 	}
 
 	public static void shuffleArray<T>(List<T> arr)
 	{
-		System.Random rng = new System.Random();
+		System.Random rng = sharedRng;
 		rng.Shuffle(arr);
 	}
 
 	public static void shuffleArray<T>(T[] arr)
 	{
-		System.Random rng = new System.Random();
+		System.Random rng = sharedRng;
 		rng.Shuffle(arr);
 	}
 
