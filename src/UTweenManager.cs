@@ -53,6 +53,14 @@ public class UTweenManager : MonoBehaviour
         {
             runAction(node, action._nextAction);
         }
+        else if (action._repeatNext != null)
+        {
+            action._repeatTimes--;
+            if ((action._repeatTimes > 0) || (action._repeateForever))
+            {
+                runAction(node, action._repeatNext);
+            }
+        }
     }
 
     public void runAction(UTweenable node, UTweenAction action, int actionTag = 0)
