@@ -55,9 +55,9 @@ public class WebSprite : MonoBehaviour
         }
 
         /// <summary>
-        /// Waiters run only on a successful, uncancelled load, but the list is cleared in every
-        /// case. Waiters of a failed load therefore get no call, and a later retain starts a fresh
-        /// download.
+        /// Waiters run on a successful, uncancelled load or on a failed one, and the list is cleared
+        /// in every case. Waiters of a failed load are called with no sprite, and a later retain
+        /// starts a fresh download.
         /// </summary>
         private
         IEnumerator
@@ -87,8 +87,13 @@ public class WebSprite : MonoBehaviour
                 }
             } else {
                 Debug.LogWarning ("Download failed " + pic.error);
+                for (int i = 0; i < _waiting_list.Count; ++i)
+                {
+                    _waiting_list [i] ();
+                }
             }
             _waiting_list.Clear ();
+            pic.Dispose ();
         }
 
         /// <summary>
@@ -213,7 +218,7 @@ public class WebSprite : MonoBehaviour
                     pointer.putToCache ();
                 }
                 pointer.retain (() => {
-                    if (pointer.texture != null && showSpriteAt != null) {
+                    if (pointer.texture != null && showSpriteAt != null && _url == value) {
                         setSprite ( pointer.texture );
                     }
                     pointer.release ();
