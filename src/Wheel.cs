@@ -406,6 +406,7 @@ public class Wheel : MonoBehaviour
         }
 
         wheelBackground.setRotation ( deltaAngle );
+        currentAngle = deltaAngle;
 
         float wheelRotateAngle = Mathf.DeltaAngle( currentAngle, categoryAngle );
 
