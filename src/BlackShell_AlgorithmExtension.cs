@@ -78,9 +78,9 @@ public class BlackShell_AlgorithmExtension : Layers_AlgorithmExtension
         }
     }
 
-    private bool hook_detonateEverything_finish(bool booh)
+    private bool hook_detonateEverything_finish(bool has_something_detonated)
     {
-        if (listening_move && booh)
+        if (listening_move && has_something_detonated)
         {
             // add shells
             List<Point> list = getNotDetonate();

@@ -40,9 +40,9 @@ public class Chameleon_AlgorithmExtension: CustomFruit_AlgorithmExtension
 		return result;
 	}
 
-	protected virtual bool hook_detonateEverything_finish(bool booh)
+	protected virtual bool hook_detonateEverything_finish(bool has_something_detonated)
 	{
-		if (is_going_to_fly && booh) {
+		if (is_going_to_fly && has_something_detonated) {
 			is_going_to_fly = false;
 			int fruit_type = ch_config.fruitType;
 			

@@ -53,10 +53,10 @@ public class ColorEater_AlgorithmExtension: Layers_AlgorithmExtension
 		}
 	}
 
-	private bool hook_detonateEverything_finish(bool booh)
+	private bool hook_detonateEverything_finish(bool has_something_detonated)
 	{
 		bool appliedMove = false;
-		if (listeningMove && booh) {
+		if (listeningMove && has_something_detonated) {
 			listeningMove = false;
 			int delay = algorithm.taskPlanner.getLastTaskEndTime();
 			List<Point> free_color_eaters = new List<Point>(freeColorEaters);

@@ -59,8 +59,8 @@ public class Plate_AlgorithmExtension : Layers_AlgorithmExtension {
         }
     }
 
-    virtual protected bool hook_detonateEverything_finish(bool booh) {
-        if (is_going_to_fly && booh) {
+    virtual protected bool hook_detonateEverything_finish(bool has_something_detonated) {
+        if (is_going_to_fly && has_something_detonated) {
             is_going_to_fly = false;
 
             var platesPoints = getPlatesPosition();
