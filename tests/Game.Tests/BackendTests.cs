@@ -103,7 +103,7 @@ public abstract class ServerTestBase : GameTestBase, IDisposable
     }
 }
 
-// Issue 5: pending actions, the API client and the server stand-in.
+// Pending actions, the API client and the server stand-in.
 public class BackendTests : ServerTestBase
 {
     private class ActionUnknownToServer : PendingAction

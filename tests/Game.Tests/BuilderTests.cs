@@ -49,7 +49,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// Issue 8: the farm builder through its managers, on a local player whose builder is unlocked (task 9 done).
+// The farm builder through its managers, on a local player whose builder is unlocked (task 9 done).
 public class BuilderTests : GameTestBase
 {
     private readonly Player player;

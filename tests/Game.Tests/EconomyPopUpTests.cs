@@ -26,7 +26,7 @@ using Sources.PopUps.SaleWithCoinsPopUp;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: the economy's pop-ups as the map and the routes open them, and the refusals of the rules.
+// The economy's pop-ups as the map and the routes open them, and the refusals of the rules.
 public class EconomyPopUpTests : EconomyTestBase
 {
     private static void run(LoadingTask task)

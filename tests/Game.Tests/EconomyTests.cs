@@ -25,7 +25,7 @@ using Sources.PopUps.LivesPopUp;
 using UnityEngine;
 using Xunit;
 
-// Issue 7: a local player at level 20 (no server) with the economy managers started as the loading tree starts them.
+// A local player at level 20 (no server) with the economy managers started as the loading tree starts them.
 public abstract class EconomyTestBase : GameTestBase
 {
     protected Player player;
@@ -75,7 +75,7 @@ public abstract class EconomyTestBase : GameTestBase
     }
 }
 
-// Issue 7: the economy managers through their routes and pop-ups.
+// The economy managers through their routes and pop-ups.
 public class EconomyTests : EconomyTestBase
 {
 
@@ -365,7 +365,7 @@ public class EconomyTests : EconomyTestBase
         Assert.Equal(100 + 3 + 7 - 30, player.coins);
     }
 
-    // Issue 17: each offer (and the starter-booster hint) opens at the next level that GameStory names for it, and not one
+    // Each offer (and the starter-booster hint) opens at the next level that GameStory names for it, and not one
     // level before; the free +5 moves lesson ends after its GameStory level.
     [Fact]
     public void EachOfferStartsAtTheLevelGameStoryNames()
@@ -420,7 +420,7 @@ public class EconomyTests : EconomyTestBase
     }
 }
 
-// Issue 7: real-money purchases against the game-server stand-in and the billing stand-in.
+// Real-money purchases against the game-server stand-in and the billing stand-in.
 public class EconomyPaymentTests : ServerTestBase
 {
     private int coinsBefore;

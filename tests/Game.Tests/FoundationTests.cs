@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using Xunit;
 
-// Issue 2: the secured storage, Crypto, the loading-task kit, JSON, StateRouter and UTween.
+// The secured storage, Crypto, the loading-task kit, JSON, StateRouter and UTween.
 public class FoundationTests : GameTestBase
 {
     [Fact]

@@ -6,7 +6,7 @@ using DragonBones.Unity.Parsers;
 using UnityEngine;
 using Xunit;
 
-// Issue 3: the project's own code on the plug-in stand-ins.
+// The project's own code on the plug-in stand-ins.
 public class PlatformTests : GameTestBase
 {
     // One bone moved over 12 frames at 24 fps: the animation lasts half a second.

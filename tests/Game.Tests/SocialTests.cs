@@ -22,7 +22,7 @@ public class SocialTestScene : GameScene
 {
 }
 
-// Issue 10: friends and requests, pushes, analytics, cross-promotion, the rate and like prompts and the profile, against the game-server stand-in.
+// Friends and requests, pushes, analytics, cross-promotion, the rate and like prompts and the profile, against the game-server stand-in.
 public class SocialTests : ServerTestBase
 {
     public SocialTests()
@@ -314,7 +314,7 @@ public class SocialTests : ServerTestBase
         Assert.True(wait(() => !server.getScheduledPushes(me).Contains("day1")));
     }
 
-    // Issue 17: a lost life, a daily bonus taken and a started task timer each plan their push with the server; full lives and a speed-up cancel theirs.
+    // A lost life, a daily bonus taken and a started task timer each plan their push with the server; full lives and a speed-up cancel theirs.
     [Fact]
     public void GameEventsPlanAndCancelTheirPushesWithTheServer()
     {

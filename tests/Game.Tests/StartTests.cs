@@ -10,7 +10,7 @@ using UnityEngine;
 using Xunit;
 using Xunit.Abstractions;
 
-// Issue 11: the start, from the Launcher through the loading tree to the map and the level loop, on the engine stand-in.
+// The start, from the Launcher through the loading tree to the map and the level loop, on the engine stand-in.
 // The player's touches (terms, dialog, buttons) are the handlers the buttons call.
 public class StartTests : GameTestBase
 {

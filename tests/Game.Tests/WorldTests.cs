@@ -23,7 +23,7 @@ using Sources.World.Tasks.Routes;
 using UnityEngine;
 using Xunit;
 
-// Issue 9: the farm map drawn from the world data, taps, tasks and days, dialogs and walking heroes, on a local player.
+// The farm map drawn from the world data, taps, tasks and days, dialogs and walking heroes, on a local player.
 public class WorldTests : GameTestBase
 {
     protected Player player;
