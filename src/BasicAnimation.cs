@@ -292,7 +292,7 @@ public class BasicAnimation : AnimationInterface
 		Size content = table_info.direction_widthHeight(width, height);
 
 		// Calculate cell size and real width
-		cell_size = Math.Min((int) (content_size.width / 9), (int) (content_size.height / 9));
+		cell_size = Math.Min((int) (content_size.width / MAX_CELLS), (int) (content_size.height / MAX_CELLS));
 		real_width = cell_size;
 
 		textures_scale = 1f;

@@ -44,7 +44,7 @@ public class Core_FruitPlacement
 		for (int i = 0; i < whatToPlace.Count; i++) {
 			Point point = points[i];
 			NewFruitTypeInfo definition = whatToPlace[i];
-			int delay = 300 * i;
+			int delay = DELAY_BETWEEN_FRUITS * i;
 			placeNewFruit(startTime + delay, point, definition);
 		}
 	}

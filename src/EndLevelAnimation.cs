@@ -29,8 +29,8 @@ public class EndLevelAnimation : BasicAnimationExtension
 		Vector2 vector2 = posEnd - posBegin;
 		float num = Mathf.Atan2(vector2.y, vector2.x);
 		float rotation = (float)((double)num * (180.0 / Math.PI));
-		float y = (float)(Math.Sin(num) * 227.49998f);
-		float x = (float)(Math.Cos(num) * 227.49998f);
+		float y = (float)(Math.Sin(num) * REAL_BEAM_SIZE);
+		float x = (float)(Math.Cos(num) * REAL_BEAM_SIZE);
 		posBegin.x += x;
 		posBegin.y += y;
 		TableObject tableObject = createBeam(assets.beamOfLight);
@@ -79,7 +79,7 @@ public class EndLevelAnimation : BasicAnimationExtension
 	private TableObject createBeam(DragonBonesClip clip)
 	{
 		FeatureSprite spriteName = new FeatureSprite(clip, null);
-		TableObject tableObject = parent.createTableObjectOptimised(spriteName, DrawZone.ScoreZone, 600);
+		TableObject tableObject = parent.createTableObjectOptimised(spriteName, DrawZone.ScoreZone, BEAM_Z_INDEX);
 		tableObject.sprite.width = Mathf.RoundToInt(175f);
 		tableObject.sprite.height = Mathf.RoundToInt(175f);
 		return tableObject;

@@ -22,7 +22,7 @@ public class FallDownAnimation : BasicAnimationExtension
 		if (!(tableSprite == null))
 		{
 			tween.stopAllActionsByField(tableSprite.node, UTweenAction.Field.Position);
-			tween.stopAllActionsByTag(tableSprite.node, 3399);
+			tween.stopAllActionsByTag(tableSprite.node, MoveDownTag);
 			UTweenAction uTweenAction = null;
 			for (int i = 0; i < info.segments.Count; i++)
 			{
@@ -93,7 +93,7 @@ public class FallDownAnimation : BasicAnimationExtension
 		{
 			float cell_size = parent.cell_size;
 			float num3 = list.Count;
-			Vector2 vector3 = parent.direction_rotateAnchorPoint(new Vector2(0f, -0.05f * num3));
+			Vector2 vector3 = parent.direction_rotateAnchorPoint(new Vector2(0f, MOVE_BACK * num3));
 			UTweenAction action2 = UTweenAction.Ease(Easing.EaseOut2, UTweenAction.MoveTo(0.09f, new Vector2(vector2.x + vector3.x * cell_size, vector2.y + vector3.y * cell_size)));
 			UTweenAction action3 = UTweenAction.Ease(Easing.EaseIn2, UTweenAction.MoveTo(0.09f, vector2));
 			uTweenAction2 = action.then(uTweenAction).then(action2)
@@ -104,7 +104,7 @@ public class FallDownAnimation : BasicAnimationExtension
 			uTweenAction2 = action.then(uTweenAction);
 		}
 		UTweenAction uTweenAction3 = uTweenAction2;
-		uTweenAction3.tag = 3399;
+		uTweenAction3.tag = MoveDownTag;
 		return uTweenAction3;
 	}
 

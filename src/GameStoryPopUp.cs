@@ -50,7 +50,7 @@ public class GameStoryPopUp : PopUp
 	private void init()
 	{
 		hideAllIntros();
-		showNextIntro(0.1f);
+		showNextIntro(STARTING_DELAY);
 		initClickAnywhere();
 		initSkipButton();
 	}
@@ -73,7 +73,7 @@ public class GameStoryPopUp : PopUp
 			{
 				if (index != -1 && introParts[index] != null)
 				{
-					tween.runAction(introParts[index], UTweenAction.FadeToWidget(0.3f, 1f));
+					tween.runAction(introParts[index], UTweenAction.FadeToWidget(ONE_DURATION, 1f));
 					introParts[index] = null;
 					showNextIntro(1.5f);
 				}
@@ -96,7 +96,7 @@ public class GameStoryPopUp : PopUp
 				{
 					tween.runAction(introParts[index], UTweenAction.FadeToWidget(0f, 1f));
 					introParts[index] = null;
-					showNextIntro(1.2f);
+					showNextIntro(ONE_DELAY);
 				}
 				else
 				{

@@ -138,7 +138,7 @@ public class ScoreAnimation : BasicAnimationExtension
 	private TableObject createCoin(DragonBonesClip clip)
 	{
 		FeatureSprite spriteName = new FeatureSprite(clip, null);
-		TableObject tableObject = parent.createTableObjectOptimised(spriteName, DrawZone.ScoreZone, 600);
+		TableObject tableObject = parent.createTableObjectOptimised(spriteName, DrawZone.ScoreZone, COIN_Z_INDEX);
 		tableObject.sprite.width = Mathf.RoundToInt(30f);
 		tableObject.sprite.height = Mathf.RoundToInt(32f);
 		return tableObject;

@@ -47,7 +47,7 @@ namespace Sources.Platform.Social.Requests
 			long num2 = TimeUtilsMS.Now - num;
 			// A negative elapsed time, where the stored time is later than now, also allows
 			// sending, so a clock that moves backwards can't block requests for good.
-			return num2 < 0L || num2 >= 14400000L;
+			return num2 < 0L || num2 >= REQUESTS_INTREVAL;
 		}
 
 		public override void fromJSON(JSONObject obj)
@@ -89,7 +89,7 @@ namespace Sources.Platform.Social.Requests
 					long num = now - value;
 					// Only entries whose cooldown is still running are written, which drops
 					// expired and future-dated entries from the saved data.
-					if (num >= 0L && num < 14400000L)
+					if (num >= 0L && num < REQUESTS_INTREVAL)
 					{
 						jsonarray.root.Add(new List<object>
 						{
