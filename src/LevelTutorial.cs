@@ -85,7 +85,7 @@ public class LevelTutorial
 	public static Vector2 getCenterPosition(GameScene scene, GameObject obj)
 	{
 		Vector3 worldPosition = obj.transform.position;
-		Vector3 localPosition = ((Component)scene).transform.InverseTransformPoint(worldPosition);
+		Vector3 localPosition = scene.transform.InverseTransformPoint(worldPosition);
 		return new Vector2(localPosition.x, localPosition.y);
 	}
 
@@ -97,7 +97,7 @@ public class LevelTutorial
 	protected Vector2 getPointPosition(Point p)
 	{
 		Vector2 worldPosition = level_scene._animation.tablePointToRealWorldSpace((Vector2)p);
-		Vector3 localPosition = ((Component)level_scene).transform.InverseTransformPoint(new Vector3(worldPosition.x, worldPosition.y, 0f));
+		Vector3 localPosition = level_scene.transform.InverseTransformPoint(new Vector3(worldPosition.x, worldPosition.y, 0f));
 		return new Vector2(localPosition.x, localPosition.y);
 	}
 

@@ -42,7 +42,7 @@ public class LevelTutorial_BoosterBomb : LevelTutorial
 		level_scene.no_booster_tutorial = true;
 		tutorial_status.startTutorial();
 
-		Vector2 buttonPosition = getCenterPosition(((Component)level_scene.panel.boosterPanel.getBoosterButton(BoosterID)).gameObject);
+		Vector2 buttonPosition = getCenterPosition(level_scene.panel.boosterPanel.getBoosterButton(BoosterID).gameObject);
 		TutorialConfig config = new TutorialConfig();
 		config.hintPosition = TutorialHintPosition.Center;
 		config.textBlockDesign = TutorialTextBlockDesign.NoContinueButtonRight;

@@ -70,7 +70,7 @@ public class Tutorial : MonoBehaviour
 			}
 			if (config.animateContinueButton)
 			{
-				NGUITools.AddMissingComponent<AnimationPulseBigSmall>(((Component)continueButton).gameObject);
+				NGUITools.AddMissingComponent<AnimationPulseBigSmall>(continueButton.gameObject);
 			}
 		}
 
@@ -78,7 +78,7 @@ public class Tutorial : MonoBehaviour
 		if (hintPosition != TutorialHintPosition.Default)
 		{
 			float girlY = GirlY[(int)hintPosition];
-			Transform girlTransform = ((Component)tutorial.content.girlPrefab.parent).transform;
+			Transform girlTransform = tutorial.content.girlPrefab.parent.transform;
 			Vector3 localPosition = girlTransform.localPosition;
 			localPosition.y = girlY;
 			girlTransform.localPosition = localPosition;
@@ -112,10 +112,10 @@ public class Tutorial : MonoBehaviour
 
 	public static Tutorial createWithConfig(ISceneLayer scene, GameObject prefab, TutorialConfig config)
 	{
-		Tutorial tutorial = _create(((Component)scene).gameObject, scene.myDepth + config.additionalDepth, prefab, config);
+		Tutorial tutorial = _create(scene.gameObject, scene.myDepth + config.additionalDepth, prefab, config);
 		if (!config.showSkip && tutorial.content.skipButton != null)
 		{
-			((Component)tutorial.content.skipButton).gameObject.SetActive(false);
+			tutorial.content.skipButton.gameObject.SetActive(false);
 		}
 		if (config.tutorialArrow != null)
 		{
@@ -132,12 +132,12 @@ public class Tutorial : MonoBehaviour
 	public static Tutorial create(GameScene scene, GameObject tutorial_prefab)
 	{
 		TutorialConfig config = new TutorialConfig();
-		return _create(((Component)scene).gameObject, scene.myDepth, tutorial_prefab, config);
+		return _create(scene.gameObject, scene.myDepth, tutorial_prefab, config);
 	}
 
 	public static Tutorial create(PopUp popup, GameObject tutorial_prefab)
 	{
 		TutorialConfig config = new TutorialConfig();
-		return _create(((Component)popup).gameObject, popup.myDepth, tutorial_prefab, config);
+		return _create(popup.gameObject, popup.myDepth, tutorial_prefab, config);
 	}
 }

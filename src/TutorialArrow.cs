@@ -18,7 +18,7 @@ public class TutorialArrow : MonoBehaviour
 		{
 			if (_moveWidget == null)
 			{
-				_moveWidget = ((Component)move).GetComponent<UIWidget>();
+				_moveWidget = move.GetComponent<UIWidget>();
 			}
 			return _moveWidget;
 		}
@@ -27,7 +27,7 @@ public class TutorialArrow : MonoBehaviour
 	private void fitSize()
 	{
 		UIWidget target = moveWidget;
-		UIWidget source = ((Component)rotate).GetComponent<UIWidget>();
+		UIWidget source = rotate.GetComponent<UIWidget>();
 		target.width = source.width;
 		target.height = source.height;
 	}

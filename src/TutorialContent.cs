@@ -67,7 +67,7 @@ public class TutorialContent : MonoBehaviour
 		{
 			if (_skip_node == null)
 			{
-				_skip_node = NGUITools.AddMissingComponent<UTweenable>(((Component)skipButton).gameObject);
+				_skip_node = NGUITools.AddMissingComponent<UTweenable>(skipButton.gameObject);
 			}
 			return _skip_node;
 		}

@@ -199,7 +199,7 @@ public class Tutorial_LevelClick
 		scene.StartCoroutine(showTasksOverlay(scene.taskIcon.transform));
 
 		// hide arrow from icon
-		((Component)scene.taskIcon.arrow).gameObject.SetActive(false);
+		scene.taskIcon.arrow.gameObject.SetActive(false);
 
 		Sources.Platform.Analytics.FirstSession.logFirstSessionStep(Sources.Platform.Analytics.FirstSessionEvent.Task1_HighlightTaskButton);
 	}
