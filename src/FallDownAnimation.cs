@@ -23,39 +23,39 @@ public class FallDownAnimation : BasicAnimationExtension
 		{
 			tween.stopAllActionsByField(tableSprite.node, UTweenAction.Field.Position);
 			tween.stopAllActionsByTag(tableSprite.node, MoveDownTag);
-			UTweenAction uTweenAction = null;
+			UTweenAction fallAction = null;
 			for (int i = 0; i < info.segments.Count; i++)
 			{
 				bool isLastTasks = i + 1 == info.segments.Count;
-				UTweenAction uTweenAction2 = planSegmentAnimation(i, info, tableSprite, isLastTasks);
-				uTweenAction = ((uTweenAction != null) ? uTweenAction.then(uTweenAction2) : uTweenAction2);
+				UTweenAction segmentAction = planSegmentAnimation(i, info, tableSprite, isLastTasks);
+				fallAction = ((fallAction != null) ? fallAction.then(segmentAction) : segmentAction);
 			}
-			tween.runAction(tableSprite.node, uTweenAction);
+			tween.runAction(tableSprite.node, fallAction);
 		}
 	}
 
 	private UTweenAction planSegmentAnimation(int i, FallDownMovement info, TableSprite fruit_texture, bool isLastTasks)
 	{
-		bool flag = false;
-		bool flag2 = false;
+		bool goes_into_portal = false;
+		bool comes_from_portal = false;
 		if (info.portalSegment.Contains(i))
 		{
-			flag = true;
+			goes_into_portal = true;
 		}
 		if (info.portalSegment.Contains(i - 1))
 		{
-			flag2 = true;
+			comes_from_portal = true;
 		}
-		float num = info.segmentsTiming[i].duration * 0.001f;
-		List<Point> list = info.segments[i];
-		Vector2 vector = list[list.Count - 1];
-		if (flag)
+		float duration = info.segmentsTiming[i].duration * 0.001f;
+		List<Point> points = info.segments[i];
+		Vector2 end_point = points[points.Count - 1];
+		if (goes_into_portal)
 		{
-			vector.y -= 0.5f;
+			end_point.y -= 0.5f;
 		}
-		Vector2 vector2 = parent.pointToPoint(vector);
-		UTweenAction action = UTweenAction.Ease(Easing.EaseIn2, UTweenAction.MoveTo(num, vector2));
-		if (flag2 || info._smoothly_appearing)
+		Vector2 end_position = parent.pointToPoint(end_point);
+		UTweenAction action = UTweenAction.Ease(Easing.EaseIn2, UTweenAction.MoveTo(duration, end_position));
+		if (comes_from_portal || info._smoothly_appearing)
 		{
 			Vector2 after_portal_point = info.segments[i][1];
 			after_portal_point.y += 0.5f;
@@ -68,44 +68,44 @@ public class FallDownAnimation : BasicAnimationExtension
 				tween.runAction(fruit_texture.node, UTweenAction.ScaleTo(0.1f, parent.fruits_scale));
 			}).then(action);
 		}
-		if (flag)
+		if (goes_into_portal)
 		{
-			float num2 = num - 0.1f;
-			if (num2 < 0f)
+			float shrink_delay = duration - 0.1f;
+			if (shrink_delay < 0f)
 			{
-				num2 = 0f;
+				shrink_delay = 0f;
 			}
 			action = UTweenAction.CallFunc(delegate
 			{
-				tween.delayTime(num2, delegate
+				tween.delayTime(shrink_delay, delegate
 				{
 					tween.stopAllActionsByField(fruit_texture.node, UTweenAction.Field.Scale);
 					tween.runAction(fruit_texture.node, UTweenAction.ScaleTo(0.1f, 0f));
 				});
 			}).then(action);
 		}
-		UTweenAction uTweenAction = UTweenAction.CallFunc(delegate
+		UTweenAction fall_hit_sound = UTweenAction.CallFunc(delegate
 		{
 			SoundManager.playEffectOnce(sounds.Sound_FallHit, 200);
 		});
-		UTweenAction uTweenAction2 = null;
+		UTweenAction segment_action = null;
 		if (isLastTasks && !info.lastDiagonal)
 		{
 			float cell_size = parent.cell_size;
-			float num3 = list.Count;
-			Vector2 vector3 = parent.direction_rotateAnchorPoint(new Vector2(0f, MOVE_BACK * num3));
-			UTweenAction action2 = UTweenAction.Ease(Easing.EaseOut2, UTweenAction.MoveTo(0.09f, new Vector2(vector2.x + vector3.x * cell_size, vector2.y + vector3.y * cell_size)));
-			UTweenAction action3 = UTweenAction.Ease(Easing.EaseIn2, UTweenAction.MoveTo(0.09f, vector2));
-			uTweenAction2 = action.then(uTweenAction).then(action2)
-				.then(action3);
+			float segment_length = points.Count;
+			Vector2 bounce_offset = parent.direction_rotateAnchorPoint(new Vector2(0f, MOVE_BACK * segment_length));
+			UTweenAction bounce_back = UTweenAction.Ease(Easing.EaseOut2, UTweenAction.MoveTo(0.09f, new Vector2(end_position.x + bounce_offset.x * cell_size, end_position.y + bounce_offset.y * cell_size)));
+			UTweenAction settle_back = UTweenAction.Ease(Easing.EaseIn2, UTweenAction.MoveTo(0.09f, end_position));
+			segment_action = action.then(fall_hit_sound).then(bounce_back)
+				.then(settle_back);
 		}
 		else
 		{
-			uTweenAction2 = action.then(uTweenAction);
+			segment_action = action.then(fall_hit_sound);
 		}
-		UTweenAction uTweenAction3 = uTweenAction2;
-		uTweenAction3.tag = MoveDownTag;
-		return uTweenAction3;
+		UTweenAction tagged_action = segment_action;
+		tagged_action.tag = MoveDownTag;
+		return tagged_action;
 	}
 
 	private void onAction(StateChange change)
