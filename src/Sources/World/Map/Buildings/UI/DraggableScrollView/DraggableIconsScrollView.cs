@@ -119,17 +119,17 @@ namespace Sources.World.Map.Buildings.UI.DraggableScrollView
 			Vector3 localPosition = scrollView.transform.localPosition;
 			float itemsWidth = width / (float)activeItems.Count;
 			float t = -localPosition.x + width * 0.5f - itemsWidth * (float)singleScreenItems * 0.5f;
-			int num = Mathf.RoundToInt(t / itemsWidth);
-			return num;
+			int leftMostIndex = Mathf.RoundToInt(t / itemsWidth);
+			return leftMostIndex;
 		}
 
 		private void performScroll(int currentIndex, int scrollToIndex)
 		{
-			int num = scrollToIndex - currentIndex;
+			int indexDelta = scrollToIndex - currentIndex;
 			Bounds bounds = scrollView.bounds;
-			float num2 = bounds.size.x;
-			float num3 = num2 / (float)activeItems.Count;
-			float x = (float)(-(float)num) * num3;
+			float width = bounds.size.x;
+			float itemWidth = width / (float)activeItems.Count;
+			float x = (float)(-(float)indexDelta) * itemWidth;
 			scrollView.DisableSpring();
 			scrollView.MoveRelative(new Vector3(x, 0f, 0f));
 		}
@@ -141,20 +141,20 @@ namespace Sources.World.Map.Buildings.UI.DraggableScrollView
 				return;
 			}
 			int visibleLeftMostItemIndex = getVisibleLeftMostItemIndex();
-			int num = visibleLeftMostItemIndex;
+			int targetIndex = visibleLeftMostItemIndex;
 			if (visibleLeftMostItemIndex == 0)
 			{
-				num = activeItems.Count - singleScreenItems;
+				targetIndex = activeItems.Count - singleScreenItems;
 			}
 			else
 			{
-				num = visibleLeftMostItemIndex - singleScreenItems;
-				if (num < 0)
+				targetIndex = visibleLeftMostItemIndex - singleScreenItems;
+				if (targetIndex < 0)
 				{
-					num = 0;
+					targetIndex = 0;
 				}
 			}
-			performScroll(visibleLeftMostItemIndex, num);
+			performScroll(visibleLeftMostItemIndex, targetIndex);
 		}
 
 		private void scrollRight()
@@ -164,29 +164,29 @@ namespace Sources.World.Map.Buildings.UI.DraggableScrollView
 				return;
 			}
 			int visibleLeftMostItemIndex = getVisibleLeftMostItemIndex();
-			int num = visibleLeftMostItemIndex;
-			int num2 = activeItems.Count - singleScreenItems;
-			if (visibleLeftMostItemIndex == num2)
+			int targetIndex = visibleLeftMostItemIndex;
+			int maxLeftMostIndex = activeItems.Count - singleScreenItems;
+			if (visibleLeftMostItemIndex == maxLeftMostIndex)
 			{
-				num = 0;
+				targetIndex = 0;
 			}
 			else
 			{
-				num = visibleLeftMostItemIndex + singleScreenItems;
-				if (num > num2)
+				targetIndex = visibleLeftMostItemIndex + singleScreenItems;
+				if (targetIndex > maxLeftMostIndex)
 				{
-					num = num2;
+					targetIndex = maxLeftMostIndex;
 				}
 			}
-			performScroll(visibleLeftMostItemIndex, num);
+			performScroll(visibleLeftMostItemIndex, targetIndex);
 		}
 
 		public static Vector2 getScreenSize(GameObject gameObject)
 		{
 			UIRoot uiroot = NGUITools.FindInParents<UIRoot>(gameObject);
-			float num = (float)uiroot.activeHeight / (float)SafeAreaScreen.height;
-			float y = Mathf.Ceil((float)SafeAreaScreen.height * num);
-			float x = Mathf.Ceil((float)SafeAreaScreen.width * num);
+			float scale = (float)uiroot.activeHeight / (float)SafeAreaScreen.height;
+			float y = Mathf.Ceil((float)SafeAreaScreen.height * scale);
+			float x = Mathf.Ceil((float)SafeAreaScreen.width * scale);
 			return new Vector2(x, y);
 		}
 
