@@ -152,8 +152,8 @@ namespace Sources.PopUps.LoseLevelPopUp
 			}
 			setLevelNotPassedAims();
 			levelScene = GameScene.activeScene as LevelScene;
-			bool flag = PaymentsManager.Instance.canShowPlus5MovesTutorial();
-			if ((bool)levelScene && flag)
+			bool canShowTutorial = PaymentsManager.Instance.canShowPlus5MovesTutorial();
+			if ((bool)levelScene && canShowTutorial)
 			{
 				PaymentsManager.Instance.savePlayerPlus5MovesTutorial();
 				isTutorialPlus5Show = true;
@@ -165,8 +165,8 @@ namespace Sources.PopUps.LoseLevelPopUp
 				if (_params.discount.type == AdditionalMovesDiscount.LastLifeDiscount)
 				{
 					buttonPlayOn.setCoinsQuantity(_params.moves_product.coinsPrice);
-					string text = TimeFormatMS.formatTimeSingleComponent(3600000L);
-					uLivesLabel.text = text;
+					string unlimitedLivesTime = TimeFormatMS.formatTimeSingleComponent(3600000L);
+					uLivesLabel.text = unlimitedLivesTime;
 					stateLayout.setState(Mode.UnlimitedLives);
 				}
 				else
@@ -202,24 +202,24 @@ namespace Sources.PopUps.LoseLevelPopUp
 			}
 			if (activeFruitsOffer != null)
 			{
-				int num = activeFruitsOffer.offerFruitTypes.Count;
-				if (num > bonusSpecialFruits.Count)
+				int offerFruitsCount = activeFruitsOffer.offerFruitTypes.Count;
+				if (offerFruitsCount > bonusSpecialFruits.Count)
 				{
-					num = bonusSpecialFruits.Count;
+					offerFruitsCount = bonusSpecialFruits.Count;
 				}
-				if (num == 0)
+				if (offerFruitsCount == 0)
 				{
 					specFruitsForAddMovesLayout.setState(SpecFruitsForAdditionaMoves.AdditionalFruitZero);
 				}
-				else if (num == 1)
+				else if (offerFruitsCount == 1)
 				{
 					specFruitsForAddMovesLayout.setState(SpecFruitsForAdditionaMoves.AdditionalFruitOne);
 				}
-				else if (num >= 2)
+				else if (offerFruitsCount >= 2)
 				{
 					specFruitsForAddMovesLayout.setState(SpecFruitsForAdditionaMoves.AdditionalFruitTwo);
 				}
-				for (int i = 0; i < num; i++)
+				for (int i = 0; i < offerFruitsCount; i++)
 				{
 					showOfferIcon(activeFruitsOffer.offerFruitTypes[i], bonusSpecialFruits[i]);
 				}
@@ -280,10 +280,10 @@ namespace Sources.PopUps.LoseLevelPopUp
 		public void showBonusCollectionRemainingLives()
 		{
 			stateLayout.setState(Mode.BonusCollectionRemainingLives);
-			int num = BonusCollectionManager.Instance.getRemainingLives() - 1;
+			int lastActivePlateIndex = BonusCollectionManager.Instance.getRemainingLives() - 1;
 			for (int i = 0; i < plates.Count; i++)
 			{
-				if (num >= i)
+				if (lastActivePlateIndex >= i)
 				{
 					plates[i].setState(LivesBonusCollectionMode.Active);
 				}
@@ -335,9 +335,9 @@ namespace Sources.PopUps.LoseLevelPopUp
 
 		private void setLevelNotPassedAims()
 		{
-			int num = 0;
+			int shownAimsCount = 0;
 			List<AimPart> activeAims = _params.game_status.tasks.activeAims;
-			List<int> list = new List<int>();
+			List<int> shownTaskTypes = new List<int>();
 			for (int i = 0; i < activeAims.Count; i++)
 			{
 				if (activeAims[i] == null)
@@ -345,19 +345,19 @@ namespace Sources.PopUps.LoseLevelPopUp
 					continue;
 				}
 				AimPart aimPart = activeAims[i];
-				if (!list.Contains(aimPart.taskType))
+				if (!shownTaskTypes.Contains(aimPart.taskType))
 				{
-					list.Add(aimPart.taskType);
+					shownTaskTypes.Add(aimPart.taskType);
 					Sprite icon = GlobalIconStorage.Instance.aimIcons.getIcon(aimPart.getIconName());
-					if (num == 0)
+					if (shownAimsCount == 0)
 					{
 						aimIconSprite1.sprite2D = icon;
 					}
-					else if (num == 1)
+					else if (shownAimsCount == 1)
 					{
 						aimIconSprite2.sprite2D = icon;
 					}
-					else if (num == 2)
+					else if (shownAimsCount == 2)
 					{
 						aimIconSprite3.sprite2D = icon;
 					}
@@ -365,18 +365,18 @@ namespace Sources.PopUps.LoseLevelPopUp
 					{
 						break;
 					}
-					num++;
+					shownAimsCount++;
 				}
 			}
-			if (num == 1)
+			if (shownAimsCount == 1)
 			{
 				aimsStateLayout.setState(AimMode.AimsOne);
 			}
-			else if (num == 2)
+			else if (shownAimsCount == 2)
 			{
 				aimsStateLayout.setState(AimMode.AimsTwo);
 			}
-			else if (num == 3)
+			else if (shownAimsCount == 3)
 			{
 				aimsStateLayout.setState(AimMode.AimsThree);
 			}
