@@ -35,11 +35,11 @@ public class ScoreAnimation : BasicAnimationExtension
 		Fruit fruit = placementInfo.flyFruit;
 		TableSprite tableSprite = parent.createFruit(fruit, state.point, DrawZone.ScoreZone);
 		tableSprite.depth = 500;
-		Vector2 vector = parent.pointToPoint(state.point);
-		Vector2 position = vector;
+		Vector2 cellPosition = parent.pointToPoint(state.point);
+		Vector2 position = cellPosition;
 		position.y += (float)(parent.cell_size * 12);
 		tableSprite.node.setPosition(position);
-		tween.runAction(tableSprite.node, UTweenAction.MoveTo(durationTime, vector).then(UTweenAction.RemoveFromParent().then(UTweenAction.CallFunc(delegate
+		tween.runAction(tableSprite.node, UTweenAction.MoveTo(durationTime, cellPosition).then(UTweenAction.RemoveFromParent().then(UTweenAction.CallFunc(delegate
 		{
 			parent.releaseTableSprite(fruit.ID);
 		}))));
@@ -55,13 +55,13 @@ public class ScoreAnimation : BasicAnimationExtension
 		float durationTime = state.durationTime;
 		int score = scorePoint.score;
 		UIWidget scoreZone = parent.scoreZone;
-		Vector2 vector = parent.scorePos.transform.position;
-		coinsFlyTargetPosition = scoreZone.gameObject.transform.InverseTransformPoint(vector);
+		Vector2 scorePosition = parent.scorePos.transform.position;
+		coinsFlyTargetPosition = scoreZone.gameObject.transform.InverseTransformPoint(scorePosition);
 		TableObject tableObject = createCoin(assets.coinsRotation);
-		Vector2 vector2 = parent.pointToPoint(scorePoint.point);
-		playAnimation(tableObject.sprite, assets.coinsRotation, vector2, 0f, true);
+		Vector2 startPosition = parent.pointToPoint(scorePoint.point);
+		playAnimation(tableObject.sprite, assets.coinsRotation, startPosition, 0f, true);
 		UTweenable node = tableObject.node;
-		launchCoin(vector2, node, durationTime, score);
+		launchCoin(startPosition, node, durationTime, score);
 	}
 
 	private void playAnimation(TableSprite sprite, DragonBonesClip clip, Vector2 posBegin, float rotation, bool infiniteMode, CallbackVoid callback = null)
@@ -85,46 +85,46 @@ public class ScoreAnimation : BasicAnimationExtension
 
 	private Vector2 findCoinsDirectionPoint(Vector3 pos)
 	{
-		float num = 3 * parent.cell_size;
-		List<Vector2> list = new List<Vector2>
+		float offset = 3 * parent.cell_size;
+		List<Vector2> candidatePoints = new List<Vector2>
 		{
-			new Vector2(pos.x - num, pos.y + num),
-			new Vector2(pos.x, pos.y + num),
-			new Vector2(pos.x + num, pos.y + num),
-			new Vector2(pos.x + num, pos.y),
-			new Vector2(pos.x + num, pos.y - num),
-			new Vector2(pos.x, pos.y - num),
-			new Vector2(pos.x - num, pos.y - num),
-			new Vector2(pos.x - num, pos.y)
+			new Vector2(pos.x - offset, pos.y + offset),
+			new Vector2(pos.x, pos.y + offset),
+			new Vector2(pos.x + offset, pos.y + offset),
+			new Vector2(pos.x + offset, pos.y),
+			new Vector2(pos.x + offset, pos.y - offset),
+			new Vector2(pos.x, pos.y - offset),
+			new Vector2(pos.x - offset, pos.y - offset),
+			new Vector2(pos.x - offset, pos.y)
 		};
 		UIPanel scorePanel = parent.scorePanel;
 		Vector3[] worldCorners = scorePanel.worldCorners;
-		Vector3 vector = parent.scoreZone.gameObject.transform.InverseTransformPoint(worldCorners[0]);
-		Vector3 vector2 = parent.scoreZone.gameObject.transform.InverseTransformPoint(worldCorners[2]);
-		List<Vector2> list2 = new List<Vector2>();
-		foreach (Vector2 item in list)
+		Vector3 panelBottomLeft = parent.scoreZone.gameObject.transform.InverseTransformPoint(worldCorners[0]);
+		Vector3 panelTopRight = parent.scoreZone.gameObject.transform.InverseTransformPoint(worldCorners[2]);
+		List<Vector2> fittingPoints = new List<Vector2>();
+		foreach (Vector2 item in candidatePoints)
 		{
-			bool flag = item.x - 150f > vector.x && item.x + 150f < vector2.x && item.y - 128f > vector.y && item.y + 128f < vector2.y;
-			if (flag)
+			bool fitsInPanel = item.x - 150f > panelBottomLeft.x && item.x + 150f < panelTopRight.x && item.y - 128f > panelBottomLeft.y && item.y + 128f < panelTopRight.y;
+			if (fitsInPanel)
 			{
-				list2.Add(item);
+				fittingPoints.Add(item);
 			}
 		}
-		Vector2 result = list[7];
-		int count = list2.Count;
+		Vector2 result = candidatePoints[7];
+		int count = fittingPoints.Count;
 		if (count > 0)
 		{
 			int index = Random.Range(0, count);
-			result = list2[index];
+			result = fittingPoints[index];
 		}
 		return result;
 	}
 
 	private void launchBezierFly(Vector2 initialPosition, Vector2 targetPosition, UTweenable node, float scaleTo, float duration, CallbackVoid callback)
 	{
-		Vector2 vector = findCoinsDirectionPoint(initialPosition);
+		Vector2 directionPoint = findCoinsDirectionPoint(initialPosition);
 		tween.runAction(node, UTweenAction.ScaleTo(duration, scaleTo));
-		tween.runAction(node, UTweenAction.MoveToBezier(duration, vector, targetPosition).then(UTweenAction.RemoveFromParent().then(UTweenAction.CallFunc(callback))));
+		tween.runAction(node, UTweenAction.MoveToBezier(duration, directionPoint, targetPosition).then(UTweenAction.RemoveFromParent().then(UTweenAction.CallFunc(callback))));
 	}
 
 	private void launchCoin(Vector2 initialPos, UTweenable node, float duration, int score)
