@@ -41,18 +41,18 @@ namespace Sources.Platform.Social.UI
 				return;
 			}
 			base.gameObject.SetActive(true);
-			bool flag = false;
-			string text = string.Empty + list[0].friend.firstName;
+			bool severalSenders = false;
+			string senderNames = string.Empty + list[0].friend.firstName;
 			// More than one sender gives a phrase built from the first name and the rest, so 4
 			// requests give the first name "and 3 others".
 			if (list.Count > 1)
 			{
-				flag = true;
-				text = Translation._("{name} and {others_count} others", new Dictionary<string, string>
+				severalSenders = true;
+				senderNames = Translation._("{name} and {others_count} others", new Dictionary<string, string>
 				{
 					{
 						"name",
-						text
+						senderNames
 					},
 					{
 						"others_count",
@@ -60,44 +60,44 @@ namespace Sources.Platform.Social.UI
 					}
 				});
 			}
-			string text2 = null;
+			string messageText = null;
 			// The text is supplied under both "name" and "names", so a translation that uses
 			// either placeholder is filled.
 			Dictionary<string, string> args = new Dictionary<string, string>
 			{
 				{
 					"name",
-					text
+					senderNames
 				},
 				{
 					"names",
-					text
+					senderNames
 				}
 			};
 			if (type == IncomingMessageRow.MessageType.Accept)
 			{
-				if (flag)
+				if (severalSenders)
 				{
-					text2 = Translation._("{name} gave you a life!", args);
+					messageText = Translation._("{name} gave you a life!", args);
 				}
 				else
 				{
-					text2 = Translation._("{name} gave you a life!", args);
+					messageText = Translation._("{name} gave you a life!", args);
 				}
 			}
-			else if (flag)
+			else if (severalSenders)
 			{
-				text2 = Translation._("{name} asked for help. Send life?", args);
+				messageText = Translation._("{name} asked for help. Send life?", args);
 			}
 			else
 			{
-				text2 = Translation._("{name} asked for help. Send life?", args);
+				messageText = Translation._("{name} asked for help. Send life?", args);
 			}
-			this.label.text = text2;
+			this.label.text = messageText;
 			// Photos fill min(requests, slots): with 2 requests and 3 slots, slots 0 and 1 show
 			// photos and slot 2 is hidden by the loop below.
-			int num = Math.Min(list.Count, this.photos.Count);
-			for (int i = 0; i < num; i++)
+			int shownPhotosCount = Math.Min(list.Count, this.photos.Count);
+			for (int i = 0; i < shownPhotosCount; i++)
 			{
 				WebSprite webSprite = this.photos[i];
 				if (webSprite != null)
@@ -106,12 +106,12 @@ namespace Sources.Platform.Social.UI
 					webSprite.spriteUrl = list[i].friend.photo;
 				}
 			}
-			for (int j = num; j < this.photos.Count; j++)
+			for (int j = shownPhotosCount; j < this.photos.Count; j++)
 			{
-				WebSprite webSprite2 = this.photos[j];
-				if (webSprite2 != null)
+				WebSprite unusedWebSprite = this.photos[j];
+				if (unusedWebSprite != null)
 				{
-					webSprite2.gameObject.SetActive(false);
+					unusedWebSprite.gameObject.SetActive(false);
 				}
 			}
 		}
