@@ -28,8 +28,8 @@ namespace Sources.Platform.Social.Requests
 		/// </summary>
 		private string getToken(RequestType type, string toId)
 		{
-			int num = (int)type;
-			return num + "::" + toId;
+			int typeValue = (int)type;
+			return typeValue + "::" + toId;
 		}
 
 		public void onRequestSent(RequestType type, string toId)
@@ -40,14 +40,14 @@ namespace Sources.Platform.Social.Requests
 		public bool canSendRequest(RequestType type, string toId)
 		{
 			string token = this.getToken(type, toId);
-			long num = 0L;
-			// A pair with no entry leaves num at 0, so the elapsed time equals Now and the send is
+			long lastSentTime = 0L;
+			// A pair with no entry leaves lastSentTime at 0, so the elapsed time equals Now and the send is
 			// allowed.
-			this.lastRequests.TryGetValue(token, out num);
-			long num2 = TimeUtilsMS.Now - num;
+			this.lastRequests.TryGetValue(token, out lastSentTime);
+			long elapsed = TimeUtilsMS.Now - lastSentTime;
 			// A negative elapsed time, where the stored time is later than now, also allows
 			// sending, so a clock that moves backwards can't block requests for good.
-			return num2 < 0L || num2 >= REQUESTS_INTREVAL;
+			return elapsed < 0L || elapsed >= REQUESTS_INTREVAL;
 		}
 
 		public override void fromJSON(JSONObject obj)
@@ -58,16 +58,16 @@ namespace Sources.Platform.Social.Requests
 			{
 				for (int i = 0; i < array.Count; i++)
 				{
-					JSONArray array2 = array.getArray(i);
+					JSONArray pair = array.getArray(i);
 					// Inner arrays with fewer than two elements, and entries with a null key, are
 					// skipped rather than failing the load.
-					if (array2.Count >= 2)
+					if (pair.Count >= 2)
 					{
-						string key = array2.getString(0);
-						long num = array2.getLong(1);
+						string key = pair.getString(0);
+						long sentTime = pair.getLong(1);
 						if (key != null)
 						{
-							this.lastRequests[key] = num;
+							this.lastRequests[key] = sentTime;
 						}
 					}
 				}
@@ -86,10 +86,10 @@ namespace Sources.Platform.Social.Requests
 					KeyValuePair<string, long> keyValuePair = enumerator.Current;
 					string key = keyValuePair.Key;
 					long value = keyValuePair.Value;
-					long num = now - value;
+					long elapsed = now - value;
 					// Only entries whose cooldown is still running are written, which drops
 					// expired and future-dated entries from the saved data.
-					if (num >= 0L && num < REQUESTS_INTREVAL)
+					if (elapsed >= 0L && elapsed < REQUESTS_INTREVAL)
 					{
 						jsonarray.root.Add(new List<object>
 						{
