@@ -23,15 +23,15 @@ public class ShuffleAnimation : BasicAnimationExtension
 			center = parent.getTableCenterPoint();
 			max_distance = getPointDistance(center, new Point(0, 0));
 		}
-		Vector2 vector = parent.pointToPoint(center);
+		Vector2 centerPosition = parent.pointToPoint(center);
 		ShuffleReplacement shuffleReplacement = state.argument as ShuffleReplacement;
 		TableSprite tableSprite = parent.getTableSprite(state.textureId);
 		if (!(tableSprite == null) && shuffleReplacement != null)
 		{
-			float num = getPointDuration(shuffleReplacement.oldPoint);
-			float num2 = getPointDuration(shuffleReplacement.newPoint);
-			float duration = 1f - num - num2;
-			UTweenAction action = UTweenAction.MoveTo(num, vector).then(UTweenAction.DelayTime(duration)).then(UTweenAction.MoveTo(num2, parent.pointToPoint(shuffleReplacement.newPoint)));
+			float toCenterDuration = getPointDuration(shuffleReplacement.oldPoint);
+			float fromCenterDuration = getPointDuration(shuffleReplacement.newPoint);
+			float duration = 1f - toCenterDuration - fromCenterDuration;
+			UTweenAction action = UTweenAction.MoveTo(toCenterDuration, centerPosition).then(UTweenAction.DelayTime(duration)).then(UTweenAction.MoveTo(fromCenterDuration, parent.pointToPoint(shuffleReplacement.newPoint)));
 			tween.stopAllActionsByField(tableSprite.node, UTweenAction.Field.Position);
 			tween.runAction(tableSprite.node, action);
 			SoundManager.playEffectOnce(assets.Sound_Shuffle, 500);
@@ -46,8 +46,8 @@ public class ShuffleAnimation : BasicAnimationExtension
 	private float getPointDuration(Point p)
 	{
 		float pointDistance = getPointDistance(p, center);
-		float num = pointDistance / max_distance;
-		return num * 1f / 2f;
+		float relativeDistance = pointDistance / max_distance;
+		return relativeDistance * 1f / 2f;
 	}
 
 	private void showShuffleLabel()
