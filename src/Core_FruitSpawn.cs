@@ -45,8 +45,8 @@ public class Core_FruitSpawn
 
 	public Fruit createStandartColorFruit(int fruit_type, int line_direction = 0)
 	{
-		int arrayRandomElement = URandom.getArrayRandomElement<int>(this.fruit_colors_int);
-		return new Fruit(this.algorithm.NextID, arrayRandomElement, fruit_type, line_direction);
+		int randomColor = URandom.getArrayRandomElement<int>(this.fruit_colors_int);
+		return new Fruit(this.algorithm.NextID, randomColor, fruit_type, line_direction);
 	}
 
 	public Fruit createFallDownFruit(Cell cell, Point p)
@@ -80,61 +80,61 @@ public class Core_FruitSpawn
 
 	private Int32 getColor(Int32 x, Int32 y)
 	{
-		Cell cell2 = this.algorithm.table.getCell2(x, y);
-		return Cell.getCellColor(cell2);
+		Cell cell = this.algorithm.table.getCell2(x, y);
+		return Cell.getCellColor(cell);
 	}
 
 	public void fillTableOnStart()
 	{
 		this.placePredefinedFruits();
 		Table table = this.algorithm.table;
-		List<Int32> list = new List<Int32>();
-		List<Int32> list2 = new List<Int32>();
+		List<Int32> forbiddenColors = new List<Int32>();
+		List<Int32> allowedColors = new List<Int32>();
 
 		for (Int32 x = 0; x < table.width; x++) {
 			for (Int32 y = 0; y < table.height; y++) {
-				Cell cell2 = table.getCell2(x, y);
+				Cell cell = table.getCell2(x, y);
 
-				if (Cell.canPlaceStartFruit(cell2)) {
-					Int32 color = this.getColor(x - 1, y);
-					Int32 color2 = this.getColor(x - 2, y);
-					Int32 color3 = this.getColor(x, y - 1);
-					Int32 color4 = this.getColor(x, y - 2);
-					Int32 color5 = this.getColor(x - 1, y - 1);
-					list.Clear();
+				if (Cell.canPlaceStartFruit(cell)) {
+					Int32 rowColor1 = this.getColor(x - 1, y);
+					Int32 rowColor2 = this.getColor(x - 2, y);
+					Int32 columnColor1 = this.getColor(x, y - 1);
+					Int32 columnColor2 = this.getColor(x, y - 2);
+					Int32 diagonalColor = this.getColor(x - 1, y - 1);
+					forbiddenColors.Clear();
 
-					if (color4 > 0 && color4 == color3) {
-						list.Add(color4);
+					if (columnColor2 > 0 && columnColor2 == columnColor1) {
+						forbiddenColors.Add(columnColor2);
 					}
 
-					if (color2 > 0 && color2 == color) {
-						list.Add(color2);
+					if (rowColor2 > 0 && rowColor2 == rowColor1) {
+						forbiddenColors.Add(rowColor2);
 					}
 
-					if (color5 > 0 && color5 == color && color5 == color3) {
-						list.Add(color5);
+					if (diagonalColor > 0 && diagonalColor == rowColor1 && diagonalColor == columnColor1) {
+						forbiddenColors.Add(diagonalColor);
 					}
 
-					list2.Clear();
+					allowedColors.Clear();
 
-					foreach (Int32 num in this.fruit_colors_int) {
-						if (!list.Contains(num)) {
-							list2.Add(num);
+					foreach (Int32 fruitColor in this.fruit_colors_int) {
+						if (!forbiddenColors.Contains(fruitColor)) {
+							allowedColors.Add(fruitColor);
 						}
 					}
 
-					Int32 arrayRandomElement = URandom.getArrayRandomElement(list2);
+					Int32 randomColor = URandom.getArrayRandomElement(allowedColors);
 
-					Fruit mainFruit = new Fruit(this.algorithm.NextID, arrayRandomElement, 1, 0);
+					Fruit mainFruit = new Fruit(this.algorithm.NextID, randomColor, 1, 0);
 
-					cell2.fruit = mainFruit;
+					cell.fruit = mainFruit;
 					Fruit customStartFruit =
 						this.createOtherFruit(this.startFruitCreators, new Point(x, y));
 
 					if (customStartFruit != null && Fruit.hasColor(customStartFruit)) {
-						Int32 color6 = Fruit.getColor(customStartFruit);
+						Int32 customColor = Fruit.getColor(customStartFruit);
 
-						if (list.Contains(color6)) {
+						if (forbiddenColors.Contains(customColor)) {
 							customStartFruit = null;
 						}
 					}
@@ -143,7 +143,7 @@ public class Core_FruitSpawn
 						customStartFruit = mainFruit;
 					}
 
-					cell2.fruit = customStartFruit;
+					cell.fruit = customStartFruit;
 				}
 			}
 		}
@@ -172,13 +172,13 @@ public class Core_FruitSpawn
 	private void initDefaultFruitSpawnPoints()
 	{
 		Table table = this.algorithm.table;
-		int num = table.height;
+		int spawnRow = table.height;
 
 		for (Int32 i = 0; i < table.width; i++) {
-			Cell cell = table.getCell2(i, num);
-			Cell cell2 = table.getCell2(i, num - 1);
+			Cell cell = table.getCell2(i, spawnRow);
+			Cell lastRowCell = table.getCell2(i, spawnRow - 1);
 
-			if (cell2 != null && cell2.showable) {
+			if (lastRowCell != null && lastRowCell.showable) {
 				cell.fruitSpawn = true;
 			}
 		}
@@ -204,14 +204,14 @@ public class Core_FruitSpawn
 		this.algorithm.table.forEach(
 			delegate(Cell cell, Point point) {
 				if (cell != null && cell.fruit != null) {
-					JSONArray jsonarray = new JSONArray();
-					JSONArray jsonarray2 = new JSONArray();
-					jsonarray2.root.Add((Object) point.x);
-					jsonarray2.root.Add((Object) point.y);
-					JSONArray jsonarray3 = Fruit.serializeText(cell.fruit);
-					jsonarray.root.Add((Object) jsonarray2.root);
-					jsonarray.root.Add((Object) jsonarray3.root);
-					result.root.Add((Object) jsonarray.root);
+					JSONArray cellArray = new JSONArray();
+					JSONArray pointArray = new JSONArray();
+					pointArray.root.Add((Object) point.x);
+					pointArray.root.Add((Object) point.y);
+					JSONArray fruitArray = Fruit.serializeText(cell.fruit);
+					cellArray.root.Add((Object) pointArray.root);
+					cellArray.root.Add((Object) fruitArray.root);
+					result.root.Add((Object) cellArray.root);
 				}
 			});
 
