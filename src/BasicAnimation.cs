@@ -688,7 +688,6 @@ public class BasicAnimation : AnimationInterface
 	{
 		if (hint_arrow != null)
 		{
-			UI2DSprite spriteComponent = hint_arrow.getSpriteRenderer();
 			NGUITools.Destroy(hint_arrow.gameObject);
 			hint_arrow = null;
 		}
