@@ -103,9 +103,8 @@ public class FallDownAnimation : BasicAnimationExtension
 		{
 			segment_action = action.then(fall_hit_sound);
 		}
-		UTweenAction tagged_action = segment_action;
-		tagged_action.tag = MoveDownTag;
-		return tagged_action;
+		segment_action.tag = MoveDownTag;
+		return segment_action;
 	}
 
 	private void onAction(StateChange change)
