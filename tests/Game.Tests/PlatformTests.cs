@@ -40,6 +40,14 @@ public class PlatformTests : GameTestBase
         Engine.RunUntil(() => finishedAt >= 0, 200);
 
         Assert.InRange(finishedAt, 0.95f, 1.1f);
+
+        // A pause before each run: the runs still start once it has passed.
+        clip.minPause = clip.maxPause = 0.25f;
+        float start = Time.time;
+        finishedAt = -1;
+        bones.playClip(clip, 2, () => finishedAt = Time.time);
+        Assert.True(Engine.RunUntil(() => finishedAt >= 0, 300));
+        Assert.InRange(finishedAt - start, 1.4f, 1.65f);
     }
 
     [Fact]

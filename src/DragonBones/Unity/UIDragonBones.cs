@@ -183,6 +183,9 @@ namespace DragonBones.Unity
             {
                 renderedArmature.Dispose();
                 renderedArmature = null;
+                // The clip and its state belonged to that armature; a new one loads the clip again.
+                renderedClipName = null;
+                activeAnimationState = null;
             }
         }
 
@@ -404,9 +407,9 @@ namespace DragonBones.Unity
                 {
                     renderedArmature._dragonBones.AdvanceTime(Time.deltaTime * timeScale);
                 }
-
-                playClipIfRequired();
             }
+
+            playClipIfRequired();
 
             base.OnUpdate();
         }
