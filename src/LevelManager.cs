@@ -200,11 +200,11 @@ public class LevelManager {
 
     public int getRemainingLevelsCount() {
         int lastLevel = getGameLastLevelId();
-        return lastLevel - playerNextLevel;
+        return lastLevel - playerNextLevel + 1;
     }
     
     public bool isAllLevelsPassed() {
-        return getGameLastLevelId() <= playerNextLevel;
+        return getGameLastLevelId() < playerNextLevel;
     }
 
     public bool isNoMoreLevel() {

@@ -393,6 +393,11 @@ public class SocialTests : ServerTestBase
         Assert.True(signIn());
         var scene = openSocialScene();
         bool ended = false;
+        // The last level is still to play: no promo at the start.
+        Api.Instance.currentPlayer.level = new List<int>(new int[GeneratedScore.Scores.Length - 1]);
+        CrossPromoRoute.miniRoute(scene, new MiniRouteParams { freshStart = true }, () => ended = true);
+        Assert.True(ended);
+        ended = false;
 
         CrossPromoRoute.showPromo(scene, () => ended = true);
 
