@@ -275,6 +275,7 @@ public class LevelScene : GameScene
             manager.signalBonusScoreAdded.Invoke();
         });
         skipPanel.gameObject.SetActive(false);
+        _animation.tween.stopAllActions(piggyBankNode);
         piggyBankPanel.gameObject.SetActive(false);
     }
 
