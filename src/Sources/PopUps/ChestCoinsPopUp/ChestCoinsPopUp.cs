@@ -167,6 +167,7 @@ namespace Sources.PopUps.ChestCoinsPopUp
 
         private void onClaimButtonClick()
         {
+            signalClaimClick.Invoke();
             launchCoinsFlyAnimation();
         }
 
