@@ -310,6 +310,7 @@ namespace Sources.World.Map.Viewer
 
                 drawn = false;
                 world = null;
+                day_id = -1;
 
                 baker.Destroy();
 
@@ -426,6 +427,7 @@ namespace Sources.World.Map.Viewer
                 yield return LoadingTimer.getPauseBreak();
             }
 
+            internalDestroyed = false;
             prepareToDrawWorld(newWorld, tasks);
 
             if (LoadingTimer.isTimeForPause())
