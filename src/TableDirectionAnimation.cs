@@ -25,10 +25,10 @@ public class TableDirectionAnimation {
         animation = basic;
 
         TableDirection direction = animation.table_info.direction;
-        // Any direction not listed here leaves rotation at 0, the same as BottomToTop.
+        // Any direction not listed here (TopToBottom) leaves rotation at 0.
         switch (direction) {
             case TableDirection.BottomToTop: 
-                rotation = 0; 
+                rotation = 180;
                 break;
             case TableDirection.LeftToRight: 
                 rotation = -90; 
