@@ -5,7 +5,6 @@ public class StateId {
 
 	public int zone = 0;
 	private int nextTag = 1;
-	private int nextState = 1;
 	private Dictionary<int, int> stateCounts = new Dictionary<int, int>();
 
 	private StateId(int zone) {
@@ -23,7 +22,6 @@ public class StateId {
 		stateCounts.TryGetValue(tag, out result);
 		result++;
 		stateCounts[tag] = result;
-		nextState++;
 		return zone * 10000 + tag * 100 + result;
 	}
 
