@@ -136,7 +136,8 @@ public class Match3Tests : GameTestBase
                 GameMove move = playerMove();
                 int before = finished;
                 core.swipe.swipe(move.swipe, move.to);
-                if (!Engine.RunUntil(() => finished > before, 3000))
+                // A cascade fed by the tap spawners' special fruits (level 103) can run for a minute of game time.
+                if (!Engine.RunUntil(() => finished > before, 6000))
                     break;
             }
             Assert.True(won, "level " + id + " not won");
